@@ -375,10 +375,10 @@ public partial class BattleMgr : SerializedMonoBehaviour
         BigInteger biTemp = wrd.gold;
         // Drop rates are scaled by 1,000,000, and BigInteger division truncates. For example, gold
         // 500 at rate 1,200,000 gives 500 × 1,200,000 / 1,000,000 = 600.
-        biTemp *= BuffMgr.Instance.GetGoldDropRate();
+        biTemp *= (BigInteger)BuffMgr.Instance.GetGoldDropRate();
         biTemp /= 1000000;
         BigInteger biTemp1 = wrd.exp;
-        biTemp1 *= BuffMgr.Instance.GetExpDropRate();
+        biTemp1 *= (BigInteger)BuffMgr.Instance.GetExpDropRate();
         biTemp1 /= 1000000;
         curMgr.stageSuccessGoodsItem[0].SetGoods(100, 11,biTemp);
         curMgr.stageSuccessGoodsItem[1].SetGoods(101, 0, biTemp1);

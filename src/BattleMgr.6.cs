@@ -9,12 +9,6 @@ using TMPro;
 
 public partial class BattleMgr : SerializedMonoBehaviour
 {
-  private enum BattleType {
-    None,
-    Area,
-    GoldDungeon, EnhanceStoneDungeon, PetDungeon, AwakenDungeon, GuardianDungeon, AwakenStoneDungeon, RelicDungeon,
-    Pvp,
-  }
 
   public void StunToEnemy(int index, float ftime)
   {

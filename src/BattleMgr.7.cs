@@ -152,7 +152,6 @@ public partial class BattleMgr : SerializedMonoBehaviour
         curMgr.AStageMoveSave(isClear);
     }
     
-    private TorbeLor.nStageRequest stageData;
 
     /// <summary>
     /// Builds the stage request from the current play data. It is only sent to the server when

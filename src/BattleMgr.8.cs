@@ -196,7 +196,7 @@ public partial class BattleMgr : SerializedMonoBehaviour
 
         IVCameraController.SMoveCamera(Vector3.zero);
         ivChar.Summon(V3_CharPvp, true);
-        ivCharEnemy.Summon(V3_CharEnemyPvp);
+        ivCharEnemy.Summon(V3_CharEnemyPvp, false);
 
         ivChar.SetStatus(specmy.charAtk, specmy.charHp, specmy.criticalPower, specmy.criticalRate,
                 specmy.move, specmy.speed,

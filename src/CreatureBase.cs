@@ -31,6 +31,7 @@ public class CreatureBase : MonoBehaviour
 		warp_in,
 		warp_out,
 		attack2,
+		fever_casting,
         rush = 11,
     }
 
@@ -337,7 +338,7 @@ public class CreatureBase : MonoBehaviour
 		bFriendly = bfriendly;
     }
 
-	public void SetClassIndex(eCreatureClass cls, int index)
+	public void SetClassIndex(eCreatureClass cls, int index = -1)
 	{
 		creatureClass = cls;
 		iIndex = index;

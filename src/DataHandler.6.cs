@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GoogleSheet.Core.Type;
-using static TorbeLor;
+using TorbeLor;
 
 public static partial class DataHandler
 {

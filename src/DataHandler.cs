@@ -623,7 +623,7 @@ public static partial class DataHandler
         return playEventReward;
     }
 
-    public static void SetGoods(cGoodsData playcurrency, bool localexclude)
+    public static void SetGoods(cGoodsData playcurrency, bool localexclude = true)
     {
         // With localexclude set, the incoming server gold is discarded and the client's running
         // gold is kept. Everything else is replaced by playcurrency.
@@ -639,7 +639,7 @@ public static partial class DataHandler
         Goods.Save(PlayData.server);
     }
 
-    public static void AddGoods(nGoods[] result, cGoodsData playcurrency, bool blocalexclude)
+    public static void AddGoods(nGoods[] result, cGoodsData playcurrency, bool blocalexclude = true)
     {
         if (result != null && result.Length > 0)
         {

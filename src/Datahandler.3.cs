@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static TorbeLor;
+using TorbeLor;
 
 public static partial class DataHandler
 {

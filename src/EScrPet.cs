@@ -79,7 +79,7 @@ public class EScrPet : EScrCell
                 if (bequip)
                 {
                     // -1 is passed as the count for parts.
-                    goodsItems[i].SetGoods(TorbeLor.eItemType.petParts, ipetid, (BigInteger)(-1), false);
+                    goodsItems[i].SetGoods((int)TorbeLor.eItemType.petParts, ipetid, (BigInteger)(-1), false);
                     goodsItems[i].gameObject.SetActive(true);
                     imgLocks[i].enabled = !data.have;
                     txtLvs[i].text = FormatString.TextLv(data.level);
@@ -89,7 +89,7 @@ public class EScrPet : EScrCell
                 }
                 else
                 {
-                    goodsItems[i].SetGoods(TorbeLor.eItemType.petSoul, ipetid, (BigInteger)data.count, false);
+                    goodsItems[i].SetGoods((int)TorbeLor.eItemType.petSoul, ipetid, (BigInteger)data.count, false);
                     goodsItems[i].gameObject.SetActive(true);
                     // A soul slot is locked while its count is zero or below.
                     imgLocks[i].enabled = data.count <= 0;

@@ -3,7 +3,7 @@ using EnhancedScrollerDemos.CellSize1;
 using TMPro;
 using UnityEngine.UI;
 using System.Numerics;
-using static TorbeLor;
+using TorbeLor;
 
 /// <summary>
 /// Quest cell; iType picks the list: 0 daily, 1 repeat, 2 event. Any other value leaves the cell

@@ -102,7 +102,7 @@ public class EScrTreasure : EScrCell
         else
         {
 
-            txtPrice.text = FormatString.TextCntPerRed(dat.count);
+            txtPrice.text = FormatString.TextCntPerRed(dat.count, 1);
 
 
 

@@ -165,6 +165,43 @@ public static class Global
 
         return result;
     }
+    /// <summary>
+    /// Item types of the goods switches (GoodsItem, GoodsItemRewardList): the reward type numbers.
+    /// The MATERIAL_ kinds have no reward type in this game, so they get numbers nothing sends.
+    /// </summary>
+    public const int ITEM_TYPE_SYS = TorbeLor.eRewardType.PRO_TYPE_ADREMOVE;
+    public const int ITEM_TYPE_GEAR_CRE = TorbeLor.eRewardType.PRO_TYPE_TREASURE;
+    public const int ITEM_TYPE_GEAR_WEP = TorbeLor.eRewardType.PRO_TYPE_WEAPON;
+    public const int ITEM_TYPE_GEAR_ARMOR = TorbeLor.eRewardType.PRO_TYPE_CAPE;
+    public const int ITEM_TYPE_GEAR_EQUIP = TorbeLor.eRewardType.PRO_TYPE_HAT;
+    public const int ITEM_TYPE_GEAR_BADGE = TorbeLor.eRewardType.PRO_TYPE_SHOES;
+    public const int ITEM_TYPE_GEAR_AMULET = TorbeLor.eRewardType.PRO_TYPE_EARRING;
+    public const int ITEM_TYPE_GEAR_NECK = TorbeLor.eRewardType.PRO_TYPE_NECKLACE;
+    public const int ITEM_TYPE_GEAR_RING = TorbeLor.eRewardType.PRO_TYPE_RING;
+    public const int ITEM_TYPE_PET = TorbeLor.eRewardType.PRO_TYPE_PET;
+    public const int ITEM_TYPE_PET_SPIRIT = TorbeLor.eRewardType.PRO_TYPE_PET_PIECE;
+    public const int ITEM_TYPE_SKILL_ATK = TorbeLor.eRewardType.PRO_TYPE_SKILL_ACTIVE;
+    public const int ITEM_TYPE_SKILL_DEF = TorbeLor.eRewardType.PRO_TYPE_SKILL_PASSIVE;
+    public const int ITEM_TYPE_COS_HAIR = TorbeLor.eRewardType.PRO_TYPE_COLOR_HAIR;
+    public const int ITEM_TYPE_COS_FACE = TorbeLor.eRewardType.PRO_TYPE_COLOR_EYE;
+    public const int ITEM_TYPE_COS_FRAME = TorbeLor.eRewardType.PRO_TYPE_COLOR_SKIN;
+    public const int ITEM_TYPE_COS_WEAR = TorbeLor.eRewardType.PRO_TYPE_COSTUME;
+    public const int ITEM_TYPE_COS_ACC = TorbeLor.eRewardType.PRO_TYPE_WEAPON_SKIN;
+    public const int ITEM_TYPE_BOX = TorbeLor.eRewardType.PRO_TYPE_EQUIP_BOX;
+    public const int ITEM_TYPE_MATERIAL_SKILL_UP = 9001;
+    public const int ITEM_TYPE_MATERIAL_BTLAPT_UP = 9002;
+    public const int ITEM_TYPE_MATERIAL_SCSRK_UP = 9003;
+    public const int ITEM_TYPE_MATERIAL_AUTEM = 9004;
+    public const int ITEM_TYPE_MATERIAL_SCROLL_EQUIP = 9005;
+    public const int ITEM_TYPE_MATERIAL_CROSS = 9006;
+    public const int ITEM_TYPE_MATERIAL_BLACK_CRYSTA = 9007;
+    public const int ITEM_TYPE_MATERIAL_ENHANCE_SCROLL = 9008;
+    /// <summary>
+    /// Grade frame keys (AddressableMgr.GetGradeIcon): the frame of currencies, and the plain frame.
+    /// </summary>
+    public const int GRADE_NORMAL = (int)TorbeLor.eRarity.Max;
+    public const int GRADE_COSTUMN = 9;
+
     //BigInerger는 read-only임으로 상수 말고 믿고 쓸 수 있는 변수를 선언
 
     #region Constant

@@ -2,7 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static TorbeLor;
+using TorbeLor;
 
 /// <summary>
 /// Popup with seven rarity toggles and yes/no buttons. Init must run once before Open, because

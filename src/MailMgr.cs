@@ -447,7 +447,7 @@ public class MailMgr : MonoBehaviour {
     void AMailGetAllSucc(object result, object request) {
         // get goods
         nMailGetReturn ret = result as nMailGetReturn;
-        nIdlLv data = request as nIdlLv;
+        nIdLv data = request as nIdLv;
         if ((ret == null) || (ret.playCurrency == null) || (ret.playMail == null)) {
             AMailGetAllFail(new SvError(eErrorCode.NULL_OR_EMPTY), request);
             return;

@@ -725,7 +725,7 @@ public class ShopMgr : MonoBehaviour
         imgPack.sprite = SGetShopImg(selectedData.path);
         imgPack.SetNativeSize();
         txtPackName.text = LocalizationText.GetText("shop" + key);
-        txtPackPrice.text = DataHandler.GetShopPrice(key);
+        txtPackPrice.text = DataHandler.GetShopPrice(key, 1);
         if (selectedData.refreshType == eRefreshType.None)
         {
             txtPackLimit.enabled = false;

@@ -407,7 +407,7 @@ public class SingleMgr : MonoBehaviour
 
                     //우편
                     BagMgr.SSetBadge();
-                    PassMgr.SSetBadge();
+                    PassMgr.SSetBadge(true);
                     EventMgr.CheckHotTimeOnOff();
                 }
 

@@ -1,0 +1,55 @@
+// Ban-word filter for player names, coupon codes and chat; the word list comes from BanWord.xml on the asset host.
+using System.Collections.Generic;
+using System.Text;
+using System.Xml;
+
+namespace ChatFilter
+{
+    public static class BanWordFilter
+    {
+        static List<string> banWords = new List<string>();
+
+        /// <summary>
+        /// Reads every <Word>text</Word> of the downloaded list; earlier words are replaced.
+        /// </summary>
+        public static void CreateContent(string xmlText)
+        {
+            banWords.Clear();
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xmlText);
+            foreach (XmlNode node in doc.GetElementsByTagName("Word"))
+            {
+                string word = node.InnerText.Trim().ToLowerInvariant();
+                if (!string.IsNullOrEmpty(word)) banWords.Add(word);
+            }
+        }
+
+        /// <summary>
+        /// Case-insensitive substring match against the list.
+        /// </summary>
+        public static bool ContainBanWord(string strmsg)
+        {
+            if (string.IsNullOrEmpty(strmsg)) return false;
+            string lower = strmsg.ToLowerInvariant();
+            for (int i = 0; i < banWords.Count; i++)
+            {
+                if (lower.Contains(banWords[i])) return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Keeps letters (any script), digits, '-' and '_'; drops markup, symbols and spaces.
+        /// </summary>
+        public static string FilterSpChar(string strmsg)
+        {
+            if (string.IsNullOrEmpty(strmsg)) return strmsg;
+            StringBuilder sb = new StringBuilder(strmsg.Length);
+            foreach (char c in strmsg)
+            {
+                if (char.IsLetterOrDigit(c) || c == '-' || c == '_') sb.Append(c);
+            }
+            return sb.ToString();
+        }
+    }
+}

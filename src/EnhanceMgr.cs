@@ -1,0 +1,465 @@
+// Character enhance screen: gold stats, level-point stats (synced with char/enhance/point), awaken slots with their presets, reroll and auto-reroll, and the enhance badge.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Numerics;
+using EnhancedUI;
+using TMPro;
+using UnityEngine;
+
+public class EnhanceMgr : MonoBehaviour
+{
+	private static EnhanceMgr curMgr;
+
+	private static readonly int[] I_Multis = { 1, 10, 100 };
+
+	private int iLoading = 0;
+	private int iTab = -1;
+	private int iMultiGold = 1;
+	private int iMultiPoint = 1;
+	private int iSelected = 1;
+	private bool bBadge = false;
+
+	// Gold paid per stat since the last confirmed enhance, refunded when the server refuses it.
+	private Dictionary<int, BigInteger> dicGoldSpent = new Dictionary<int, BigInteger>();
+	private TorbeLor.nIdEnhance pointPending = null;
+
+	private ExtraOptionReroll reroll = new ExtraOptionReroll();
+	private Coroutine coAutoReroll = null;
+
+	[SerializeField] private GameObject goPanel;
+	[SerializeField] private GameObject goBadge;
+	[SerializeField] private GameObject[] goTabs;
+	[SerializeField] private TextMeshProUGUI txtTitle;
+	[SerializeField] private TextMeshProUGUI txtPlayerLv;
+	[SerializeField] private TextMeshProUGUI txtPlayerExp;
+	[SerializeField] private TextMeshProUGUI txtAtk;
+	[SerializeField] private TextMeshProUGUI txtHp;
+	[SerializeField] private TextMeshProUGUI txtCrtDam;
+	[SerializeField] private TextMeshProUGUI txtCrtRate;
+	[SerializeField] private TextMeshProUGUI txtRerollCost;
+	[SerializeField] private AwakenItem[] awakenItems;
+	[SerializeField] private EScrController escrGold;
+	[SerializeField] private EScrController escrPoint;
+	[SerializeField] private EScrController escrAwaken;
+	[SerializeField] private EScrController escrAutoOption;
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+
+	private void Awake()	{ curMgr = this; }
+
+	private void Start()
+	{
+		if (goPanel != null) goPanel.SetActive(false);
+		ApplyAwakenStats();
+		CheckBedge();
+	}
+
+	public static void SReLocalize()	{ if (curMgr != null && curMgr.IsOpen()) curMgr.Localize(); }
+	private void Localize()
+	{
+		txtTitle.text = LocalizationText.GetText(FormatString.CombineAllString("enhance_tab", iTab.ToString()));
+		escrGold.Localize();
+		escrPoint.Localize();
+		escrAwaken.Localize();
+		RefreshPlayerExpInfo();
+		SCalcMyInfoStat();
+		RecalculateRerollCost();
+	}
+
+	private bool IsOpen()	{ return goPanel != null && goPanel.activeSelf; }
+	public static bool SIsOpen()	{ return curMgr != null && curMgr.IsOpen(); }
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Screen
+
+	public static void SMoveEnhance(TorbeLor.eEventMoveType content)
+	{
+		if (curMgr == null) return;
+		switch (content)
+		{
+			case TorbeLor.eEventMoveType.EnhnaceGold:	curMgr.OpenEnhance(0); break;
+			case TorbeLor.eEventMoveType.EnhancePoint:	curMgr.OpenEnhance(1); break;
+			case TorbeLor.eEventMoveType.EnhanceAwakne:	curMgr.OpenEnhance(2); break;
+		}
+	}
+
+	public void OpenEnhance(int itab)
+	{
+		goPanel.SetActive(true);
+		SoundMgr.PlaySfx(SoundName.BtnPress);
+		TabPress(itab);
+	}
+
+	public static void SCloseEnhance()	{ if (curMgr != null) curMgr.CloseEnhance(); }
+	public void CloseEnhance()
+	{
+		if (!IsOpen()) return;
+		goPanel.SetActive(false);
+		SoundMgr.PlaySfx(SoundName.BtnPress);
+	}
+
+	/// <summary>
+	/// 0 gold stats, 1 level-point stats, 2 awaken slots and the awaken dungeon.
+	/// </summary>
+	public void TabPress(int itab)
+	{
+		iTab = itab;
+		for (int i = 0; i < goTabs.Length; ++i) goTabs[i].SetActive(i == itab);
+
+		SmallList<int> list = new SmallList<int>();
+		switch (itab)
+		{
+			case 0:
+				foreach (int key in DataHandler.GetCharStats().Keys) list.Add(key);
+				escrGold.LoadDatas(list);
+				break;
+			case 1:
+				foreach (int key in DataHandler.GetCharLvPoints().Keys) list.Add(key);
+				escrPoint.LoadDatas(list);
+				break;
+			case 2:
+				if (BattleMgr.GetBattleType() == BattleMgr.BattleType.Stage) DungeonMgr.SetDungeonKind(DungeonMgr.DungeonKind.AwakenDG);
+				TorbeLor.dDungeonInfo info = DataHandler.GetDungeonTypeInfo(DungeonMgr.GetDungeonKind());
+				int icount = info != null && info.diffs != null ? info.diffs.Length : 0;
+				for (int i = 1; i <= icount; ++i) list.Add(i);
+				escrAwaken.LoadDatas(list);
+				SmallList<int> options = new SmallList<int>();
+				for (int i = 0; i < reroll.Count(); ++i) options.Add(i);
+				escrAutoOption.LoadDatas(options);
+				break;
+		}
+		Localize();
+	}
+
+	public void OnBtnMultiGold(int index)	{ iMultiGold = I_Multis[Mathf.Clamp(index, 0, I_Multis.Length - 1)]; escrGold.scroller.RefreshActiveCellViews(); }
+	public void OnBtnMultiPoint(int index)	{ iMultiPoint = I_Multis[Mathf.Clamp(index, 0, I_Multis.Length - 1)]; escrPoint.scroller.RefreshActiveCellViews(); }
+
+	public static int GetMultifulGoldEnhance()	{ return curMgr != null ? curMgr.iMultiGold : 1; }
+	public static int GetMultifulLvPointEnhance()	{ return curMgr != null ? curMgr.iMultiPoint : 1; }
+
+	public static void RefreshGoldAll()
+	{
+		if (curMgr == null) return;
+		curMgr.dicGoldSpent.Clear();
+		curMgr.escrGold.scroller.RefreshActiveCellViews();
+	}
+
+	public static void levelUpScrolRefresh()	{ if (curMgr != null) curMgr.escrPoint.scroller.RefreshActiveCellViews(); }
+
+	public static void RefreshPlayerExpInfo()
+	{
+		if (curMgr == null) return;
+		curMgr.txtPlayerLv.text = FormatString.TextLv(DataHandler.PlayData.playerLv);
+		curMgr.txtPlayerExp.text = FormatString.StringFormat("{0:0.00}%", DataHandler.GetPlayerExpRate() * 100f);
+	}
+
+	public static void SCalcMyInfoStat()
+	{
+		if (curMgr == null || BuffMgr.Instance == null) return;
+		curMgr.txtAtk.text = FormatString.BigIntString1(BuffMgr.Instance.GetCharAtk());
+		curMgr.txtHp.text = FormatString.BigIntString1(BuffMgr.Instance.GetCharHp());
+		curMgr.txtCrtDam.text = BuffMgr.Instance.GetCharCrtDam().ToString();
+		curMgr.txtCrtRate.text = BuffMgr.Instance.GetCharCrtRate().ToString();
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Badge
+
+	public static bool IsMainEnhanceBedgeOn()	{ return curMgr != null && curMgr.bBadge; }
+
+	/// <summary>
+	/// The badge shows while any stat can be raised with the gold or points at hand.
+	/// </summary>
+	public static void CheckBedge()
+	{
+		if (curMgr == null) return;
+		bool bon = false;
+		var stats = DataHandler.GetCharStats();
+		if (stats != null)
+		{
+			foreach (var pair in stats)
+			{
+				if (pair.Value.level < pair.Value.maxLv && GoldPrice(pair.Value, pair.Value.level) <= DataHandler.Goods.gold) { bon = true; break; }
+			}
+		}
+		var points = DataHandler.GetCharLvPoints();
+		if (!bon && points != null && DataHandler.Goods.point > 0)
+		{
+			foreach (var pair in points)
+			{
+				if (pair.Value.level < pair.Value.maxLv) { bon = true; break; }
+			}
+		}
+		curMgr.bBadge = bon;
+		if (curMgr.goBadge != null) curMgr.goBadge.SetActive(bon);
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Gold stats
+
+	/// <summary>
+	/// Price of one level from ilevel: the base count grown by buyingCntInc (per million) per level.
+	/// </summary>
+	private static BigInteger GoldPrice(TorbeLor.dCharStat stat, int ilevel)
+	{
+		double dratio = Math.Pow(stat.buyingCntInc / 1000000.0, Math.Max(0, ilevel - 1));
+		return stat.buyingCount * (BigInteger)(dratio * 1000000) / 1000000;
+	}
+
+	/// <summary>
+	/// Gold for the next step of the stat at the chosen multiplier (clamped at the max level).
+	/// </summary>
+	public static BigInteger SSingleRecalcGoldPrice(int id)
+	{
+		TorbeLor.dCharStat stat = DataHandler.GetCharStat(id);
+		if (stat == null) return 0;
+		int imulti = Mathf.Max(1, Mathf.Min(GetMultifulGoldEnhance(), stat.maxLv - stat.level));
+		BigInteger price = 0;
+		for (int i = 0; i < imulti; ++i) price += GoldPrice(stat, stat.level + i);
+		return price;
+	}
+
+	/// <summary>
+	/// Applies a gold level-up locally; a negative addLv is the rollback after a refused enhance
+	/// and gives back the gold paid since the last confirmed one.
+	/// </summary>
+	public static void SLevelUpCharStatServer(int id, int addlv, BigInteger price, int nextvalue)
+	{
+		int ilevel = DataHandler.GetCharStatLevel(id) + addlv;
+		if (addlv >= 0)
+		{
+			DataHandler.LvUpCharStatServer(id, ilevel, price, nextvalue);
+			if (curMgr != null)
+			{
+				if (!curMgr.dicGoldSpent.ContainsKey(id)) curMgr.dicGoldSpent[id] = 0;
+				curMgr.dicGoldSpent[id] += price;
+			}
+		}
+		else
+		{
+			DataHandler.LvUpCharStatServer(id, ilevel, 0, nextvalue);
+			if (curMgr != null && curMgr.dicGoldSpent.ContainsKey(id))
+			{
+				DataHandler.AddGold(TorbeLor.eGoodsGetUse.None, curMgr.dicGoldSpent[id]);
+				curMgr.dicGoldSpent.Remove(id);
+			}
+		}
+		BattleMgr.StatRecalc();
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Level-point stats
+
+	public static bool IsILoadingSetOne()
+	{
+		if (curMgr == null) return false;
+		if (curMgr.iLoading > 0) return true;
+		curMgr.iLoading = 1;
+		return false;
+	}
+
+	public static void MinusILoading()	{ if (curMgr != null && curMgr.iLoading > 0) --curMgr.iLoading; }
+
+	public static void SLevelUpCharPointServer(int id, int addlv, int price, int nextvalue)
+	{
+		DataHandler.LvUpCharPointServer(id, DataHandler.GetCharLvPointLevel(id) + addlv, price, nextvalue);
+		BattleMgr.StatRecalc();
+	}
+
+	/// <summary>
+	/// Release of a held point enhance: the pending levels are sent once the play data is saved.
+	/// </summary>
+	public static void TrySVPointEnhance(TorbeLor.nIdEnhance data)
+	{
+		if (curMgr == null) return;
+		if (data == null || data.aftLv == data.befLv) { MinusILoading(); return; }
+		curMgr.pointPending = data;
+		SingleMgr.SaveDataPointEnhanceConsume();
+	}
+
+	public static void SAPointEnhance()	{ if (curMgr != null) curMgr.APointEnhance(); }
+	private void APointEnhance()
+	{
+		if (pointPending == null) { MinusILoading(); return; }
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl("char/enhance/point"), typeof(TorbeLor.nCharEnhanceGoldReturn), APointEnhanceSucc, APointEnhanceFail, pointPending, true, true, -1);
+	}
+
+	private void APointEnhanceSucc(object result, object request)
+	{
+		CoverCamera.Release();
+		pointPending = null;
+		MinusILoading();
+		SCalcMyInfoStat();
+		CheckBedge();
+		levelUpScrolRefresh();
+		DataHandler.Goods.Save(DataHandler.PlayData.server);
+	}
+
+	private void APointEnhanceFail(ZenlaVia.SvError error, object request)
+	{
+		CoverCamera.Release();
+		TorbeLor.nIdEnhance data = pointPending;
+		pointPending = null;
+		if (data != null)
+		{
+			TorbeLor.dCharStat stat = DataHandler.GetCharLvPoint(data.sid);
+			DataHandler.AddLvPoint((int)data.useGoods);
+			if (stat != null) SLevelUpCharPointServer(data.sid, data.befLv - stat.level, 0, stat.abilityValue + stat.abilityValueInc * data.befLv);
+		}
+		MinusILoading();
+		CheckBedge();
+		levelUpScrolRefresh();
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Awaken slots
+
+	public static int GetSelected()	{ return curMgr != null ? curMgr.iSelected : 1; }
+
+	public static void SetSelected(int key)
+	{
+		if (curMgr == null) return;
+		curMgr.iSelected = key;
+		curMgr.escrAwaken.scroller.RefreshActiveCellViews();
+	}
+
+	/// <summary>
+	/// Opens awaken slots up to key (slot count of cAwakenData.awaken) and saves it.
+	/// </summary>
+	public static void UnlockSlot(int key)
+	{
+		cAwakenData slot = DataHandler.AwakenSlot;
+		if (slot == null || slot.awaken >= key) return;
+		slot.awaken = Mathf.Min(key, 6);
+		slot.Save();
+		if (curMgr == null) return;
+		for (int i = 0; i < curMgr.awakenItems.Length && i < slot.awaken; ++i) curMgr.awakenItems[i].UnlockSlot();
+		RecalculateRerollCost();
+	}
+
+	public static void TestSettingAwakenBtnTrue()	{ UnlockSlot(6); }
+
+	/// <summary>
+	/// Applies the awaken options of the preset in use to the character's stats (data load).
+	/// </summary>
+	public static void StartSetAwakenPreset()
+	{
+		ApplyAwakenStats();
+		SResetAwakenPreset();
+	}
+
+	/// <summary>
+	/// Another awaken preset became active: stats and slot views follow it.
+	/// </summary>
+	public static void SResetAwakenPreset()
+	{
+		ApplyAwakenStats();
+		if (curMgr == null) return;
+		for (int i = 0; i < curMgr.awakenItems.Length; ++i) curMgr.awakenItems[i].RefreshView();
+		RecalculateRerollCost();
+	}
+
+	private static void ApplyAwakenStats()
+	{
+		cAwakenData slot = DataHandler.AwakenSlot;
+		if (slot == null || slot.extras == null || BuffMgr.Instance == null) return;
+		BuffMgr.Instance.AwakenReset();
+		int[] extras = slot.extras[slot.usePreset];
+		for (int i = 0; i < extras.Length && i < slot.awaken; ++i)
+		{
+			TorbeLor.dExtraAbility ab = extras[i] < 0 ? null : DataHandler.GetExtraAbility(extras[i]);
+			if (ab != null) BuffMgr.Instance.ChangeAwakenStat(ab.abilityType, ab.abilityValue, true);
+		}
+		// The data also loads on the title scene, where there is no battle yet.
+		if (FindObjectOfType<BattleMgr>() != null) BattleMgr.StatRecalc();
+	}
+
+	private static bool[] GetChangable()
+	{
+		cAwakenData slot = DataHandler.AwakenSlot;
+		int[] extras = slot.extras[slot.usePreset];
+		bool[] changable = new bool[extras.Length];
+		for (int i = 0; i < extras.Length; ++i)
+			changable[i] = i < slot.awaken && (extras[i] < 0 || slot.awakenUnlock == null || slot.awakenUnlock[slot.usePreset][i]);
+		return changable;
+	}
+
+	private static int GetLockedCount()
+	{
+		bool[] changable = GetChangable();
+		int ilocked = 0;
+		for (int i = 0; i < changable.Length && i < DataHandler.AwakenSlot.awaken; ++i) if (!changable[i]) ++ilocked;
+		return ilocked;
+	}
+
+	public static void RecalculateRerollCost()
+	{
+		if (curMgr == null || DataHandler.AwakenSlot == null) return;
+		curMgr.txtRerollCost.text = ExtraOptionReroll.GetCost(GetLockedCount()).ToString();
+	}
+
+	/// <summary>
+	/// One reroll of every unlocked, unlocked-line awaken slot of the preset in use.
+	/// </summary>
+	public void OnBtnAwakenReroll()
+	{
+		if (reroll.bAuto) return;
+		if (!RerollOnce()) GameUIMgr.SOpenToast(LocalizationText.GetText("msg_lackgoods"), 2f, 1);
+	}
+
+	private bool RerollOnce()
+	{
+		cAwakenData slot = DataHandler.AwakenSlot;
+		if (slot == null || slot.awaken <= 0) return false;
+		int ilocked = GetLockedCount();
+		if (!ExtraOptionReroll.CanPay(ilocked)) return false;
+		ExtraOptionReroll.Pay(ilocked);
+		bool[] changable = GetChangable();
+		slot.extras[slot.usePreset] = ExtraOptionReroll.Reroll(slot.extras[slot.usePreset], changable);
+		slot.Save();
+		SResetAwakenPreset();
+		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
+		return true;
+	}
+
+	public static bool GetAutoReroll()	{ return curMgr != null && curMgr.reroll.bAuto; }
+
+	/// <summary>
+	/// Auto reroll: rerolls until a wanted option of the chosen rarity appears or stones run out.
+	/// </summary>
+	public void OnBtnAutoReroll()
+	{
+		if (reroll.bAuto) { StopAutoReroll(); return; }
+		if (!reroll.HasSelected()) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
+		reroll.bAuto = true;
+		coAutoReroll = StartCoroutine(CAutoReroll());
+	}
+
+	private void StopAutoReroll()
+	{
+		reroll.bAuto = false;
+		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
+		coAutoReroll = null;
+	}
+
+	private IEnumerator CAutoReroll()
+	{
+		while (reroll.bAuto)
+		{
+			bool[] changable = GetChangable();
+			if (!RerollOnce()) break;
+			cAwakenData slot = DataHandler.AwakenSlot;
+			if (reroll.IsHit(slot.extras[slot.usePreset], changable)) break;
+			yield return YieldInstructionCache.WaitForSeconds(0.2f);
+		}
+		reroll.bAuto = false;
+		coAutoReroll = null;
+	}
+
+	public static void SetAutoRareity(TorbeLor.eRarity rarity)	{ if (curMgr != null) curMgr.reroll.iStopRarity = (int)rarity; }
+	public static eEffectType SGetEfcAddAutoType(int index)	{ return curMgr != null ? curMgr.reroll.GetEffectType(index) : eEffectType.None; }
+	public static bool SGetEfcAddAutoSelect(int index)	{ return curMgr != null && curMgr.reroll.IsSelected(index); }
+	public static void SToggleSelect(int index, bool bselect)	{ if (curMgr != null) curMgr.reroll.Toggle(index, bselect); }
+}

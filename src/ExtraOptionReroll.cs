@@ -1,0 +1,116 @@
+// Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, cost and the roll itself.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ExtraOptionReroll
+{
+	// Change stones paid for one reroll, plus this much for every locked line.
+	public const int I_CostBase = 1;
+
+	private List<eEffectType> listTypes = new List<eEffectType>();
+	private HashSet<int> setSelected = new HashSet<int>();
+
+	public bool bAuto = false;
+	// Lowest rarity (1..7) that stops an auto reroll when a wanted option rolls.
+	public int iStopRarity = 1;
+
+	/// <summary>
+	/// Rebuilds the option list from the extra-ability table; wanted options are kept by index.
+	/// </summary>
+	public void Refresh()
+	{
+		listTypes.Clear();
+		Dictionary<eEffectType, int>[] ids = DataHandler.GetExtraAbilityIds();
+		if (ids == null || ids.Length == 0 || ids[0] == null) return;
+		foreach (eEffectType type in ids[0].Keys) listTypes.Add(type);
+	}
+
+	public int Count()
+	{
+		if (listTypes.Count == 0) Refresh();
+		return listTypes.Count;
+	}
+
+	public eEffectType GetEffectType(int index)
+	{
+		if (index < 0 || index >= Count()) return eEffectType.None;
+		return listTypes[index];
+	}
+
+	public bool IsSelected(int index)	{ return setSelected.Contains(index); }
+
+	public void Toggle(int index, bool bselect)
+	{
+		if (bselect) setSelected.Add(index);
+		else setSelected.Remove(index);
+	}
+
+	public bool HasSelected()	{ return setSelected.Count > 0; }
+
+	public static int GetCost(int ilocked)	{ return I_CostBase * (1 + ilocked); }
+
+	public static bool CanPay(int ilocked)	{ return DataHandler.Goods.changeStone >= GetCost(ilocked); }
+
+	public static void Pay(int ilocked)	{ DataHandler.SubChangeStone(GetCost(ilocked)); }
+
+	/// <summary>
+	/// Rolls one extra-ability id: a rarity weighted by the rarity rates, then any option of it.
+	/// </summary>
+	public static int RollId()
+	{
+		Dictionary<eEffectType, int>[] ids = DataHandler.GetExtraAbilityIds();
+		if (ids == null || ids.Length == 0) return -1;
+
+		int itotal = 0;
+		for (int r = 1; r <= ids.Length; ++r) itotal += Mathf.Max(0, DataHandler.GetExtraRarityRate(r));
+
+		int irarity = 1;
+		if (itotal > 0)
+		{
+			int ipick = Random.Range(0, itotal);
+			for (int r = 1; r <= ids.Length; ++r)
+			{
+				ipick -= Mathf.Max(0, DataHandler.GetExtraRarityRate(r));
+				if (ipick < 0) { irarity = r; break; }
+			}
+		}
+
+		var dic = ids[irarity - 1];
+		if (dic == null || dic.Count == 0) return -1;
+		int iindex = Random.Range(0, dic.Count);
+		foreach (int id in dic.Values)
+		{
+			if (iindex-- == 0) return id;
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// New extras: every changeable line gets a fresh roll, the others are kept.
+	/// </summary>
+	public static int[] Reroll(int[] extras, bool[] changable)
+	{
+		int[] outextras = (int[])extras.Clone();
+		for (int i = 0; i < outextras.Length; ++i)
+		{
+			if (changable == null || (i < changable.Length && changable[i])) outextras[i] = RollId();
+		}
+		return outextras;
+	}
+
+	/// <summary>
+	/// True when one of the changed lines rolled a wanted option at or above the stop rarity.
+	/// </summary>
+	public bool IsHit(int[] extras, bool[] changable)
+	{
+		for (int i = 0; i < extras.Length; ++i)
+		{
+			if (changable != null && (i >= changable.Length || !changable[i])) continue;
+			TorbeLor.dExtraAbility ab = DataHandler.GetExtraAbility(extras[i]);
+			if (ab == null || ab.rarity < iStopRarity) continue;
+			int iindex = listTypes.IndexOf(ab.abilityType);
+			if (iindex >= 0 && setSelected.Contains(iindex)) return true;
+		}
+		return false;
+	}
+}

@@ -1,0 +1,316 @@
+// Pet screen: pets and pet spirits (select), pet presets (equip, switch, saved in PlayData.petPresets), pet extra-option reroll and auto-reroll, menu lock and badge.
+using System.Collections;
+using System.Collections.Generic;
+using EnhancedUI;
+using TMPro;
+using UnityEngine;
+
+public class PetMgr : MonoBehaviour
+{
+	private static PetMgr curMgr;
+
+	private const int I_Cols = 4;
+
+	private TorbeLor.eItemType eSvType = TorbeLor.eItemType.petParts;
+	private int iSelectPet = -1;
+	private bool bUnlock = false;
+
+	private ExtraOptionReroll reroll = new ExtraOptionReroll();
+	private Coroutine coAutoReroll = null;
+
+	[SerializeField] private GameObject goPanel;
+	[SerializeField] private GameObject goBadge;
+	[SerializeField] private GameObject goMainLock;
+	[SerializeField] private TextMeshProUGUI txtTitle;
+	[SerializeField] private TextMeshProUGUI txtSelName;
+	[SerializeField] private TextMeshProUGUI txtSelInfo;
+	[SerializeField] private TextMeshProUGUI txtPreset;
+	[SerializeField] private TextMeshProUGUI txtEfcAddCost;
+	[SerializeField] private EfcAddItem[] efcItems;
+	[SerializeField] private EScrController escrPet;
+	[SerializeField] private EScrController escrOption;
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+
+	private void Awake()	{ curMgr = this; }
+
+	private void Start()
+	{
+		if (goPanel != null) goPanel.SetActive(false);
+		for (int i = 0; i < efcItems.Length; ++i) efcItems[i].Init();
+	}
+
+	public static void SReLocalize()	{ if (curMgr != null && curMgr.IsOpen()) curMgr.Localize(); }
+	private void Localize()
+	{
+		txtTitle.text = LocalizationText.GetText(eSvType == TorbeLor.eItemType.petParts ? "pet_title" : "pet_spirit");
+		txtPreset.text = FormatString.StringFormat(LocalizationText.GetText("preset_num"), DataHandler.PlayData.usePetPreset + 1);
+		escrPet.Localize();
+		ShowSelected();
+	}
+
+	private bool IsOpen()	{ return goPanel != null && goPanel.activeSelf; }
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Screen
+
+	/// <summary>
+	/// The pet menu opens once a pet is owned.
+	/// </summary>
+	public static void IsUnlock()
+	{
+		if (curMgr == null || curMgr.bUnlock) return;
+		var pets = DataHandler.GetPets();
+		if (pets != null)
+		{
+			foreach (var pair in pets) if (pair.Value.have) { curMgr.bUnlock = true; break; }
+		}
+		if (curMgr.goMainLock != null) curMgr.goMainLock.SetActive(!curMgr.bUnlock);
+	}
+
+	public static void SMovePet(TorbeLor.eEventMoveType content)
+	{
+		if (curMgr == null) return;
+		curMgr.OpenPet(content == TorbeLor.eEventMoveType.petSprit ? 1 : 0);
+	}
+
+	public void OpenPet(int itab)
+	{
+		goPanel.SetActive(true);
+		SoundMgr.PlaySfx(SoundName.BtnPress);
+		TabPress(itab);
+	}
+
+	public void ClosePet()
+	{
+		if (!IsOpen()) return;
+		StopAutoReroll();
+		goPanel.SetActive(false);
+		SoundMgr.PlaySfx(SoundName.BtnPress);
+	}
+
+	/// <summary>
+	/// 0 pets, 1 pet spirits.
+	/// </summary>
+	public void TabPress(int itab)
+	{
+		if (reroll.bAuto) return;
+		eSvType = itab == 0 ? TorbeLor.eItemType.petParts : TorbeLor.eItemType.petSoul;
+		SmallList<int> rows = new SmallList<int>();
+		for (int i = 0; i * I_Cols < GetPetIds().Count; ++i) rows.Add(i);
+		escrPet.LoadDatas(rows);
+
+		SmallList<int> options = new SmallList<int>();
+		for (int i = 0; i < reroll.Count(); ++i) options.Add(i);
+		escrOption.SetType(241);
+		escrOption.LoadDatas(options);
+		Localize();
+	}
+
+	public static TorbeLor.eItemType SGetSvType()	{ return curMgr != null ? curMgr.eSvType : TorbeLor.eItemType.petParts; }
+
+	private static List<int> GetPetIds()
+	{
+		List<int> ids = new List<int>();
+		var pets = DataHandler.GetPets();
+		if (pets != null) ids.AddRange(pets.Keys);
+		ids.Sort();
+		return ids;
+	}
+
+	private void ShowSelected()
+	{
+		TorbeLor.dPet pet = iSelectPet < 0 ? null : DataHandler.GetPet(iSelectPet);
+		if (pet == null) { txtSelName.text = ""; txtSelInfo.text = ""; SSetEfcAddCost(); return; }
+		txtSelName.text = FormatString.GetGoodsName(241, iSelectPet);
+		if (eSvType == TorbeLor.eItemType.petParts)
+			txtSelInfo.text = FormatString.TextLv(pet.level);
+		else
+			txtSelInfo.text = FormatString.StringFormat("x{0}", DataHandler.GetPetSpiritCount(iSelectPet));
+		for (int i = 0; i < efcItems.Length; ++i)
+		{
+			bool bopen = pet.extraEffects != null && i < pet.extraEffects.Length && i < pet.awaken;
+			efcItems[i].SetOpen(bopen);
+			efcItems[i].SetEffect(pet.extraEffects != null && i < pet.extraEffects.Length ? pet.extraEffects[i] : -1);
+		}
+		SSetEfcAddCost();
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Pets and presets
+
+	public static int SGetPetId(int row, int col)
+	{
+		List<int> ids = GetPetIds();
+		int index = row * I_Cols + col;
+		return index < ids.Count ? ids[index] : -1;
+	}
+
+	public static bool SIsSelectPet(int id)	{ return curMgr != null && id >= 0 && curMgr.iSelectPet == id; }
+
+	public static bool SIsSetPet(int id)	{ return id >= 0 && DataHandler.GetEquipedPetIndex(id) >= 0; }
+
+	/// <summary>
+	/// First tap selects the pet; a tap on the selected, owned pet puts it into the preset in use
+	/// (or takes it out).
+	/// </summary>
+	public static void SSelectPet(int row, int col)
+	{
+		if (curMgr == null) return;
+		int id = SGetPetId(row, col);
+		if (id < 0) return;
+		DataHandler.RemovePetNew(id);
+		if (curMgr.iSelectPet == id && curMgr.eSvType == TorbeLor.eItemType.petParts) curMgr.ToggleEquip(id);
+		curMgr.iSelectPet = id;
+		curMgr.escrPet.scroller.RefreshActiveCellViews();
+		curMgr.ShowSelected();
+		SSetBadge();
+	}
+
+	public void OnBtnEquip()	{ if (iSelectPet >= 0) ToggleEquip(iSelectPet); }
+
+	private void ToggleEquip(int id)
+	{
+		TorbeLor.dPet pet = DataHandler.GetPet(id);
+		if (pet == null || !pet.have) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_nothave"), 2f, 1); return; }
+
+		int ipreset = DataHandler.PlayData.usePetPreset;
+		int[] slots = DataHandler.PlayData.petPresets[ipreset];
+		int iset = DataHandler.GetEquipedPetIndex(id);
+		if (iset >= 0)
+		{
+			DataHandler.EditPetPreset(ipreset, iset, -1);
+		}
+		else
+		{
+			int iempty = System.Array.IndexOf(slots, -1);
+			if (iempty < 0) { GameUIMgr.SOpenToast(LocalizationText.GetText("pet_slot_full"), 2f, 1); return; }
+			DataHandler.EditPetPreset(ipreset, iempty, id);
+		}
+		ApplyPreset();
+		SoundMgr.PlaySfx(SoundName.BtnPress);
+	}
+
+	public void OnBtnPreset(int ipreset)
+	{
+		if (ipreset < 0 || ipreset >= DataHandler.PlayData.petPresets.Length) return;
+		DataHandler.ChangePetPreset(ipreset);
+		ApplyPreset();
+		Localize();
+	}
+
+	private void ApplyPreset()
+	{
+		DataHandler.PlayData.Save();
+		BattleMgr.SSetPet(DataHandler.PlayData.usePetPreset);
+		DataHandler.CalcPetEquipExtra(DataHandler.PlayData.usePetPreset);
+		BattleMgr.StatRecalc();
+		escrPet.scroller.RefreshActiveCellViews();
+	}
+
+	/// <summary>
+	/// The preset in use was changed elsewhere (preset popup): the list follows it.
+	/// </summary>
+	public static void SResetPreset()
+	{
+		if (curMgr == null) return;
+		curMgr.escrPet.scroller.RefreshActiveCellViews();
+		curMgr.txtPreset.text = FormatString.StringFormat(LocalizationText.GetText("preset_num"), DataHandler.PlayData.usePetPreset + 1);
+	}
+
+	public static void SSetBadge()
+	{
+		if (curMgr == null || curMgr.goBadge == null) return;
+		curMgr.goBadge.SetActive(DataHandler.IsPetNewHave());
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Extra options
+
+	private TorbeLor.dPet GetSelectedPet()
+	{
+		if (iSelectPet < 0) return null;
+		TorbeLor.dPet pet = DataHandler.GetPet(iSelectPet);
+		if (pet == null || !pet.have || pet.extraEffects == null || pet.awaken <= 0) return null;
+		return pet;
+	}
+
+	private bool[] GetChangable(TorbeLor.dPet pet)
+	{
+		bool[] changable = new bool[pet.extraEffects.Length];
+		for (int i = 0; i < changable.Length; ++i)
+			changable[i] = i < pet.awaken && (i >= efcItems.Length || efcItems[i].IsChangable());
+		return changable;
+	}
+
+	private int GetLockedCount(TorbeLor.dPet pet)
+	{
+		bool[] changable = GetChangable(pet);
+		int ilocked = 0;
+		for (int i = 0; i < changable.Length && i < pet.awaken; ++i) if (!changable[i]) ++ilocked;
+		return ilocked;
+	}
+
+	public static void SSetEfcAddCost()
+	{
+		if (curMgr == null) return;
+		TorbeLor.dPet pet = curMgr.GetSelectedPet();
+		curMgr.txtEfcAddCost.text = pet == null ? "-" : ExtraOptionReroll.GetCost(curMgr.GetLockedCount(pet)).ToString();
+	}
+
+	public void OnBtnEfcAdd()
+	{
+		if (reroll.bAuto) return;
+		if (!RerollOnce()) GameUIMgr.SOpenToast(LocalizationText.GetText("msg_lackgoods"), 2f, 1);
+	}
+
+	private bool RerollOnce()
+	{
+		TorbeLor.dPet pet = GetSelectedPet();
+		if (pet == null) return false;
+		int ilocked = GetLockedCount(pet);
+		if (!ExtraOptionReroll.CanPay(ilocked)) return false;
+		ExtraOptionReroll.Pay(ilocked);
+		DataHandler.ChangePetExtras(iSelectPet, ExtraOptionReroll.Reroll(pet.extraEffects, GetChangable(pet)));
+		DataHandler.CalcPetEquipExtra(DataHandler.PlayData.usePetPreset);
+		BattleMgr.StatRecalc();
+		ShowSelected();
+		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
+		return true;
+	}
+
+	public void OnBtnEfcAddAuto()
+	{
+		if (reroll.bAuto) { StopAutoReroll(); return; }
+		if (!reroll.HasSelected() || GetSelectedPet() == null) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
+		reroll.bAuto = true;
+		coAutoReroll = StartCoroutine(CAutoReroll());
+	}
+
+	private void StopAutoReroll()
+	{
+		reroll.bAuto = false;
+		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
+		coAutoReroll = null;
+	}
+
+	private IEnumerator CAutoReroll()
+	{
+		while (reroll.bAuto)
+		{
+			TorbeLor.dPet pet = GetSelectedPet();
+			if (pet == null) break;
+			bool[] changable = GetChangable(pet);
+			if (!RerollOnce()) break;
+			if (reroll.IsHit(pet.extraEffects, changable)) break;
+			yield return YieldInstructionCache.WaitForSeconds(0.2f);
+		}
+		reroll.bAuto = false;
+		coAutoReroll = null;
+	}
+
+	public static bool GetEfcAddAuto()	{ return curMgr != null && curMgr.reroll.bAuto; }
+	public static eEffectType SGetEfcAddAutoType(int index)	{ return curMgr != null ? curMgr.reroll.GetEffectType(index) : eEffectType.None; }
+	public static bool SGetEfcAddAutoSelect(int index)	{ return curMgr != null && curMgr.reroll.IsSelected(index); }
+	public static void SToggleSelect(int index, bool bselect)	{ if (curMgr != null) curMgr.reroll.Toggle(index, bselect); }
+}

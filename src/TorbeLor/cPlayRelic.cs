@@ -1,0 +1,37 @@
+// The game's relic play state: the levels of the five parts and the part enhanced next.
+using System;
+
+namespace TorbeLor
+{
+    /// <summary>
+    /// nextRelic is the 1-based part enhanced next (5 = the ancient part).
+    /// </summary>
+    [Serializable]
+    public class cPlayRelic
+    {
+        public int relicType;
+        public int assistLv1;
+        public int assistLv2;
+        public int assistLv3;
+        public int assistLv4;
+        public int ancientLv;
+        public int nextRelic;
+
+        /// <summary>
+        /// Relic 1 with every part at level 1 and part 1 next (for the server stand-in's
+        /// game/play).
+        /// </summary>
+        public static cPlayRelic[] LocalDatas()
+        {
+            cPlayRelic ret = new cPlayRelic();
+            ret.relicType = 1;
+            ret.assistLv1 = 1;
+            ret.assistLv2 = 1;
+            ret.assistLv3 = 1;
+            ret.assistLv4 = 1;
+            ret.ancientLv = 1;
+            ret.nextRelic = 1;
+            return new cPlayRelic[] { ret };
+        }
+    }
+}

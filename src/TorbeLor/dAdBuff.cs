@@ -1,0 +1,36 @@
+// The game's ad buff level table: per level the ad-watch exp needed and the attack, gold and exp boosts.
+using System;
+
+namespace TorbeLor
+{
+    /// <summary>
+    /// Row N-1 is buff level N. exp is the total ad-watch exp needed to reach the level; the
+    /// values are boosts in millionths.
+    /// </summary>
+    [Serializable]
+    public class dAdBuff
+    {
+        public int exp;
+        public int atkValue;
+        public int goldValue;
+        public int expValue;
+
+        /// <summary>
+        /// Five levels at 0, 10, 30, 60 and 100 exp, boosting 50% to 90%.
+        /// </summary>
+        public static dAdBuff[] LocalData()
+        {
+            int[] exps = { 0, 10, 30, 60, 100 };
+            dAdBuff[] ret = new dAdBuff[exps.Length];
+            for (int i = 0; i < ret.Length; i++)
+            {
+                ret[i] = new dAdBuff();
+                ret[i].exp = exps[i];
+                ret[i].atkValue = 500000 + 100000 * i;
+                ret[i].goldValue = 500000 + 100000 * i;
+                ret[i].expValue = 500000 + 100000 * i;
+            }
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// The game's chat notice row: a message shown in the chat.
+using System;
+
+namespace TorbeLor
+{
+    [Serializable]
+    public class dChatNotice
+    {
+        public string msg;
+
+        /// <summary>
+        /// No chat notice.
+        /// </summary>
+        public static dChatNotice[] LocalDatas()
+        {
+            return new dChatNotice[0];
+        }
+    }
+}

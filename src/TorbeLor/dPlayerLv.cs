@@ -1,0 +1,17 @@
+// The game's player level table; the experience curve comes from dConst, so the table carries no columns.
+using System;
+
+namespace TorbeLor
+{
+    [Serializable]
+    public class dPlayerLv
+    {
+        /// <summary>
+        /// Empty: levels are computed from dConst.playerLvExp and playerLvExpInc.
+        /// </summary>
+        public static dPlayerLv[] LocalDatas()
+        {
+            return new dPlayerLv[0];
+        }
+    }
+}

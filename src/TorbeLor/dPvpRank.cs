@@ -1,0 +1,18 @@
+// The game's arena ranking row (also the player's own rank sent with the play data).
+using System;
+
+namespace TorbeLor
+{
+    /// <summary>
+    /// tier is 1-based (0 = unranked, read as the first tier).
+    /// </summary>
+    [Serializable]
+    public class dPvpRank
+    {
+        public string playerName;
+        public int playerIcon;
+        public int playerLv;
+        public int tier;
+        public int point;
+    }
+}

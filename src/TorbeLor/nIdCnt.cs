@@ -1,0 +1,27 @@
+// The game's {sid, cnt} row: a request body and an id-count pair (boxes, colours).
+using System;
+
+namespace TorbeLor
+{
+    [Serializable]
+    public class nIdCnt
+    {
+        public int sid;
+        public int cnt;
+
+        public nIdCnt()
+        {
+        }
+
+        public nIdCnt(int isid)
+        {
+            sid = isid;
+        }
+
+        public nIdCnt(int isid, int icnt)
+        {
+            sid = isid;
+            cnt = icnt;
+        }
+    }
+}

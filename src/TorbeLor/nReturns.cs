@@ -1,0 +1,132 @@
+// Responses of the game server posts: the goods granted, the currency snapshot and the play rows that changed.
+using System;
+
+namespace TorbeLor
+{
+    /// <summary>
+    /// Goods granted and the currency after the post; base of the responses that carry currency.
+    /// </summary>
+    [Serializable]
+    public class nGoodsGet
+    {
+        public nGoods[] result;
+        public cGoodsData playCurrency;
+    }
+
+    /// <summary>
+    /// Request and response of buff/up.
+    /// </summary>
+    [Serializable]
+    public class nAdBuffReturn
+    {
+        public cAdBuffLevel playBuff;
+    }
+
+    [Serializable]
+    public class nCharEnhanceGoldReturn
+    {
+        public nIdLv playCharEnhanceGold;
+    }
+
+    [Serializable]
+    public class nNameChangeReturn : nGoodsGet
+    {
+        public cPlayData playUser;
+    }
+
+    [Serializable]
+    public class nPassRewardReturn : nGoodsGet
+    {
+    }
+
+    [Serializable]
+    public class nShopBuyReturn : nGoodsGet
+    {
+        public sShopPlay playShop;
+    }
+
+    /// <summary>
+    /// Response of user/stage; nothing in it is read.
+    /// </summary>
+    [Serializable]
+    public class nStageReturn
+    {
+    }
+
+    [Serializable]
+    public class nTreasureEnhanceReturn
+    {
+        public nIdLvInfo playGearTreasure;
+    }
+
+    [Serializable]
+    public class nTreasureSellReturn : nGoodsGet
+    {
+        public nIdLvInfo playGearTreasure;
+    }
+
+    [Serializable]
+    public class nMaskEnhanceReturn : nGoodsGet
+    {
+        public cPlayRelic playRelic;
+    }
+
+    [Serializable]
+    public class QuestDailyReturn : nGoodsGet
+    {
+        public cQuestDaily playQuestDaily;
+    }
+
+    [Serializable]
+    public class QuestDailyAllReturn : nGoodsGet
+    {
+        public cQuestDaily[] playQuestDaily;
+    }
+
+    [Serializable]
+    public class QuestRepeatReturn : nGoodsGet
+    {
+        public cQuestRepeat playQuestRepeat;
+    }
+
+    [Serializable]
+    public class QuestRepeatAllReturn : nGoodsGet
+    {
+        public cQuestRepeat[] playQuestRepeat;
+    }
+
+    [Serializable]
+    public class QuestEventReturn : nGoodsGet
+    {
+        public cQuestEvent playQuestEvent;
+    }
+
+    [Serializable]
+    public class QuestEventAllReturn : nGoodsGet
+    {
+        public cQuestEvent[] playQuestEvents;
+    }
+
+    [Serializable]
+    public class cQuestMissionReturn : nGoodsGet
+    {
+    }
+
+    /// <summary>
+    /// Response of the trade / roulette / raise event posts; only the row of the event posted to
+    /// is read.
+    /// </summary>
+    [Serializable]
+    public class EventServerReturn : nGoodsGet
+    {
+        public cEventItem playEventTrade;
+        public cEventItem playEventRoulette;
+        public cEventItem playEventRaise;
+    }
+
+    [Serializable]
+    public class EventRewardReturn
+    {
+        public cRewardEvent playEventReward;
+    }
+}
