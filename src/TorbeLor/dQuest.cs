@@ -26,7 +26,7 @@ namespace TorbeLor
             for (int i = 0; i < ret.Length; i++)
             {
                 ret[i] = new dQuest();
-                ret[i].rewards = new nReward[1];
+                ret[i].rewards = new nReward[] { new nReward() };
                 ret[i].id = i + 1;
                 ret[i].rewards[0].rewardType = 100;
                 ret[i].rewards[0].rewardId = 3;
@@ -57,7 +57,7 @@ namespace TorbeLor
             for (int i = 0; i < ret.Length; i++)
             {
                 ret[i] = new dQuest();
-                ret[i].rewards = new nReward[1];
+                ret[i].rewards = new nReward[] { new nReward() };
                 ret[i].id = i + 1;
                 ret[i].rewards[0].rewardType = 100;
                 ret[i].rewards[0].rewardId = 3;
