@@ -38,8 +38,13 @@ namespace ChatFilter
             return false;
         }
 
+        // Punctuation a chat line may keep; every other symbol (markup such as <color>, braces,
+        // slashes, control characters) is dropped.
+        const string S_Keep = " .,!?'-_~^()";
+
         /// <summary>
-        /// Keeps letters (any script), digits, '-' and '_'; drops markup, symbols and spaces.
+        /// Keeps letters (any script), digits, spaces and plain punctuation, e.g. "<b>Hi!</b>" gives
+        /// "bHi!b".
         /// </summary>
         public static string FilterSpChar(string strmsg)
         {
@@ -47,7 +52,7 @@ namespace ChatFilter
             StringBuilder sb = new StringBuilder(strmsg.Length);
             foreach (char c in strmsg)
             {
-                if (char.IsLetterOrDigit(c) || c == '-' || c == '_') sb.Append(c);
+                if (char.IsLetterOrDigit(c) || S_Keep.IndexOf(c) >= 0) sb.Append(c);
             }
             return sb.ToString();
         }

@@ -103,8 +103,8 @@ public class GameUIMgr : MonoBehaviour
 
     /// <summary>
     /// Waits one frame so every manager of the scene has run its own Start, then starts play in the
-    /// order the flow needs: play flag, texts, HUD, battle objects, costume, the first stage, then
-    /// the timers and badges that read the loaded data.
+    /// order the flow needs: play flag, battle objects, texts, costume, the first stage, the timers
+    /// and badges that read the loaded data, and last the HUD.
     /// </summary>
     IEnumerator Start()
     {
@@ -112,14 +112,10 @@ public class GameUIMgr : MonoBehaviour
 
         SingleMgr.SetPlay(true);
 
-        LocalizeAll();
-        SetGoods();
-        SetPlayerLv();
-        SetPlayerName();
-        SetPlayerTitle(DataHandler.PlayData.playerTitle);
-        goRewardEvent.SetActive(DataHandler.GetPlayRewardEvent().sid == 0);
-
+        // BattleMgr's texts live in the objects SInit builds, so they are localized after it.
         BattleMgr.SInit(camMain, camUI);
+        LocalizeAll();
+
         BattleMgr.SInitCostume();
         // I_InitCos starts at 1 and InitCostume lowers it to 0 once the costume is on.
         while (BattleMgr.I_InitCos > 0) yield return null;
@@ -132,6 +128,11 @@ public class GameUIMgr : MonoBehaviour
         NoticeMgr.SRefreshNotice();
         EventMgr.HotTimeTimerSet();
         SoundMgr.SPlayBgm(ES3.Load<int>("bgm", 1));
+
+        SetGoods();
+        SetPlayerName();
+        goRewardEvent.SetActive(DataHandler.GetPlayRewardEvent().sid == 0);
+        Localize();
     }
 
     /// <summary>
@@ -156,13 +157,12 @@ public class GameUIMgr : MonoBehaviour
         TreasureMgr.SLocalize(true);
         MaskMgr.SLocalize(true);
         GoodsInfo.SLocalize(true);
-        Localize();
     }
 
     void Localize()
     {
-        SetPlayerLv();
         SetPlayerTitle(DataHandler.PlayData.playerTitle);
+        SetPlayerLv();
     }
 
     public static void SReLocalize()
@@ -243,8 +243,8 @@ public class GameUIMgr : MonoBehaviour
     public static void SSetPlayerLv() { if (curMgr != null) curMgr.SetPlayerLv(); }
     void SetPlayerLv()
     {
-        float rate = DataHandler.GetPlayerExpRate();
         txtLv.text = FormatString.TextLv(DataHandler.PlayData.playerLv);
+        float rate = DataHandler.GetPlayerExpRate();
         txtExp.text = FormatString.StringFormat("{0:F2}%", rate * 100f);
         sldExp.value = rate;
     }
