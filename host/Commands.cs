@@ -88,7 +88,10 @@ namespace GameHost
         {
             int dot = target.LastIndexOf('.');
             if (dot <= 0) throw new ArgumentException("expected Type.Method, wait S, screen or quit");
-            Type type = FindType(target.Substring(0, dot));
+            // `Type#N.Method`: the N-th live object of that type (e.g. `EventTab#4.BtnOpenEvent`, the fifth tab).
+            string[] typeAt = target.Substring(0, dot).Split('#');
+            int at = typeAt.Length > 1 ? int.Parse(typeAt[1], CultureInfo.InvariantCulture) : 0;
+            Type type = FindType(typeAt[0]);
             string name = target.Substring(dot + 1);
             int argc = parts.Length - 1;
             foreach (MethodInfo m in type.GetMethods(Flags))
@@ -103,7 +106,7 @@ namespace GameHost
                 object self = null;
                 if (!m.IsStatic)
                 {
-                    self = Live(type);
+                    self = Live(type, at);
                     if (self == null) throw new InvalidOperationException("no live " + type.Name);
                 }
                 isVoid = m.ReturnType == typeof(void);
@@ -115,18 +118,18 @@ namespace GameHost
             {
                 isVoid = false;
                 bool isStatic = members[0] is FieldInfo fi ? fi.IsStatic : ((PropertyInfo)members[0]).GetGetMethod(true).IsStatic;
-                object owner = isStatic ? null : Live(type);
+                object owner = isStatic ? null : Live(type, at);
                 return members[0] is FieldInfo f ? f.GetValue(owner) : ((PropertyInfo)members[0]).GetValue(owner);
             }
             throw new MissingMethodException(type.Name, name + " with " + argc + " argument(s)");
         }
 
         // The live object of that type: an active one first.
-        static object Live(Type type)
+        static object Live(Type type, int at = 0)
         {
             List<Component> list = EngineLoop.FindAll(type, false);
             if (list.Count == 0) list = EngineLoop.FindAll(type, true);
-            return list.Count > 0 ? list[0] : null;
+            return list.Count > at ? list[at] : null;
         }
 
         static Type FindType(string name)

@@ -57,15 +57,32 @@ namespace GameHost
             { "PvpMgr.escrReward", typeof(EScrPvpTierRew) },
         };
 
+        // The slots a cell's InitCell collects with GetComponentsInChildren and then indexes: cell class, path under the cell ("" the cell), component (null: a plain child), count.
+        static readonly (Type Cell, string Path, Type Comp, int Count)[] CellRows =
+        {
+            (typeof(EScrGear), "", typeof(GoodsItem), 4), (typeof(EScrGear), "locks", typeof(Image), 4),      // EScrGear.cs:35-39
+            (typeof(EScrGear), "lvs", typeof(Image), 4), (typeof(EScrGear), "lvs", typeof(TextMeshProUGUI), 4),
+            (typeof(EScrConsume), "", typeof(GoodsItem), 4),                                                   // EScrConsume.cs:27
+            (typeof(EScrPet), "", typeof(GoodsItem), 4), (typeof(EScrPet), "locks", typeof(Image), 4),        // EScrPet.cs:30-38
+            (typeof(EScrPet), "lvs", typeof(TextMeshProUGUI), 4), (typeof(EScrPet), "sets", typeof(Image), 4),
+            (typeof(EScrSkill), "", typeof(GoodsItem), 4), (typeof(EScrSkill), "locks", typeof(Image), 4),    // EScrSkill.cs:31-43
+            (typeof(EScrSkill), "lvs", typeof(Image), 4), (typeof(EScrSkill), "lvs", typeof(TextMeshProUGUI), 4),
+            (typeof(EScrSkill), "sets", typeof(Image), 4),
+            (typeof(EScrCostume), "", typeof(Button), 5), (typeof(EScrColor), "", typeof(Button), 5),          // EScrCostume.cs:36, EScrColor.cs:19
+            (typeof(EScrTitle), "", typeof(Button), 2),                                                        // EScrTitle.cs:46
+            (typeof(EScrGuardienAwakenGear), "", typeof(GoodsItem), 4), (typeof(EScrGuardienAwakenGear), "locks", typeof(Image), 4),
+            (typeof(EScrPvpTier), "groupEffect", null, 4),                                                     // four ability slots, plain children (EScrPvpTier.cs:31-45)
+            (typeof(EScrShop), "", null, 2), (typeof(EScrShopCos), "", null, 2),                               // two item slots a row (EScrShop.cs:40, EScrShopCos.cs:28)
+            (typeof(EScrShopPack), "groupList", typeof(GoodsItem), 4),                                         // EScrShopPack.cs:50
+        };
+
         // Rows of buttons and parts a screen collects with GetComponentsInChildren and then indexes: manager, path (its field, then children), component, count.
         static readonly (Type Mgr, string Path, Type Comp, int Count)[] Rows =
         {
-            (typeof(ShopMgr), "canvasUI/tabWrapLeft", typeof(ButtonIV), 9),           // one tab per eShopType 0..8 (ShopMgr.cs:384-396)
+            (typeof(ShopMgr), "canvasUI/tabWrapLeft", typeof(ButtonIV), 8),           // one tab per listed eShopType 0..7 (ShopMgr.cs:384-396, DataHandler.8.cs:229)
             (typeof(PassMgr), "canvasUI/tabWrapLeft", typeof(ButtonIV), 4),           // TabEvent/Monster/Level/Stage (PassMgr.cs:399-402)
             (typeof(PassMgr), "canvasUI/pages", typeof(ButtonIV), 10),
             (typeof(SettingMgr), "canvasUI/tabWrapTop/Child0", typeof(ButtonIV), 2),  // game, account (SettingMgr.cs:71-73)
-            (typeof(SettingMgr), "canvasUI/svGame/Child0/Child0", typeof(Slider), 3), // bgm, effect, voice (SettingMgr.cs:194)
-            (typeof(SettingMgr), "canvasUI/svGame/Child0/Child1", typeof(ButtonIV), 14), // 7 on/off pairs (SettingMgr.cs:195-202)
             (typeof(SettingMgr), "canvasUI/goPopupLang/wrapper", typeof(Toggle), 3),  // en, ko, ja (SettingMgr.cs:120-122)
             (typeof(SettingMgr), "canvasUI/goPopupCS", typeof(ButtonIV), 4),          // SettingMgr.cs:126-130
             (typeof(MaskMgr), "canvasUI/tabWrapTop", typeof(ButtonIV), 3),
@@ -73,6 +90,23 @@ namespace GameHost
             (typeof(MaskMgr), "canvasUI/EffectLv", typeof(Image), 6),                 // 5 parts and the mask (MaskMgr.cs:126-145,265)
             (typeof(MaskMgr), "canvasUI/Arrows", typeof(Image), 5),                   // one between parts (MaskMgr.cs:347-354)
             (typeof(TreasureMgr), "canvasUI/tabWrapTop", typeof(ButtonIV), 2),        // TreasureMgr.cs:243-247
+        };
+
+        // The screens whose manager was missing show and hide by a panel (goPanel and its sub-panels): their parts sit under it.
+        static readonly (Type Mgr, string Group, string[] Fields)[] Panels =
+        {
+            (typeof(BagMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtSelName", "txtSelInfo", "txtEfcAddCost", "efcItems", "escrGear", "escrConsume", "escrOption", "ppItemUse" }),
+            (typeof(PetMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEfcAddCost", "efcItems", "escrPet", "escrOption" }),
+            (typeof(SkillMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "escrSkill" }),
+            (typeof(CustomizeMgr), "goPanel", new[] { "txtTitle", "txtSelName", "escrCostume", "escrColor" }),
+            (typeof(ProfileMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "escrIcon", "escrTitle" }),
+            (typeof(GuardianMgr), "goAwakenPanel", new[] { "txtEfcAddCost", "efcItems", "escrOption" }),
+            (typeof(GuardianMgr), "goPanel", new[] { "goAwakenPanel", "txtTitle", "txtLevel", "txtExp", "txtAddExp", "slotItems", "escrGear", "escrDungeon" }),
+            (typeof(DungeonMgr), "goPanel", new[] { "txtTitle", "txtTicket", "txtReward", "goodsRewards", "escrDungeon" }),
+            (typeof(ChatMgr), "goUserMenu", new[] { "txtUserName" }),
+            (typeof(ChatMgr), "goBlockPanel", new[] { "escrBlock" }),
+            (typeof(ChatMgr), "goPanel", new[] { "goUserMenu", "goBlockPanel", "txtTitle", "txtMyName", "inputChat", "escrChat" }),
+            (typeof(GachaMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtLevel" }),
         };
 
         // The screen managers of GameScene, each on its own root object.
@@ -107,6 +141,8 @@ namespace GameHost
             Transform popups = (Transform)Get(main, "trfPopup");
             Transform p1 = popups.Find("popup1Buttons");
             for (int i = 0; i < 2; i++) Child(p1, "popup1Button" + i).AddComponent<IVPp1Button>();
+            // The popups start hidden: an active one counts as open (IVPp1Button.IsOpen), and MainMgr.OpenPopup1Button skips it.
+            foreach (Transform t in new[] { p1.GetChild(0), p1.GetChild(1), popups.Find("popup2Button"), popups.Find("toastTop"), popups.Find("CheckNetwork").GetChild(0) }) t.gameObject.SetActive(false);
 
             SoundMgr sound = Add<SoundMgr>("SoundMgr", roots);
             Array names = Enum.GetValues(typeof(SoundName));
@@ -119,7 +155,6 @@ namespace GameHost
             Add<AdsMgr>("AdsMgr", roots);
             Add<IapMgr>("IapMgr", roots);
             Add<FirebaseLoginMgr>("FirebaseLoginMgr", roots);
-            Add<SampleAdsMgr>("SampleAdsMgr", roots);
 
             foreach (GameObject go in roots) go.SetActive(true);
         }
@@ -130,8 +165,12 @@ namespace GameHost
         {
             List<GameObject> roots = new List<GameObject>();
 
-            Add<GameUIMgr>("GameUIMgr", roots);
+            GameUIMgr ui = Add<GameUIMgr>("GameUIMgr", roots);
+            // The goods popup's tiles, up to 3 lines of 11 (IVPpGoods.cs:26,40-60).
+            Transform ppGoods = ((Component)Get(ui, "ppGoods")).transform.Find("wrapper");
+            for (int i = 0; i < 33; i++) Child(ppGoods, "GoodsNameItem" + i).AddComponent<GoodsNameItem>();
             Add<IVCameraController>("IVCameraController", roots);
+            Add<SampleAdsMgr>("SampleAdsMgr", roots);       // not kept across scenes: it serves GameScene's shop and buff ads
 
             BattleMgr battle = Add<BattleMgr>("BattleMgr", roots);
             Set(battle, "prfEnemy", Prefab<IVMonster>("Enemy").gameObject);
@@ -196,14 +235,84 @@ namespace GameHost
                 string[] path = r.Path.Split('/');
                 object first = Get(mgrs[r.Mgr], path[0]);
                 Transform t = first as Transform ?? (first as Component)?.transform ?? ((GameObject)first).transform;
-                for (int i = 1; i < path.Length; i++) t = t.Find(path[i]);
-                for (int i = 0; i < r.Count; i++) Child(t, r.Comp.Name + i).AddComponent(r.Comp);
+                AddRow(t, string.Join("/", path, 1, path.Length - 1), r.Comp, r.Count);
             }
             SetArray(mgrs[typeof(StageMgr)], "rewardListItem", 9);    // indices 0..8 (StageMgr.cs:336-)
+            SetArray(mgrs[typeof(GuardianMgr)], "slotItems", 8);      // the chosen growth materials, one slot each
+            foreach (var p in Panels) Under(mgrs[p.Mgr], p.Group, p.Fields);
+            // The enhance screen's 6 awaken slots, each lock toggle wired to its AwakenLockButton, and the 2 stop-rarity toggles (Legend, Mystic: RareityAutoReroll.cs:23-31).
+            Component enh = mgrs[typeof(EnhanceMgr)];
+            SetArray(enh, "awakenItems", 6);
+            foreach (AwakenItem a in (AwakenItem[])Get(enh, "awakenItems"))
+                a.transform.Find("AwakenUnlock").Find("btnLock").GetComponent<Toggle>().onValueChanged.AddListener(on => a.AwakenLockButton());
+            SetArray(enh, "rareityRerolls", 2);
+            foreach (RareityAutoReroll r in (RareityAutoReroll[])Get(enh, "rareityRerolls"))
+            {
+                Set(r, "rareity", r.name == "rareityRerolls0" ? TorbeLor.eRarity.Legend : TorbeLor.eRarity.Mystic);
+                r.transform.Find("CheckBox").GetComponent<Toggle>().onValueChanged.AddListener(on => r.CheckBoxClick());
+            }
+            Under(enh, "goPanel", "awakenItems", "rareityRerolls");
+            // The treasure list sits in its scroll view on the canvas; the normal tab is open, the rare one locked ("coming soon", TreasureMgr.cs:226-229).
+            Component trs = mgrs[typeof(TreasureMgr)];
+            Transform trsUI = ((Canvas)Get(trs, "canvasUI")).transform;
+            ((Component)Get(trs, "escrTreasure")).transform.SetParent(trsUI.Find("SvTreasure"), false);
+            trsUI.Find("tabWrapTop").GetChild(0).Find("lock").gameObject.SetActive(false);
+            // The shop's lists sit in the groups ReloadList shows (ShopMgr.cs:513-560); item cells hold 4 price sprites (EScrShop.cs:150), pack info 4 reward rows (ShopMgr.cs:204).
+            Component shop = mgrs[typeof(ShopMgr)];
+            Transform shopUI = ((Canvas)Get(shop, "canvasUI")).transform;
+            foreach (var (list, group) in new[] { ("escrItem", "SvItem"), ("escrCos", "SvCos"), ("escrPack", "SvPack") })
+                ((Component)Get(shop, list)).transform.SetParent(shopUI.Find(group), false);
+            SetArray((Component)Get(Get(shop, "escrItem"), "cellViewPrefab"), "sprBtn", 4);
+            AddRow(((Canvas)Get(shop, "canvasPackInfo")).transform, "SvReward/Child0", null, 4);
+            shopUI.Find("popup1Button").gameObject.SetActive(false);
             Component ev = mgrs[typeof(EventMgr)];
             SetArray(ev, "tabEvent", 12);
             SetArray(ev, "hotTimeBox", 4);
             SetArray(ev, "TabEventBadge", 6);     // indices 0..5 (EventMgr.cs:364-411)
+            // The tabs sit on the events canvas, each event's panel in the event popup (the HUD's hot time opens it alone); the popup and panels open by SetActive.
+            Under(ev, "canvasUI", "tabEvent");
+            Under(ev, "eventPopUp", "canvasHotTimeUI", "canvasGrowMissionUI", "canvasMarimoExchangeUI", "goCanvasRouletteUI", "goCanvasRaiseUI");
+            Under(ev, "canvasHotTimeUI", "hotTimeBox");
+            Under(ev, "canvasGrowMissionUI", "escrEventQuest");
+            Under(ev, "canvasMarimoExchangeUI", "escrEventTradeRow");
+            Under(ev, "goCanvasRouletteUI", "rouletteTitle");
+            Under(ev, "goCanvasRaiseUI", "escrRaise");
+            foreach (string f in new[] { "eventPopUp", "canvasHotTimeUI", "canvasGrowMissionUI", "canvasMarimoExchangeUI", "goCanvasRouletteUI", "goCanvasRaiseUI" })
+                ((Get(ev, f) as Component)?.gameObject ?? (GameObject)Get(ev, f)).SetActive(false);
+            // The roulette's 8 milestone slots and 8 wheel slots (an image with its text, EventMgr.cs:1404-1463), the raise cell's 2 slots (EScrEventRaise.cs:20), the reward event's 4 rows (EventMgr.cs:315-316).
+            Transform roulette = ((GameObject)Get(ev, "goCanvasRouletteUI")).transform;
+            Transform wheel = roulette.Find("groupRight").Find("roulette");
+            for (int i = 0; i < 8; i++)
+            {
+                Child(roulette.Find("groupLeft"), "slot" + i);
+                GameObject prop = Child(wheel, "prop" + i);
+                prop.AddComponent<Image>();
+                Child(prop.transform, "txt").AddComponent<TextMeshProUGUI>();
+            }
+            Transform raiseCell = ((Component)Get(Get(ev, "escrRaise"), "cellViewPrefab")).transform;
+            for (int i = 0; i < 2; i++) Child(raiseCell, "item" + i);
+            Transform reward = ((Canvas)Get(ev, "rewardCanvas")).transform;
+            for (int i = 0; i < 4; i++)
+            {
+                Child(reward.Find("RewardText"), "txt" + i).AddComponent<TextMeshProUGUI>();
+                Child(reward.Find("Goods"), "goods" + i).AddComponent<GoodsItem>();
+            }
+            // The mail list on its canvas; the quest lists in the groups their tabs show (QuestMgr.cs:91-94,164-192); the notice list in the group the detail hides (NoticeMgr.cs:56,165).
+            Under(mgrs[typeof(MailMgr)], "canvasUI", "escrMail");
+            Transform questUI = ((Canvas)Get(mgrs[typeof(QuestMgr)], "canvasUi")).transform;
+            ((Component)Get(mgrs[typeof(QuestMgr)], "EScrDailyQuest")).transform.SetParent(questUI.Find("DailyQuest"), false);
+            ((Component)Get(mgrs[typeof(QuestMgr)], "EScrRepeatQuest")).transform.SetParent(questUI.Find("RepeatQuest"), false);
+            ((Component)Get(mgrs[typeof(NoticeMgr)], "escrNotice")).transform.SetParent(((Canvas)Get(mgrs[typeof(NoticeMgr)], "canvasNoticeUI")).transform.Find("SvNotice"), false);
+            // Settings: a row per volume slider (bgm, effect, voice) and per on/off pair (7), its label first (SettingMgr.cs:75-86,194-202); the popups and the test panel open by SetActive.
+            Transform settingUI = ((Canvas)Get(mgrs[typeof(SettingMgr)], "canvasUI")).transform;
+            for (int i = 0; i < 10; i++)
+            {
+                Transform row = Child(settingUI.Find("svGame").GetChild(0).GetChild(i < 3 ? 0 : 1), "row" + i).transform;
+                Child(row, "txtT").AddComponent<TextMeshProUGUI>();
+                if (i < 3) Child(row, "sld").AddComponent<Slider>();
+                else { Child(row, "btnOn").AddComponent<ButtonIV>(); Child(row, "btnOff").AddComponent<ButtonIV>(); }
+            }
+            foreach (string f in new[] { "goPopupName", "goPopupLang", "goPopupCS", "groupTest" }) settingUI.Find(f).gameObject.SetActive(false);
             // Windows that live on a closed canvas, or open by SetActive.
             Under(mgrs[typeof(AdBuffMgr)], "canvasUI", "bg", "imgAd");
             foreach (string f in new[] { "canvasAttendSevenUI", "canvasAttendTenUI" }) ((GameObject)Get(mgrs[typeof(AttendMgr)], f)).SetActive(false);
@@ -237,6 +346,17 @@ namespace GameHost
                 object v = Get(owner, f);
                 foreach (object o in v is Array a ? a : new[] { v })
                     (o as Component ?? ((GameObject)o).transform).transform.SetParent(parent, false);
+            }
+        }
+
+        // `count` children (with `comp`, if given) under the object at `path` below `t`.
+        static void AddRow(Transform t, string path, Type comp, int count)
+        {
+            foreach (string p in path.Split('/', StringSplitOptions.RemoveEmptyEntries)) t = t.Find(p);
+            for (int i = 0; i < count; i++)
+            {
+                GameObject go = Child(t, (comp?.Name ?? "Child") + i);
+                if (comp != null) go.AddComponent(comp);
             }
         }
 
@@ -318,7 +438,10 @@ namespace GameHost
                     if (list == null) f.SetValue(mgr, list = Child(mgr.transform, f.Name).AddComponent<EScrController>());
                     FieldInfo pf = Field(list, "cellViewPrefab");
                     if (pf.GetValue(list) is Component old && old) Object.Destroy(old.gameObject);
-                    pf.SetValue(list, EngineLoop.CreatePrefab(cell.Name).AddComponent(cell));
+                    Component prefab = EngineLoop.CreatePrefab(cell.Name).AddComponent(cell);
+                    foreach (var r in CellRows)
+                        if (r.Cell == cell) AddRow(prefab.transform, r.Path, r.Comp, r.Count);
+                    pf.SetValue(list, prefab);
                 }
             }
         }

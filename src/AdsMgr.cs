@@ -158,6 +158,7 @@ public class AdsMgr : MonoBehaviour
         // Pauses through SingleMgr and waits one frame before handing out any result.
         SingleMgr.Instance.SetAdsPause(true);
         yield return null;
+        SingleMgr.Instance.SetAdsPause(false);
 
         if (eads == eAdsFinish.Success)
         {

@@ -236,6 +236,7 @@ public class EScrGoldEnchance : EScrCell
             partUpEffect.Play();
             dataEnhance.aftLv += iupgradeMulti;
             dataEnhance.tryCount += iupgradeMulti;
+            dataEnhance.useGoods += (int)iprice;
             // Applied locally right away; the server only sees the total on release.
             EnhanceMgr.SLevelUpCharStatServer(itemID, iupgradeMulti, iprice, inextValue);
             SoundMgr.PlaySfx(SoundName.BtnPress, SoundName.ReinforceSuccess);
@@ -259,6 +260,7 @@ public class EScrGoldEnchance : EScrCell
                     partUpEffect.Play();
                     dataEnhance.aftLv += iupgradeMulti;
                     dataEnhance.tryCount += iupgradeMulti;
+                    dataEnhance.useGoods += (int)iprice;
                     EnhanceMgr.SLevelUpCharStatServer(itemID, iupgradeMulti, iprice, inextValue);
                     SoundMgr.PlaySfx(SoundName.BtnPress, SoundName.ReinforceSuccess);
 

@@ -20,8 +20,6 @@ public class EnhanceMgr : MonoBehaviour
 	private int iSelected = 1;
 	private bool bBadge = false;
 
-	// Gold paid per stat since the last confirmed enhance, refunded when the server refuses it.
-	private Dictionary<int, BigInteger> dicGoldSpent = new Dictionary<int, BigInteger>();
 	private TorbeLor.nIdEnhance pointPending = null;
 
 	private ExtraOptionReroll reroll = new ExtraOptionReroll();
@@ -39,6 +37,7 @@ public class EnhanceMgr : MonoBehaviour
 	[SerializeField] private TextMeshProUGUI txtCrtRate;
 	[SerializeField] private TextMeshProUGUI txtRerollCost;
 	[SerializeField] private AwakenItem[] awakenItems;
+	[SerializeField] private RareityAutoReroll[] rareityRerolls;
 	[SerializeField] private EScrController escrGold;
 	[SerializeField] private EScrController escrPoint;
 	[SerializeField] private EScrController escrAwaken;
@@ -51,7 +50,9 @@ public class EnhanceMgr : MonoBehaviour
 	private void Start()
 	{
 		if (goPanel != null) goPanel.SetActive(false);
-		ApplyAwakenStats();
+		for (int i = 0; i < awakenItems.Length; ++i) { awakenItems[i].SetKey(i + 1); awakenItems[i].FirstOpen(); }
+		foreach (RareityAutoReroll r in rareityRerolls) r.Init();
+		SResetAwakenPreset();
 		CheckBedge();
 	}
 
@@ -62,6 +63,8 @@ public class EnhanceMgr : MonoBehaviour
 		escrGold.Localize();
 		escrPoint.Localize();
 		escrAwaken.Localize();
+		foreach (AwakenItem item in awakenItems) item.Localize();
+		foreach (RareityAutoReroll r in rareityRerolls) r.Localize();
 		RefreshPlayerExpInfo();
 		SCalcMyInfoStat();
 		RecalculateRerollCost();
@@ -141,7 +144,6 @@ public class EnhanceMgr : MonoBehaviour
 	public static void RefreshGoldAll()
 	{
 		if (curMgr == null) return;
-		curMgr.dicGoldSpent.Clear();
 		curMgr.escrGold.scroller.RefreshActiveCellViews();
 	}
 
@@ -222,29 +224,11 @@ public class EnhanceMgr : MonoBehaviour
 
 	/// <summary>
 	/// Applies a gold level-up locally; a negative addLv is the rollback after a refused enhance
-	/// and gives back the gold paid since the last confirmed one.
+	/// (the cell gives back the gold it summed in useGoods, so none is taken here).
 	/// </summary>
 	public static void SLevelUpCharStatServer(int id, int addlv, BigInteger price, int nextvalue)
 	{
-		int ilevel = DataHandler.GetCharStatLevel(id) + addlv;
-		if (addlv >= 0)
-		{
-			DataHandler.LvUpCharStatServer(id, ilevel, price, nextvalue);
-			if (curMgr != null)
-			{
-				if (!curMgr.dicGoldSpent.ContainsKey(id)) curMgr.dicGoldSpent[id] = 0;
-				curMgr.dicGoldSpent[id] += price;
-			}
-		}
-		else
-		{
-			DataHandler.LvUpCharStatServer(id, ilevel, 0, nextvalue);
-			if (curMgr != null && curMgr.dicGoldSpent.ContainsKey(id))
-			{
-				DataHandler.AddGold(TorbeLor.eGoodsGetUse.None, curMgr.dicGoldSpent[id]);
-				curMgr.dicGoldSpent.Remove(id);
-			}
-		}
+		DataHandler.LvUpCharStatServer(id, DataHandler.GetCharStatLevel(id) + addlv, addlv >= 0 ? price : 0, nextvalue);
 		BattleMgr.StatRecalc();
 	}
 
@@ -357,7 +341,13 @@ public class EnhanceMgr : MonoBehaviour
 	{
 		ApplyAwakenStats();
 		if (curMgr == null) return;
-		for (int i = 0; i < curMgr.awakenItems.Length; ++i) curMgr.awakenItems[i].RefreshView();
+		cAwakenData slot = DataHandler.AwakenSlot;
+		for (int i = 0; i < curMgr.awakenItems.Length; ++i)
+		{
+			curMgr.awakenItems[i].RefreshView();
+			// The lock toggles follow the preset's saved locks (a filled line only: an empty one shows no lock).
+			if (i < slot.awaken && slot.extras[slot.usePreset][i] >= 0) curMgr.awakenItems[i].SetIsUnlock(slot.awakenUnlock[slot.usePreset][i]);
+		}
 		RecalculateRerollCost();
 	}
 
@@ -386,11 +376,18 @@ public class EnhanceMgr : MonoBehaviour
 		return changable;
 	}
 
+	/// <summary>
+	/// Filled lines whose lock is on: the slot's flag (AwakenLockButton recalculates the cost before it writes the saved one).
+	/// </summary>
 	private static int GetLockedCount()
 	{
 		bool[] changable = GetChangable();
 		int ilocked = 0;
-		for (int i = 0; i < changable.Length && i < DataHandler.AwakenSlot.awaken; ++i) if (!changable[i]) ++ilocked;
+		for (int i = 0; i < changable.Length && i < DataHandler.AwakenSlot.awaken; ++i)
+		{
+			bool blocked = curMgr != null && i < curMgr.awakenItems.Length ? curMgr.awakenItems[i].GetIsAbilityLock() : !changable[i];
+			if (blocked && DataHandler.AwakenSlot.extras[DataHandler.AwakenSlot.usePreset][i] >= 0) ++ilocked;
+		}
 		return ilocked;
 	}
 

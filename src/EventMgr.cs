@@ -1051,9 +1051,8 @@ public class EventMgr : MonoBehaviour
 			}
 		}
 		
-		// This Hold happens even when cnt is 0. No request is sent then, so no handler releases
-		// it.
-		CoverCamera.Hold();
+		// Held only when a request is sent, so its handlers release it.
+		if (cnt != 0) CoverCamera.Hold();
 
 		int[] result = new int[cnt];
 		for (cnt = 0, i= 0; i < DataHandler.GetSysEventQuest().Count; i ++ ) 

@@ -761,6 +761,7 @@ public class MainMgr : MonoBehaviour {
 		yield return null;
 
 		DataHandler.LoadGearEquipsPlay( data.playGearWeapon, data.playGearCape, data.playGearHat, data.playGearShoes, data.playGearEarring, data.playGearNecklace, data.playGearRing );
+		DataHandler.LoadCurGearHave();
 		DataHandler.LoadGearTreasuresPlay( data.playGearTreasure );
 		DataHandler.LoadPetsPlay( data.playPet );
 

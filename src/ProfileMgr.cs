@@ -203,6 +203,7 @@ public class ProfileMgr : MonoBehaviour
 			{
 				DataHandler.EquipPlayerTitle(id);
 				DataHandler.PlayData.Save();
+				GameUIMgr.SSetPlayerTitle(id);
 				GameUIMgr.SOpenToast(LocalizationText.GetText("all_equiping"), 2f, 1);
 			}
 			else if (DataHandler.isClearAchievements(new TorbeLor.nAchivement(title), 0) > 0)

@@ -499,6 +499,8 @@ public void ClearDailyQuestAll()
     // No request is sent when nothing is claimable.
     if(j!= 0)
         SvConnectManager.Instance.RequestSvPost(true, 0, UrlApi.GetUrl("quest/dailyall"), typeof(QuestDailyAllReturn), AQuestDailyClearAllSucc, AQuestDailyClearAllFail, SVQuestRequests);
+    else
+        CoverCamera.Release();
 }
 public void ClearRepeatQuestAll()
 {

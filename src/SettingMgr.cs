@@ -220,6 +220,7 @@ public class SettingMgr : MonoBehaviour
         tglLangs = goPopupLang.transform.Find("wrapper").GetComponentsInChildren<Toggle>(true);
 
         goPopupCs = tfCanvas.Find("goPopupCS").gameObject;
+        groupTest = tfCanvas.Find("groupTest").gameObject;
         btnTestMod = tfCanvas.Find("btnTestMod").GetComponent<ButtonIV>();
         btnTestMod.transform.GetChild(0).gameObject.SetActive(!TestMod);
     }

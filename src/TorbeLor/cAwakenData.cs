@@ -52,6 +52,9 @@ namespace TorbeLor
 
         public void OnBeforeSerialize()
         {
+            // The flat arrays left by the last save are stale: drop them so only missing jagged arrays are made.
+            _extras = null;
+            _awakenUnlock = null;
             OnAfterDeserialize();
             _extras = new int[PresetCount * SlotCount];
             _awakenUnlock = new bool[PresetCount * SlotCount];
@@ -108,7 +111,7 @@ namespace TorbeLor
             if (awakenUnlock == null)
             {
                 awakenUnlock = new bool[PresetCount][];
-                for (int i = 0; i < PresetCount; i++) awakenUnlock[i] = new bool[SlotCount];
+                for (int i = 0; i < PresetCount; i++) awakenUnlock[i] = new bool[] { true, true, true, true, true, true };   // true: the line may change (AwakenItem.AwakenLockButton)
             }
             if (usePreset < 0 || usePreset >= PresetCount) usePreset = 0;
         }

@@ -33,13 +33,14 @@ namespace TorbeLor
         public int[] extraEffects;
 
         /// <summary>
-        /// Eight pieces, ids 1 to 8: rarity 1 grades 1 to 4, then rarity 2 grades 1 to 4. Every
+        /// Twenty-eight pieces, ids 1 to 28: rarity 1 to 7, grades 1 to 4 each (the guardian's growth
+        /// materials are ids 25 to 28, EScrGuardienAwakenGear.cs:129). Every
         /// slot uses the same table; ability 1 is attack, ability 2 health. Pieces from rarity 2 on
         /// can awaken three times. Values are in 1/100000 (10000 = +10%).
         /// </summary>
         public static dGear[] LocalDatas()
         {
-            dGear[] ret = new dGear[8];
+            dGear[] ret = new dGear[28];
             for (int i = 0; i < ret.Length; i++)
             {
                 ret[i] = new dGear();

@@ -94,13 +94,15 @@ namespace TorbeLor
     }
 
     /// <summary>
-    /// "Go to" target of events and missions (SingleMgr.MoveContent).
+    /// "Go to" target of events and missions (SingleMgr.MoveContent). The number names the
+    /// event's texts ("event" + number, EventTab.cs:130); the HUD's hot time reads "event5"
+    /// (EventMgr.cs:681), so Hottime is 5.
     /// </summary>
     public enum eEventMoveType
     {
         None = 0,
-        Attend, Attend7, Attend10, Mission, Pass, Shop, AdBuff,
-        Exchange, Hottime, Roulette, Raise,
+        Attend, Attend7, Attend10, Mission, Hottime, Shop, AdBuff,
+        Exchange, Pass, Roulette, Raise,
         DgGold, DgStone, DgPet, DgAwaken,
         EnhnaceGold, EnhancePoint, EnhanceAwakne,
         SummonWeapon, SummonArmor, SummonAcc, SummonTreasure,

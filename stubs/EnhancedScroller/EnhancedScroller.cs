@@ -81,10 +81,18 @@ namespace EnhancedUI.EnhancedScroller
         readonly List<float> cellSizes = new List<float>();
         float scrollPosition;
 
+        bool reloadData;
+
+        /// <summary>Setting the delegate reloads the rows on the next Update, as the real scroller does (a list loaded before its controller's Start then shows).</summary>
         public IEnhancedScrollerDelegate Delegate
         {
             get { return _delegate; }
-            set { _delegate = value; }
+            set { _delegate = value; reloadData = true; }
+        }
+
+        void Update()
+        {
+            if (reloadData) ReloadData();
         }
 
         Transform container;
@@ -122,6 +130,7 @@ namespace EnhancedUI.EnhancedScroller
 
         public void ReloadData(float scrollPositionFactor = 0)
         {
+            reloadData = false;
             foreach (var view in activeCellViews) Recycle(view);
             activeCellViews.Clear();
             cellSizes.Clear();

@@ -98,6 +98,24 @@ namespace GameServer
         public List<SeedCoupon> coupons = new List<SeedCoupon>();
         public List<SeedNotice> notices = new List<SeedNotice>();
         public SeedGameInfo gameInfo = new SeedGameInfo();
+        /// <summary>
+        /// Event items held at the start: trade, roulette, raise.
+        /// </summary>
+        public int[] eventItems = new int[3];
+        /// <summary>
+        /// Progress of the passes by id (1, 2, …) at the start, for those the client reads from the
+        /// server (monster-count passes; level and stage passes follow the play data).
+        /// </summary>
+        public int[] passProgress = new int[0];
+        /// <summary>
+        /// The last stage cleared at the start (0: none), e.g. 1025 opens the treasures
+        /// (gearTreasureOpenStage).
+        /// </summary>
+        public int clearStage;
+        /// <summary>
+        /// Treasures owned at the start, each [id, level, spare copies].
+        /// </summary>
+        public int[][] treasures = new int[0][];
     }
 
     /// <summary>
@@ -256,12 +274,34 @@ namespace GameServer
         ////////////////////////////////////////////////////////////////////////////////////////////
         // game/system: the game's own local tables (DataHandler.InitLocalData's factories)
 
+        // GetArea reads row (area-1)*50 + stage-1 and gives any stage number >= the row count the last row (DataHandler.2.cs:758-767):
+        // 10 areas of 50 rows, each like the local row it repeats, with gentle stats (atk >= 1: a monster with atk 0 walks onto the hero, IVCharacter.cs:96-101).
+        private static dArea[] PlayableAreas(dArea[] local)
+        {
+            dArea[] rows = new dArea[500];
+            for (int k = 0; k < rows.Length; k++)
+            {
+                dArea a = JsonConvert.DeserializeObject<dArea>(JsonConvert.SerializeObject(local[k % local.Length]));
+                a.id = k + 1;
+                a.atk = 1 + k / 5;
+                a.hp = 1 + k;
+                a.gold = 5 * (k + 1);
+                a.exp = 10 * (k + 1);
+                rows[k] = a;
+            }
+            return rows;
+        }
+
         private nSystemData BuildSystem()
         {
             nSystemData s = new nSystemData();
             s.constData = dConst.LocalData();
+            // Playable by a new hero (atk 10, hp 102): the exp curve has one block per 1000 levels (DataHandler.8.cs:418-424;
+            // the local 500 leaves it empty and GetPlayerExpRate divides by zero), and 3-5 waves of 50 monsters take about 2 minutes.
+            s.constData.playerMaxLv = 9999;
+            s.constData.stageTimeout = 200;
             s.sysBox = dBox.LocalDatas();
-            s.sysArea = dArea.LocalDatas();
+            s.sysArea = PlayableAreas(dArea.LocalDatas());
             s.sysMonster = dMonster.LocalDatas();
             s.sysBackground = dBg.LocalBg();
             s.sysExtraRarity = dExtraRarity.LocalDatas();
@@ -339,15 +379,17 @@ namespace GameServer
 
         /// <summary>
         /// The client reads one board per AttendType (ten days, repeat, seven days), by index; the
-        /// local factory has two boards of one day, so each board here gets its days.
+        /// local factory has two boards of one day, so each board here gets its days (the repeat
+        /// board's 14, AttendMgr.cs:143) and only the repeat board starts over.
         /// </summary>
         private static dAttend[] Attends()
         {
-            int[] days = { 10, 7, 7 };
+            int[] days = { 10, 14, 7 };
             dAttend[] ret = new dAttend[days.Length];
             for (int i = 0; i < ret.Length; i++)
             {
                 ret[i] = dAttend.LocalData(i + 1);
+                ret[i].isRepeat = i == 1;
                 ret[i].rewards = new AttendReward[days[i]];
                 for (int d = 0; d < days[i]; d++)
                 {
@@ -360,13 +402,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The event quests of day 1 (no local factory exists): one row per cQuestEvent, the last
-        /// one cleared by clearing the others.
+        /// The event quests of day 1 (no local factory exists): one row per cQuestEvent, the first
+        /// the day's all-clear quest (the client reads a day's first quest as its all-clear panel),
+        /// cleared by clearing the six others.
         /// </summary>
         private static dQuest[] EventQuests()
         {
-            eCondition[] conds = { eCondition.MonsterCnt, eCondition.PlayTimeM, eCondition.StageClear, eCondition.EnhanceGoldAll, eCondition.GachaAll, eCondition.PlayAtttend, eCondition.EventQuestDayClear };
-            int[] values = { 100, 10, 105, 10, 10, 1, 6 };
+            eCondition[] conds = { eCondition.EventQuestDayClear, eCondition.MonsterCnt, eCondition.PlayTimeM, eCondition.StageClear, eCondition.EnhanceGoldAll, eCondition.GachaAll, eCondition.PlayAtttend };
+            int[] values = { 6, 10, 1, 102, 10, 10, 1 };
             dQuest[] ret = new dQuest[conds.Length];
             for (int i = 0; i < ret.Length; i++)
             {
@@ -459,6 +502,7 @@ namespace GameServer
             p.playRelic = cPlayRelic.LocalDatas();
             p.playShop = sShopPlay.LocalDatas();
             p.playPass = sPassPlay.LocalDatas();
+            for (int i = 0; i < p.playPass.Length && i < Seed.passProgress.Length; i++) p.playPass[i].progress = Seed.passProgress[i];
             p.playBuff = cAdBuffLevel.LocalData();
             p.playAttend = cAttend.Localdatas();
             p.playPvp = new cPvpPlay();
@@ -476,6 +520,15 @@ namespace GameServer
             p.playEventRaise = cEventItem.LocalDatas();
             p.playEventRoulette = cEventItem.LocalDatas();
             p.playEventReward = cRewardEvent.LocalData();
+            p.playEventTrade.item = Seed.eventItems[0];
+            p.playEventRoulette.item = Seed.eventItems[1];
+            p.playEventRaise.item = Seed.eventItems[2];
+            p.playUser.clearStage = Seed.clearStage;
+            foreach (int[] t in Seed.treasures)
+            {
+                nIdLvInfo row = Array.Find(p.playGearTreasure, x => x.sid == t[0]);
+                if (row != null) { row.have = true; row.lv = t[1]; row.cnt = t[2]; }
+            }
             return p;
         }
 

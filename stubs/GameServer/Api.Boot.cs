@@ -70,6 +70,15 @@ namespace GameServer
         /// levels), gold, boxes, records and the event items it collected; the rest of the currency
         /// stays the server's.
         /// </summary>
+        /// <summary>
+        /// The event items the client collected; a save sent before the client saw a spend (the
+        /// roulette and raise send one beside their request) does not bring the spent items back.
+        /// </summary>
+        private static void SaveItems(cEventItem play, cEventItem data)
+        {
+            if (data != null && data.itemUsed == play.itemUsed) play.item = data.item;
+        }
+
         private static nSaveReturn Save(Slot slot, nSaveData data)
         {
             nPlayData p = slot.Play;
@@ -95,9 +104,9 @@ namespace GameServer
             if (data.playBox != null) p.playBox = data.playBox;
             if (data.playRecordTotal != null) p.playRecordTotal = data.playRecordTotal;
             if (data.playRecordDaily != null) p.playRecordDaily = data.playRecordDaily;
-            if (data.playEventRoulette != null) p.playEventRoulette.item = data.playEventRoulette.item;
-            if (data.playEventRaise != null) p.playEventRaise.item = data.playEventRaise.item;
-            if (data.playEventTrade != null) p.playEventTrade.item = data.playEventTrade.item;
+            SaveItems(p.playEventRoulette, data.playEventRoulette);
+            SaveItems(p.playEventRaise, data.playEventRaise);
+            SaveItems(p.playEventTrade, data.playEventTrade);
 
             nSaveReturn ret = new nSaveReturn();
             ret.mailCount = slot.Mails.Count;
