@@ -18,6 +18,7 @@ namespace GameHost
         public string SaveDir;          // --saves DIR or GAME_SAVE_DIR; empty: ./saves
         public string Token = "host-player";    // --token T or GAME_TOKEN: PlayerPrefs "editortoken", the account
         public bool Quiet;              // --quiet or GAME_QUIET=1: no Debug.Log lines
+        public string Scene;            // --scene NAME: a demo scene (DemoScenes) in place of the start scene
 
         public static Settings FromArgs(string[] args)
         {
@@ -38,7 +39,8 @@ namespace GameHost
                     case "--saves": s.SaveDir = next; i++; break;
                     case "--token": s.Token = next; i++; break;
                     case "--quiet": s.Quiet = true; break;
-                    default: throw new ArgumentException("unknown argument " + args[i] + " (use --server URL, --saves DIR, --token T, --quiet)");
+                    case "--scene": s.Scene = next; i++; break;
+                    default: throw new ArgumentException("unknown argument " + args[i] + " (use --server URL, --saves DIR, --token T, --quiet, --scene NAME)");
                 }
             }
             return s;
@@ -55,6 +57,7 @@ namespace GameHost
         public static void Start(Settings s)
         {
             Stop();
+            FreshStatics();
             EngineLoop.Reset();
             EngineLoop.Quiet = s.Quiet;
             if (!string.IsNullOrEmpty(s.SaveDir)) SaveFolder.Path = s.SaveDir;
@@ -70,11 +73,23 @@ namespace GameHost
             UrlApi.AsPreUrl = url + "cdn/";
             PlayerPrefs.SetString("editortoken", s.Token);
             PlayerPrefs.Save();
-            Net.Install();
 
             EngineLoop.RegisterScene(StartScene, Scenes.BuildStart);
             EngineLoop.RegisterScene("GameScene", Scenes.BuildGame);
-            SceneManager.LoadScene(StartScene);
+            DemoScenes.Register();
+            SceneManager.LoadScene(string.IsNullOrEmpty(s.Scene) ? StartScene : s.Scene);
+        }
+
+        // A start in a process that already ran the game (the tests) puts back the game's statics a new process has:
+        // no cover hold, no save in flight, the SDK not yet started, logged out.
+        static void FreshStatics()
+        {
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Static;
+            SingleMgr.Instance.ResetAll();
+            SingleMgr.Instance.FinalizeSDK();
+            typeof(SingleMgr).GetField("B_DataSaving", any).SetValue(null, false);
+            typeof(CoverCamera).GetField("CoverCnt", any).SetValue(null, 0);
+            SvConnectManager.DataSavingCount = 0;
         }
 
         public static void Stop()
@@ -95,44 +110,14 @@ namespace GameHost
         }
     }
 
-    // Counts the game's requests in flight (SvConnectManager's HttpClient is swapped for one with this handler) so game time can wait for answers.
+    // Lets each server answer arrive before the next frame, so game time can run faster than real time.
     public static class Net
     {
-        static int s_Pending;
-
-        sealed class Counter : DelegatingHandler
-        {
-            public Counter() : base(new HttpClientHandler()) { }
-
-            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token)
-            {
-                Interlocked.Increment(ref s_Pending);
-                try
-                {
-                    HttpResponseMessage res = await base.SendAsync(request, token);
-                    if (res.Content != null) await res.Content.LoadIntoBufferAsync();
-                    return res;
-                }
-                finally { Interlocked.Decrement(ref s_Pending); }
-            }
-        }
-
-        public static int Pending { get { return Volatile.Read(ref s_Pending); } }
-
-        public static void Install()
-        {
-            FieldInfo f = typeof(SvConnectManager).GetField("client", BindingFlags.Static | BindingFlags.NonPublic);
-            if (f.GetValue(null) == null) f.SetValue(null, new HttpClient(new Counter()) { Timeout = TimeSpan.FromSeconds(30) });
-        }
-
-        // Waits (real time, up to timeoutMs) until no request is in flight; the answers' callbacks run in the next frame's Update.
-        // A request starts on the thread pool, so queued pool work counts as a request about to start.
+        // Waits (real time, up to timeoutMs) until every request sent has its answer queued; the callbacks run in the next frame's Update.
         public static void WaitIdle(int timeoutMs)
         {
-            if (Pending == 0 && ThreadPool.PendingWorkItemCount == 0) return;
             DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            while ((Pending > 0 || ThreadPool.PendingWorkItemCount > 0) && DateTime.UtcNow < end) Thread.Sleep(1);
-            Thread.Sleep(2);    // the request's own continuation queues the callback just after
+            while (Volatile.Read(ref SvConnectManager.InFlight) > 0 && DateTime.UtcNow < end) Thread.Sleep(1);
         }
     }
 }

@@ -1,4 +1,4 @@
-// The typed input: `Type.Method args…` (a tap or the scene's button wiring), `wait S`, `screen`, `quit`.
+// The typed input: `Type.Method args…` (a tap or the scene's button wiring), `type Type.field text`, `wait S`, `screen`, `key K`, `tap X Y`, `hold X Y`, `release`, `quit`.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,6 +31,20 @@ namespace GameHost
                         return true;
                     case "screen":
                         foreach (string s in Screen()) output.WriteLine(s);
+                        return true;
+                    case "type":
+                        TypeInto(parts[1], string.Join(" ", parts, 2, parts.Length - 2));
+                        return true;
+                    case "key":         // a key down for one frame (e.g. `key Escape`)
+                        Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true));
+                        return true;
+                    case "tap":         // mouse button 0 down at screen point X Y for one frame, then up
+                    case "hold":        // down at X Y and held (a later `hold` moves it) until `release`
+                        Input.PressMouse(new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), 0f));
+                        if (parts[0] == "tap") Input.ReleaseMouse();
+                        return true;
+                    case "release":
+                        Input.ReleaseMouse();
                         return true;
                 }
                 object result = Call(parts[0], parts, out bool isVoid);
@@ -87,7 +101,7 @@ namespace GameHost
         static object Call(string target, string[] parts, out bool isVoid)
         {
             int dot = target.LastIndexOf('.');
-            if (dot <= 0) throw new ArgumentException("expected Type.Method, wait S, screen or quit");
+            if (dot <= 0) throw new ArgumentException("expected Type.Method, type Type.field text, wait S, screen or quit");
             // `Type#N.Method`: the N-th live object of that type (e.g. `EventTab#4.BtnOpenEvent`, the fifth tab).
             string[] typeAt = target.Substring(0, dot).Split('#');
             int at = typeAt.Length > 1 ? int.Parse(typeAt[1], CultureInfo.InvariantCulture) : 0;
@@ -124,6 +138,16 @@ namespace GameHost
             throw new MissingMethodException(type.Name, name + " with " + argc + " argument(s)");
         }
 
+        // `type Type.field text…`: the text typed into the input field that field holds (of the live object, or static).
+        static void TypeInto(string target, string text)
+        {
+            int dot = target.LastIndexOf('.');
+            Type type = FindType(target.Substring(0, Math.Max(dot, 0)));
+            FieldInfo f = type.GetField(target.Substring(dot + 1), Flags);
+            if (f == null) throw new MissingFieldException(type.Name, target.Substring(dot + 1));
+            ((TMP_InputField)f.GetValue(f.IsStatic ? null : Live(type))).text = text;
+        }
+
         // The live object of that type: an active one first.
         static object Live(Type type, int at = 0)
         {
@@ -146,6 +170,11 @@ namespace GameHost
             if (type == typeof(string)) return s;
             if (type.IsEnum) return Enum.Parse(type, s, true);
             if (type == typeof(System.Numerics.BigInteger)) return System.Numerics.BigInteger.Parse(s, CultureInfo.InvariantCulture);
+            if (type == typeof(UnityEngine.EventSystems.PointerEventData))     // a touch at screen point `x,y`
+            {
+                string[] xy = s.Split(',');
+                return new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) };
+            }
             return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
         }
     }

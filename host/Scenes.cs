@@ -107,6 +107,9 @@ namespace GameHost
             (typeof(ChatMgr), "goBlockPanel", new[] { "escrBlock" }),
             (typeof(ChatMgr), "goPanel", new[] { "goUserMenu", "goBlockPanel", "txtTitle", "txtMyName", "inputChat", "escrChat" }),
             (typeof(GachaMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtLevel" }),
+            (typeof(PvpMgr), "goPanel", new[] { "txtTitle", "txtTier", "txtPoint", "txtTicket", "escrRank", "escrTier", "escrReward", "rewItems" }),
+            (typeof(PvpMgr), "goResult", new[] { "txtResult", "txtResultInfo" }),
+            (typeof(PassMgr), "canvasUI", new[] { "escrPass" }),
         };
 
         // The screen managers of GameScene, each on its own root object.
@@ -216,6 +219,21 @@ namespace GameHost
             {
                 for (int i = 0; i < DataHandler.PlayData.skillPresets.Length; i++) Child(rb, "btnPreset" + i);
                 for (int i = 0; i < DataHandler.PlayData.skillPresets[0].Length; i++) Child(rb, "btnSkill" + i);
+                // The skills' objects (an inspector dictionary, BattleMgr.8.cs:37), one per active skill, each with the plainest steps: hit the target once (IVSkill.cs:790).
+                Dictionary<int, IVSkill> skills = (Dictionary<int, IVSkill>)Get(battle, "dicIvSkill");
+                foreach (int id in DataHandler.GetSkillActives().Keys)
+                {
+                    IVSkill skill = Child(battle.transform, "skill" + id).AddComponent<IVSkill>();
+                    UnityEngine.Events.UnityEvent hit = new UnityEngine.Events.UnityEvent();
+                    hit.AddListener(skill.SendDamageSingle);
+                    Set(skill, "skillType", TorbeLor.eSkillType.OneValueAtTarget);
+                    Set(skill, "skillSequences", new[] { new IVSkill.stSkillSequence { time = 0.2f, method = hit } });
+                    skill.idNumber = id;
+                    Object.Destroy(((Component)Get(skill, "summon")).gameObject);     // no summon in these steps
+                    Set(skill, "summon", null);
+                    skill.gameObject.SetActive(false);
+                    skills[id] = skill;
+                }
             }
             // Summons show only when summoned (their OnEnable plays the warp-in).
             foreach (IVSummon s in (IVSummon[])Get(battle, "ivsummons")) s.gameObject.SetActive(false);
@@ -239,6 +257,7 @@ namespace GameHost
             }
             SetArray(mgrs[typeof(StageMgr)], "rewardListItem", 9);    // indices 0..8 (StageMgr.cs:336-)
             SetArray(mgrs[typeof(GuardianMgr)], "slotItems", 8);      // the chosen growth materials, one slot each
+            SetArray(mgrs[typeof(PvpMgr)], "rewItems", 4);             // one per weekly try reward (dPvp.LocalData missions)
             foreach (var p in Panels) Under(mgrs[p.Mgr], p.Group, p.Fields);
             // The enhance screen's 6 awaken slots, each lock toggle wired to its AwakenLockButton, and the 2 stop-rarity toggles (Legend, Mystic: RareityAutoReroll.cs:23-31).
             Component enh = mgrs[typeof(EnhanceMgr)];
@@ -251,7 +270,8 @@ namespace GameHost
                 Set(r, "rareity", r.name == "rareityRerolls0" ? TorbeLor.eRarity.Legend : TorbeLor.eRarity.Mystic);
                 r.transform.Find("CheckBox").GetComponent<Toggle>().onValueChanged.AddListener(on => r.CheckBoxClick());
             }
-            Under(enh, "goPanel", "awakenItems", "rareityRerolls");
+            Under(enh, "goPanel", "awakenItems", "rareityRerolls", "escrGold", "escrPoint", "escrAwaken", "escrAutoOption",
+                "txtTitle", "txtPlayerLv", "txtPlayerExp", "txtAtk", "txtHp", "txtCrtDam", "txtCrtRate", "txtRerollCost");   // all of the screen closes with its panel
             // The treasure list sits in its scroll view on the canvas; the normal tab is open, the rare one locked ("coming soon", TreasureMgr.cs:226-229).
             Component trs = mgrs[typeof(TreasureMgr)];
             Transform trsUI = ((Canvas)Get(trs, "canvasUI")).transform;
@@ -303,13 +323,22 @@ namespace GameHost
             ((Component)Get(mgrs[typeof(QuestMgr)], "EScrDailyQuest")).transform.SetParent(questUI.Find("DailyQuest"), false);
             ((Component)Get(mgrs[typeof(QuestMgr)], "EScrRepeatQuest")).transform.SetParent(questUI.Find("RepeatQuest"), false);
             ((Component)Get(mgrs[typeof(NoticeMgr)], "escrNotice")).transform.SetParent(((Canvas)Get(mgrs[typeof(NoticeMgr)], "canvasNoticeUI")).transform.Find("SvNotice"), false);
-            // Settings: a row per volume slider (bgm, effect, voice) and per on/off pair (7), its label first (SettingMgr.cs:75-86,194-202); the popups and the test panel open by SetActive.
-            Transform settingUI = ((Canvas)Get(mgrs[typeof(SettingMgr)], "canvasUI")).transform;
+            // The guide mission panel starts unfolded: its open button and reverse arrow hidden (what FoldOpenCloseUi(true) leaves, MissionMgr.cs:264-266).
+            Transform mission = ((Canvas)Get(mgrs[typeof(MissionMgr)], "canvasUi")).transform;
+            mission.Find("btnOpen").gameObject.SetActive(false);
+            mission.Find("MainPanel").Find("imgArrowRev").gameObject.SetActive(false);
+            // Settings: a row per volume slider (bgm, effect, voice; its change event wired) and per on/off pair (7), its label first (SettingMgr.cs:75-86,194-202); the popups and the test panel open by SetActive.
+            SettingMgr setting = (SettingMgr)mgrs[typeof(SettingMgr)];
+            Transform settingUI = ((Canvas)Get(setting, "canvasUI")).transform;
             for (int i = 0; i < 10; i++)
             {
                 Transform row = Child(settingUI.Find("svGame").GetChild(0).GetChild(i < 3 ? 0 : 1), "row" + i).transform;
                 Child(row, "txtT").AddComponent<TextMeshProUGUI>();
-                if (i < 3) Child(row, "sld").AddComponent<Slider>();
+                if (i < 3)
+                {
+                    Action changed = new Action[] { setting.OnVolBgmChange, setting.OnVolEfcChange, setting.OnVolVoiceChange }[i];
+                    Child(row, "sld").AddComponent<Slider>().onValueChanged.AddListener(v => changed());   // the slider's change event
+                }
                 else { Child(row, "btnOn").AddComponent<ButtonIV>(); Child(row, "btnOff").AddComponent<ButtonIV>(); }
             }
             foreach (string f in new[] { "goPopupName", "goPopupLang", "goPopupCS", "groupTest" }) settingUI.Find(f).gameObject.SetActive(false);
@@ -442,6 +471,7 @@ namespace GameHost
                     foreach (var r in CellRows)
                         if (r.Cell == cell) AddRow(prefab.transform, r.Path, r.Comp, r.Count);
                     pf.SetValue(list, prefab);
+                    list.scroller.Delegate = list;      // as its Start does: a list under a panel that starts hidden loads before its Start runs
                 }
             }
         }

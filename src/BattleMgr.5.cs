@@ -141,7 +141,7 @@ public partial class BattleMgr : SerializedMonoBehaviour
                     case BattleType.Stage:
                         // This is evaluated before ClearStage, so it reads curStage as it stood
                         // before the clear. A retry never triggers an area change.
-                        bChangeArea = !bRetry && DataHandler.PlayData.curStage >= DataHandler.Const.stageMax;
+                        bChangeArea = !bRetry && DataHandler.PlayData.curStage % 100 >= DataHandler.Const.stageMax;
                         DataHandler.ClearStage(!bRetry);
                         if (bChangeArea)
                         {

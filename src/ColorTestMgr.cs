@@ -132,7 +132,7 @@ public class ColorTestMgr : MonoBehaviour
         else
         {
             // After the first open, reopening discards unapplied slider changes.
-            ResetColor();
+            this.iLoading--; ResetColor(); this.iLoading++;
         }
 
         this.iLoading--;

@@ -377,16 +377,18 @@ public class EnhanceMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Filled lines whose lock is on: the slot's flag (AwakenLockButton recalculates the cost before it writes the saved one).
+	/// Locked lines: for the cost shown, filled lines whose lock toggle is on (AwakenLockButton
+	/// recalculates before it writes the saved flag); for the cost paid, the saved flags.
 	/// </summary>
-	private static int GetLockedCount()
+	private static int GetLockedCount(bool bshown)
 	{
 		bool[] changable = GetChangable();
+		cAwakenData slot = DataHandler.AwakenSlot;
 		int ilocked = 0;
-		for (int i = 0; i < changable.Length && i < DataHandler.AwakenSlot.awaken; ++i)
+		for (int i = 0; i < changable.Length && i < slot.awaken; ++i)
 		{
-			bool blocked = curMgr != null && i < curMgr.awakenItems.Length ? curMgr.awakenItems[i].GetIsAbilityLock() : !changable[i];
-			if (blocked && DataHandler.AwakenSlot.extras[DataHandler.AwakenSlot.usePreset][i] >= 0) ++ilocked;
+			bool blocked = bshown && curMgr != null && i < curMgr.awakenItems.Length ? curMgr.awakenItems[i].GetIsAbilityLock() && slot.extras[slot.usePreset][i] >= 0 : !changable[i];
+			if (blocked) ++ilocked;
 		}
 		return ilocked;
 	}
@@ -394,7 +396,7 @@ public class EnhanceMgr : MonoBehaviour
 	public static void RecalculateRerollCost()
 	{
 		if (curMgr == null || DataHandler.AwakenSlot == null) return;
-		curMgr.txtRerollCost.text = ExtraOptionReroll.GetCost(GetLockedCount()).ToString();
+		curMgr.txtRerollCost.text = ExtraOptionReroll.GetCost(GetLockedCount(true)).ToString();
 	}
 
 	/// <summary>
@@ -410,7 +412,7 @@ public class EnhanceMgr : MonoBehaviour
 	{
 		cAwakenData slot = DataHandler.AwakenSlot;
 		if (slot == null || slot.awaken <= 0) return false;
-		int ilocked = GetLockedCount();
+		int ilocked = GetLockedCount(false);
 		if (!ExtraOptionReroll.CanPay(ilocked)) return false;
 		ExtraOptionReroll.Pay(ilocked);
 		bool[] changable = GetChangable();

@@ -1018,7 +1018,7 @@ public class EventMgr : MonoBehaviour
 		goods[0].propertyCount = rwl[0].rewardCount;
 
 		// Gold goes through AddGold above and the goods list through AddGoods here.
-		DataHandler.AddGoods(goods, vo.playCurrency);
+		DataHandler.AddGoods(goods, vo.playCurrency, false);
 
 		GameUIMgr.SOpenPopupGoods(goods);
 
@@ -1107,7 +1107,7 @@ public class EventMgr : MonoBehaviour
 			goods[i].propertyCount = rwl[i].rewardCount;
 		}
 
-		DataHandler.AddGoods(goods, vo.playCurrency);
+		DataHandler.AddGoods(goods, vo.playCurrency, false);
 		// The play quests are reloaded after goods are added. BtnDayPanel below then redraws from
 		// the new state.
 		DataHandler.LoadPlayEventQuestPlay(vo.playQuestEvents);
@@ -1362,8 +1362,7 @@ public class EventMgr : MonoBehaviour
 
         // 결과
 		DataHandler.SetPlayEventTrade(vo.playEventTrade);
-		// The currency is set from the server snapshot and then passed again to AddGoods below.
-		// Gold gets its own AddGold call as well.
+		// The server currency already holds the reward gold: AddGoods below takes it whole (false), as attendance does.
 		DataHandler.SetGoods(vo.playCurrency);
 
 		for (int i = 0; i < vo.result.Length; i++)
@@ -1376,7 +1375,7 @@ public class EventMgr : MonoBehaviour
 				}
 			}
 		}
-		DataHandler.AddGoods(goods, vo.playCurrency);
+		DataHandler.AddGoods(goods, vo.playCurrency, false);
 
 		// The trade rows are refreshed after SetPlayEventTrade so each row reads the new buy
 		// counts.
@@ -1680,7 +1679,7 @@ public class EventMgr : MonoBehaviour
 				}
 			}
 		}
-		DataHandler.AddGoods(vo.result, vo.playCurrency);
+		DataHandler.AddGoods(vo.result, vo.playCurrency, false);
 		RefreshRouletteCount();
 	}
 
@@ -1783,7 +1782,7 @@ public class EventMgr : MonoBehaviour
 				}
 			}
 		}
-		DataHandler.AddGoods(goods, vo.playCurrency);
+		DataHandler.AddGoods(goods, vo.playCurrency, false);
 		RefreshRouletteCount(); // 갱신
 		rouletteExchange = null;
 
@@ -2064,7 +2063,7 @@ public class EventMgr : MonoBehaviour
 				}
 			}
 		}
-		DataHandler.AddGoods(vo.result, vo.playCurrency);
+		DataHandler.AddGoods(vo.result, vo.playCurrency, false);
 
 		// The popup, the button refresh and the Release of the draw's Hold wait 1.5 s, so the
 		// cover stays up during the grow animation.

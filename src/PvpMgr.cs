@@ -27,6 +27,7 @@ public class PvpMgr : MonoBehaviour
 	[SerializeField] private EScrController escrRank;
 	[SerializeField] private EScrController escrTier;
 	[SerializeField] private EScrController escrReward;
+	[SerializeField] private PvpRewItem[] rewItems;
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////
 
@@ -36,6 +37,7 @@ public class PvpMgr : MonoBehaviour
 	{
 		if (goPanel != null) goPanel.SetActive(false);
 		if (goResult != null) goResult.SetActive(false);
+		for (int i = 0; i < rewItems.Length; ++i) rewItems[i].InitCell();
 	}
 
 	public static void SReLocalize()	{ if (curMgr != null && curMgr.IsOpen()) curMgr.Localize(); }
@@ -77,6 +79,7 @@ public class PvpMgr : MonoBehaviour
 		for (int i = 0; tierdatas != null && i < tierdatas.Length; ++i) tiers.Add(i);
 		escrTier.LoadDatas(tiers);
 		escrReward.LoadDatas(tiers);
+		ShowRewItems();
 		Localize();
 	}
 
@@ -195,6 +198,14 @@ public class PvpMgr : MonoBehaviour
 	/// <summary>
 	/// Highest tier whose point condition is met; ids of the tier table start at 1.
 	/// </summary>
+	/// <summary>
+	/// The weekly try rewards, one row per reward (PvpRewItem), in table order.
+	/// </summary>
+	private void ShowRewItems()
+	{
+		for (int i = 0; i < rewItems.Length && i < DataHandler.GetPvpRewards().Length; ++i) rewItems[i].SetData(i);
+	}
+
 	private static int GetTierByPoint(int ipoint, int idefault)
 	{
 		var tiers = DataHandler.GetPvpTiers();
@@ -232,8 +243,7 @@ public class PvpMgr : MonoBehaviour
 			if (rew.id > play.rewardWeekly && rew.id <= iavail) goods.Add(new TorbeLor.nGoods(rew.rewardType, rew.rewardId, rew.rewardCount));
 		}
 		if (goods.Count == 0) return;
-		play.rewardWeekly = iavail;
-		GiveGoods(goods.ToArray());
+		ClaimSv(ZenlaVia.UrlApi.PvpRew, iavail, () => play.rewardWeekly = iavail);
 	}
 
 	/// <summary>
@@ -250,19 +260,31 @@ public class PvpMgr : MonoBehaviour
 			if (tier.id > play.rewardTier && tier.id <= itier) goods.Add(new TorbeLor.nGoods(tier.rewardType, tier.rewardId, tier.rewardCount));
 		}
 		if (goods.Count == 0) return;
-		play.rewardTier = itier;
-		GiveGoods(goods.ToArray());
+		ClaimSv(ZenlaVia.UrlApi.PvpTierRew, itier, () => play.rewardTier = itier);
 	}
 
-	private static void GiveGoods(TorbeLor.nGoods[] goods)
+	/// <summary>
+	/// The server grants the rewards up to id iupto; the claim is recorded when it answers.
+	/// </summary>
+	private static void ClaimSv(string strpath, int iupto, System.Action actionclaimed)
 	{
-		DataHandler.AddGoods(goods, DataHandler.Goods, true);
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(strpath), typeof(TorbeLor.nGoodsGet),
+			(result, request) => { CoverCamera.Release(); if (result is TorbeLor.nGoodsGet ret) { actionclaimed(); GiveGoods(ret); } },
+			(error, request) => { CoverCamera.Release(); GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1); },
+			new TorbeLor.nIdCnt(iupto, 1), true, true, -1);
+	}
+
+	private static void GiveGoods(TorbeLor.nGoodsGet ret)
+	{
+		DataHandler.AddGoods(ret.result, ret.playCurrency, true);
 		DataHandler.Goods.Save(DataHandler.PlayData.server);
-		GameUIMgr.SOpenPopupGoods(goods, null, LocalizationText.GetText("all_reward"));
+		GameUIMgr.SOpenPopupGoods(ret.result, null, LocalizationText.GetText("all_reward"));
 		SoundMgr.PlaySfx(SoundName.GetGoods);
 		if (curMgr == null) return;
 		curMgr.escrTier.scroller.RefreshActiveCellViews();
 		curMgr.escrReward.scroller.RefreshActiveCellViews();
+		curMgr.ShowRewItems();
 		curMgr.ShowMyInfo();
 	}
 }

@@ -16,6 +16,8 @@ public class SvConnectManager : Singleton<SvConnectManager>
     /// Requests in flight that change server data (bsave); SingleMgr defers its save while any is open.
     /// </summary>
     public static int DataSavingCount = 0;
+    // Requests sent whose answer is not yet queued for Update (a host that runs game time faster than real time waits on it).
+    public static int InFlight = 0;
 
     static HttpClient client = null;
 
@@ -208,6 +210,7 @@ public class SvConnectManager : Singleton<SvConnectManager>
         });
 
         CancellationToken token = ctsConnect.Token;
+        Interlocked.Increment(ref InFlight);
         Task.Run(async () =>
         {
             try
@@ -238,6 +241,7 @@ public class SvConnectManager : Singleton<SvConnectManager>
             finally
             {
                 req.Dispose();
+                Interlocked.Decrement(ref InFlight);
             }
         });
     }
@@ -254,6 +258,7 @@ public class SvConnectManager : Singleton<SvConnectManager>
             return;
         }
         CancellationToken token = ctsConnect.Token;
+        Interlocked.Increment(ref InFlight);
         Task.Run(async () =>
         {
             try
@@ -269,6 +274,10 @@ public class SvConnectManager : Singleton<SvConnectManager>
             catch (Exception)
             {
                 queMain.Enqueue(() => fail(new SvError(eErrorCode.NETWORK)));
+            }
+            finally
+            {
+                Interlocked.Decrement(ref InFlight);
             }
         });
     }

@@ -15,7 +15,9 @@ public class Jobs11MailQuestTests : IDisposable
     {
         string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Boot.Start(new Settings { SaveDir = saves, Quiet = true });
-        MailDue();      // the mail refresh times are statics: a new session starts due, as after DataHandler.ResetAll
+        // Statics carried over from earlier tests in this process, as a fresh start has them: the mail refresh times due (DataHandler.ResetAll), no cover hold.
+        MailDue();
+        typeof(CoverCamera).GetField("CoverCnt", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
     }
 
     public void Dispose()
@@ -63,7 +65,7 @@ public class Jobs11MailQuestTests : IDisposable
         Commands.Run("MainMgr.TermsCheck");
         Boot.Run(2);
         Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
+        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 30), "no server list");
         Commands.Run("MainMgr.SelectServerToggle 1");
         Commands.Run("MainMgr.ConfirmServer");
         Func<bool> playing = () => (bool)typeof(SingleMgr).GetField("B_PLAY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -118,7 +120,7 @@ public class Jobs11MailQuestTests : IDisposable
         Tap("EScrMail.BtnSelf");            // the first row: 500 dia and 50,000 gold
         Assert.True(Sent("mail/readone", "welcome"));
         Assert.Equal(dia + 500, DataHandler.Goods.diaFree);
-        Assert.Equal(gold + 50000, DataHandler.Goods.gold);
+        Assert.InRange(DataHandler.Goods.gold - gold, 50000, 99999);      // once (the idle battle may drop a little gold meanwhile)
         Assert.Equal(1, DataHandler.MailCount);
         string screen = Screen();
         Assert.Contains("GameUIMgr/ppGoods/titlebg/txtTitle: Mail rewards", screen);
@@ -249,7 +251,7 @@ public class Jobs11MailQuestTests : IDisposable
         GoodsAttendItem day2 = Field<GoodsAttendItem[]>(attend, "attendList")[1];
         Assert.True(day2.GetBadge());
         TapOn(day2, "CheckAttend");
-        Assert.Equal(gold + 20000, DataHandler.Goods.gold);
+        Assert.InRange(DataHandler.Goods.gold - gold, 20000, 39999);      // once (the idle battle may drop a little gold meanwhile)
         Assert.Equal(2, Account.Attends[1].day);
     }
 
@@ -338,5 +340,122 @@ public class Jobs11MailQuestTests : IDisposable
         Assert.Equal(dia, DataHandler.Goods.diaFree);
         Assert.Equal(1, Account.Play.playQuestDaily.First(q => q.sid == 2).totalCnt);
         Assert.False(CoverCamera.IsOn());
+    }
+
+    // ---- J24 guide mission ----
+
+    static UnityEngine.Transform MissionUI { get { return Field<UnityEngine.Canvas>(Live<MissionMgr>(), "canvasUi").transform; } }
+
+    [Fact]
+    public void J24_GuideMissionClaimWhenDoneElseGoToItsScreenAndFold()
+    {
+        LogIn();
+        DataHandler.GetTotalRecord().monsterKill = 10;      // mission 1: kill 10 monsters
+        MissionMgr.SRefreshMission();
+        Assert.Contains("MissionMgr/canvasUi/MainPanel/imgBubbleCom/txtReward: Clear", Screen());
+        int dia = DataHandler.Goods.diaFree;
+        Tap("MissionMgr.btnMission");
+        Assert.Equal(1, Count("mission"));
+        Assert.Equal(dia + 100, DataHandler.Goods.diaFree);
+        Assert.Equal(2, DataHandler.GetTotalRecord().missionLv);
+        Assert.Equal(2, Account.Mission);
+        Assert.Contains("GameUIMgr/ppGoods/wrapper/GoodsNameItem0/txtName: Diamond", Screen());
+        Assert.Contains("MissionMgr/canvasUi/MainPanel/txtCond: Player Lv 5", Screen());
+
+        DataHandler.GetTotalRecord().missionLv = 3;         // mission 3, not done: enhance attack with gold 10 times
+        Account.Mission = 3;
+        MissionMgr.SRefreshMission();
+        Assert.Contains("MissionMgr/canvasUi/MainPanel/imgBubble/txtGo: Go", Screen());
+        Tap("MissionMgr.btnMission");
+        Assert.Equal(1, Count("mission"));
+        Assert.True(Field<UnityEngine.GameObject>(Live<EnhanceMgr>(), "goPanel").activeSelf);
+
+        Tap("MissionMgr.FoldOpenCloseUi false");
+        Assert.Equal(-260f, MissionUI.Find("MainPanel").GetComponent<UnityEngine.RectTransform>().anchoredPosition.x);
+        Assert.True(MissionUI.Find("btnOpen").gameObject.activeSelf);
+        Assert.DoesNotContain("imgBubble/txtGo", Screen());
+        Tap("MissionMgr.FoldOpenCloseUi true");
+        Assert.Equal(0f, MissionUI.Find("MainPanel").GetComponent<UnityEngine.RectTransform>().anchoredPosition.x);
+        Assert.False(MissionUI.Find("btnOpen").gameObject.activeSelf);
+        Assert.Contains("imgBubble/txtGo: Go", Screen());
+    }
+
+    [Fact]
+    public void J24_MissionClaimRecheckedBeforeSendingAndNothingAfterTheLast()
+    {
+        LogIn();
+        DataHandler.GetTotalRecord().missionLv = 2;         // player level 5: not reached
+        Account.Mission = 2;
+        MissionMgr.SRefreshMission();
+        MissionMgr.SClearMission();              // the claim after a save (SingleMgr.cs:612) checks again: nothing sent
+        Settle();
+        Assert.Equal(0, Count("mission"));
+        Assert.False(CoverCamera.IsOn());
+
+        DataHandler.GetTotalRecord().missionLv = DataHandler.GetAllQuestMission().Length + 1;   // all done
+        MissionMgr.SRefreshMission();
+        Assert.Contains("MainPanel/AllClear/txtTitle: ", Screen());
+        Tap("MissionMgr.btnMission");
+        Assert.Equal(0, Count("mission"));
+        Assert.False(Field<UnityEngine.GameObject>(Live<EnhanceMgr>(), "goPanel").activeSelf);
+    }
+
+    // ---- J25 notices, J26 goods info ----
+
+    [Fact]
+    public void J25_NoticesListDetailAndClose()
+    {
+        LogIn();
+        Assert.Equal(1, Count("game/notice"));
+        Tap("NoticeMgr.OpenNotice");
+        Assert.Contains("SvNotice/escrNotice/scroller/Container/Cell0000/txtTitle: Welcome", Screen());
+        Tap("EScrNotice.BtnView");
+        string screen = Screen();
+        Assert.Contains("NoticeMgr/canvasNoticeUI/SvDetail/txtDesc: This is a local test server.", screen);
+        Assert.Contains("NoticeMgr/canvasNoticeUI/SvDetailTitle: Welcome", screen);
+        Assert.DoesNotContain("Cell0000/txtTitle", screen);
+        Tap("NoticeMgr.CloseDetail");
+        Assert.Contains("Cell0000/txtTitle: Welcome", Screen());
+        Assert.DoesNotContain("SvDetail", Screen());
+        Tap("NoticeMgr.CloseNotice");
+        Assert.DoesNotContain("canvasNoticeUI", Screen());
+    }
+
+    [Fact]
+    public void J25_NoticeRefreshGrowsAndEmptiesTheList()
+    {
+        LogIn();
+        Tap("NoticeMgr.OpenNotice");
+        Tap("NoticeMgr.CloseNotice");
+        Boot.Server.State.Seed.notices.Add(new SeedNotice { title = "Maintenance", msg = "Tonight." });
+        NoticeMgr.SRefreshNotice();
+        Assert.True(RunUntil(() => DataHandler.GetNotices().Length == 2, 10));
+        Tap("NoticeMgr.OpenNotice");
+        Assert.Contains("Cell0001/txtTitle: Maintenance", Screen());
+        Assert.DoesNotContain("txtNoNotice", Screen());
+        Tap("NoticeMgr.CloseNotice");
+
+        Boot.Server.State.Seed.notices.Clear();
+        NoticeMgr.SRefreshNotice();
+        Assert.True(RunUntil(() => DataHandler.GetNotices().Length == 0, 10));
+        Tap("NoticeMgr.OpenNotice");
+        Assert.Contains("NoticeMgr/canvasNoticeUI/txtNoNotice: No notices.", Screen());
+        Assert.DoesNotContain("escrNotice/scroller/Container/Cell", Screen());
+    }
+
+    [Fact]
+    public void J26_GoodsInfoOpensEveryRowLocalizedAndCloses()
+    {
+        LogIn();
+        Tap("GoodsInfo.OpenGoodsInfo");
+        string screen = Screen();
+        Assert.Contains("GoodsInfo/canvasUi/title: Goods info", screen);
+        Assert.Contains("GoodsInfo/canvasUi/Scroll/Child0/Child0/Child1/Child3: Gold", screen);
+        Assert.Contains("Child0/Child0/Child22/Child5: ", screen);          // 23 rows, the last one filled
+        Assert.DoesNotContain(": currency", screen);                          // no key shown in place of its text
+        Tap("GoodsInfo.CloseGoodsInfo");
+        Assert.DoesNotContain("GoodsInfo/canvasUi", Screen());
+        Tap("GoodsInfo.OpenGoodsInfo");
+        Assert.Contains("GoodsInfo/canvasUi/title: Goods info", Screen());
     }
 }

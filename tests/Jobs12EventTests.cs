@@ -54,7 +54,9 @@ public class Jobs12EventTests : IDisposable
 
     static EventMgr Ev { get { return EngineLoop.FindAll<EventMgr>()[0]; } }
 
-    static int Cover { get { return Get<int>(typeof(CoverCamera), "CoverCnt"); } }
+    // Holds of the screen cover beyond those left by earlier tests (the count is static).
+    static int s_Cover0;
+    static int Cover { get { return Get<int>(typeof(CoverCamera), "CoverCnt") - s_Cover0; } }
 
     static T[] Live<T>() where T : Component
     {
@@ -75,6 +77,8 @@ public class Jobs12EventTests : IDisposable
         Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && EngineLoop.FindAll<EventMgr>().Count > 0
             && (bool)typeof(SingleMgr).GetField("B_PLAY", Any).GetValue(null), 60), "play did not start");
         Boot.Run(2);
+        s_Cover0 = 0;
+        s_Cover0 = Cover;
     }
 
     // The events menu, then the tab of that event key (tabs follow the keys 0..7).
@@ -352,8 +356,9 @@ public class Jobs12EventTests : IDisposable
         Assert.Contains("EventMgr/eventPopUp/bg (1)/txtTabTitle: Hottime event", screen);
         Assert.Contains("EventMgr/eventPopUp/canvasHotTimeUI/hotTimeBox1/txtMultiful: x 1.5", screen);
 
-        hot.endTime = TimeSpan.Zero;
-        EventMgr.HotTimeTimerSet();
+        // The window ends: the game clock's minute check turns it off.
+        typeof(EventMgr).GetField("endDay", Any).SetValue(Ev, DateTime.Now.AddSeconds(-1));
+        Boot.Run(61);
         Assert.False(hud.activeSelf);
         Assert.Equal(off, BuffMgr.Instance.GetGoldDropRate(), 3);
         NoEventErrors();

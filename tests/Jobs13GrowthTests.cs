@@ -40,9 +40,14 @@ public class Jobs13GrowthTests : IDisposable
 
     static void Set(object o, string name, object v) { Field(o, name).SetValue(o, v); }
 
+    // Runs game time until the condition holds; a little real time each step lets work the game left on the thread pool (sign-in continuations) come in.
     static bool RunUntil(Func<bool> done, float limit)
     {
-        for (float t = 0; t < limit && !done(); t += 0.5f) Boot.Run(0.5f);
+        for (float t = 0; t < limit && !done(); t += 0.5f)
+        {
+            Boot.Run(0.5f);
+            System.Threading.Thread.Sleep(5);
+        }
         return done();
     }
 
@@ -198,7 +203,7 @@ public class Jobs13GrowthTests : IDisposable
 
         LockToggle(items[0]).isOn = true;      // tap the first line's lock: saved, and the reroll costs one more
         Assert.False(TorbeLor.cAwakenData.Load(null).awakenUnlock[0][0]);
-        Assert.Contains("EnhanceMgr/txtRerollCost: 2", Screen());
+        Assert.Contains("EnhanceMgr/goPanel/txtRerollCost: 2", Screen());
         UnityEngine.Object.FindObjectOfType<EnhanceMgr>().OnBtnAwakenReroll();
         Assert.Equal(998, DataHandler.Goods.changeStone);
         Assert.Equal(1, DataHandler.AwakenSlot.extras[0][0]);
@@ -237,5 +242,139 @@ public class Jobs13GrowthTests : IDisposable
         int stones = DataHandler.Goods.changeStone;
         Boot.Run(1);
         Assert.Equal(stones, DataHandler.Goods.changeStone);
+    }
+
+    // ---- J37: treasure ----
+
+    // Stage 10-25 cleared (the treasures open there) and treasure 1 at Lv.1 with 20 copies, treasure 2 at its max Lv.50 with 3 spare.
+    static TreasureMgr OpenTreasure(int clearStage)
+    {
+        Slot slot = Boot.Server.State.GetSlot(1);
+        slot.Play.playUser.clearStage = clearStage;
+        foreach (var (sid, lv, cnt) in new[] { (1, 1, 20), (2, 50, 3) })
+        {
+            TorbeLor.nIdLvInfo row = slot.Play.playGearTreasure.First(x => x.sid == sid);
+            row.have = true; row.lv = lv; row.cnt = cnt;
+        }
+        LogIn();
+        Commands.Run("TreasureMgr.OpenTreasure");
+        Boot.Run(0.5f);
+        return UnityEngine.Object.FindObjectOfType<TreasureMgr>();
+    }
+
+    static EScrTreasure TreasureCell(TreasureMgr mgr, int index)
+    {
+        return ((EScrController)Get(mgr, "escrTreasure")).scroller.GetCellViewsAtCellIndex(index) as EScrTreasure;
+    }
+
+    [Fact]
+    public void J37_TreasureOpenTabsEnhanceAndSell()
+    {
+        TreasureMgr mgr = OpenTreasure(1025);
+        Assert.True(((UnityEngine.Canvas)Get(mgr, "canvasUI")).enabled);
+        mgr.TabPress(1);                                // the rare tab is locked: "coming soon"
+        Assert.Equal(0, (int)Get(mgr, "iSelectedTab"));
+        Assert.Contains(LocalizationText.GetText("msg_prepare"), Screen());
+
+        EScrTreasure cell = TreasureCell(mgr, 0);       // hold the bag cell's enhance button
+        cell.OnBtnEnhanceDown();
+        Boot.Run(0.55f);
+        cell.OnBtnEnhanceUp();
+        Assert.True(RunUntil(() => Sent("gear/enhance/treasure") == 1, 5), "gear/enhance/treasure not sent");
+        Boot.Run(1);
+        TorbeLor.dTreasure trs = DataHandler.GetGearTreasure(1);
+        TorbeLor.nIdLvInfo row = Account.Play.playGearTreasure.First(x => x.sid == 1);
+        Assert.True(trs.level > 1 && trs.count < 20, "not enhanced");
+        Assert.Equal((trs.level, trs.count), (row.lv, row.cnt));
+        Assert.InRange(20 - trs.count, 5, 7);          // one copy per 0.1 s try: about 6 tries in 0.55 s
+        Assert.Contains("Cell0000/txtLevel: Lv." + trs.level, Screen());
+
+        int dia = DataHandler.Dia;
+        TreasureCell(mgr, 1).OnBtnSell();               // the spare copies of the max-level treasure
+        Assert.True(RunUntil(() => Sent("gear/treasure/sell") == 1, 5), "gear/treasure/sell not sent");
+        Boot.Run(1);
+        Assert.Equal(dia + 3, DataHandler.Dia);
+        Assert.Equal(0, DataHandler.GetGearTreasure(2).count);
+        Assert.Contains("GameUIMgr/ppGoods/wrapper/GoodsNameItem0/txtCount: 3", Screen());
+        Assert.DoesNotContain("Cell0001/btnSell", Screen());
+    }
+
+    [Fact]
+    public void J37_TreasureLockedBeforeItsStageAndARefusedEnhanceRollsBack()
+    {
+        TreasureMgr mgr = OpenTreasure(0);
+        Assert.False(((UnityEngine.Canvas)Get(mgr, "canvasUI")).enabled);
+        Assert.Contains(FormatString.TextOpenStageClear(DataHandler.Const.gearTreasureOpenStage), Screen());
+
+        Boot.Server.State.GetSlot(1).Play.playUser.clearStage = 1025;    // cleared later: a stage clear unlocks it
+        DataHandler.PlayData.clearStage = 1025;
+        TreasureMgr.IsUnlock();
+        mgr.OpenTreasure();
+        Assert.True(((UnityEngine.Canvas)Get(mgr, "canvasUI")).enabled);
+
+        Account.Play.playGearTreasure.First(x => x.sid == 1).have = false;   // the server refuses
+        mgr.OnBtnTreasureEnhanceDown(1);
+        Boot.Run(0.35f);
+        mgr.OnBtnTreasureEnhanceUp(1);
+        Assert.True(RunUntil(() => Sent("gear/enhance/treasure") == 1, 5), "gear/enhance/treasure not sent");
+        Boot.Run(1);
+        Assert.Equal((1, 20), (DataHandler.GetGearTreasure(1).level, DataHandler.GetGearTreasure(1).count));
+        mgr.OnBtnTreasureEnhanceDown(1);               // the loading count was released: a new hold starts
+        Assert.True((bool)Get(mgr, "bClicking"));
+    }
+
+    // ---- J38: relic (mask) ----
+
+    static MaskMgr OpenRelic(int might)
+    {
+        Boot.Server.State.GetSlot(1).Play.playCurrency.condMight = might;
+        LogIn();
+        Commands.Run("MaskMgr.MaskWindowOn");
+        Boot.Run(0.5f);
+        return UnityEngine.Object.FindObjectOfType<MaskMgr>();
+    }
+
+    static void Enhance(MaskMgr mgr, int sent)
+    {
+        mgr.MaskEnhance();
+        Assert.True(RunUntil(() => Sent("relic/enhance") == sent, 5), "relic/enhance " + sent + " not sent");
+        Boot.Run(0.5f);
+    }
+
+    [Fact]
+    public void J38_RelicWindowEnhanceEachPartAndTheStats()
+    {
+        MaskMgr mgr = OpenRelic(1000);
+        Assert.True(((UnityEngine.Canvas)Get(mgr, "canvasUI")).enabled);
+        Assert.Contains("MaskMgr/canvasUI/btnEnhance/txtPrice: 15", Screen());
+        Assert.Equal(20000L, Get(BuffMgr.Instance, "RelicAtkBase"));     // parts 1 and 5 add attack: 1% each at Lv.1
+        for (int i = 1; i <= 5; i++) Enhance(mgr, i);     // four assist parts, then the ancient one (100% below Lv.10)
+        TorbeLor.cPlayRelic relic = DataHandler.GetPlayRelic(1);
+        Assert.Equal(new[] { 2, 2, 2, 2, 2, 1 }, new[] { relic.assistLv1, relic.assistLv2, relic.assistLv3, relic.assistLv4, relic.ancientLv, relic.nextRelic });
+        Assert.Equal(1000 - 5 * 15, DataHandler.Goods.condMight);
+        Assert.Equal(DataHandler.Goods.condMight, Account.Play.playCurrency.condMight);
+        Assert.Equal(24000L, Get(BuffMgr.Instance, "RelicAtkBase"));     // +0.2% each at Lv.2
+        Assert.Contains("MaskMgr/canvasUI/EffectLv/Image4/txtPartLv: Lv. 2", Screen());
+        Assert.Contains("MaskMgr/canvasUI/btnEnhance/txtPrice: 20", Screen());
+        mgr.MaskWindowOff();
+        Assert.False(((UnityEngine.Canvas)Get(mgr, "canvasUI")).enabled);
+        Assert.DoesNotContain("MaskMgr/canvasUI/", Screen());
+    }
+
+    [Fact]
+    public void J38_AFailedAncientRollAndTooLittleRelicCurrency()
+    {
+        Boot.Server.State.System.sysRelicEnhance.props = new[] { 0, 0, 0, 0 };   // every ancient roll fails
+        Boot.Server.State.GetSlot(1).Play.playRelic[0].nextRelic = 5;
+        MaskMgr mgr = OpenRelic(15);
+        Assert.Contains("MaskMgr/canvasUI/txtPercent: ", Screen());
+        Enhance(mgr, 1);
+        Assert.False(AsteriskCode.DecodeJson<TorbeLor.nMaskEnhancePost>(Boot.Server.Received.Last(r => r.Path.EndsWith("relic/enhance")).Body).isUpgrade);
+        TorbeLor.cPlayRelic relic = DataHandler.GetPlayRelic(1);
+        Assert.Equal((1, 5, 0), (relic.ancientLv, relic.nextRelic, DataHandler.Goods.condMight));   // paid, the part stays to try again
+        Assert.False(((ButtonIV)Get(mgr, "btnEnhance")).interactable);
+        Enhance(mgr, 2);                 // the server refuses: nothing changes
+        Assert.Equal((1, 5, 0), (DataHandler.GetPlayRelic(1).ancientLv, DataHandler.GetPlayRelic(1).nextRelic, DataHandler.Goods.condMight));
+        Assert.Empty(EngineLoop.LoggedExceptions.Where(e => e.StackTrace.Contains("MaskMgr")));
     }
 }

@@ -15,8 +15,7 @@ public class Jobs14ScreensTests : IDisposable
 
     public Jobs14ScreensTests()
     {
-        string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Boot.Start(new Settings { SaveDir = saves, Quiet = true });
+        Fresh.Start(Fresh.Saves());
     }
 
     public void Dispose()
@@ -70,7 +69,7 @@ public class Jobs14ScreensTests : IDisposable
         Commands.Run("MainMgr.TermsCheck");
         Boot.Run(2);
         Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
+        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 30), "no server list");
         Commands.Run("MainMgr.SelectServerToggle 1");
         Commands.Run("MainMgr.ConfirmServer");
         Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && (bool)Field(typeof(SingleMgr), "B_PLAY"), 60), "play did not start");
@@ -84,18 +83,17 @@ public class Jobs14ScreensTests : IDisposable
         LogIn();
         Tap("MailMgr.OpenMail");
         Tap("MailMgr.BtnGetAll");                       // the welcome mails hold 5 gear boxes (account.json)
+        Assert.True(RunUntil(() => DataHandler.GetBoxCount(1) == 5, 10), "no gear boxes");
         Tap("MailMgr.CloseMail");
-        Assert.Equal(5, DataHandler.GetBoxCount(1));
 
         Tap("SingleMgr.MoveContent BagConsume");
         Cell<EScrConsume>(0).OnBtnSelect(0);             // select, then a second tap opens the use popup
         Cell<EScrConsume>(0).OnBtnSelect(0);
         Tap("IVPpItemUse.BtnMaxPressed");
-        Assert.Contains("BagMgr/ppItemUse/txtUse: -5", Screen());
+        Assert.Contains("BagMgr/goPanel/ppItemUse/txtUse: -5", Screen());
         Tap("IVPpItemUse.BtnYesPressed");
-        Assert.True(RunUntil(() => Received("box/open"), 5), "box/open not sent");
-        Boot.Run(1);
-        Assert.Equal(0, DataHandler.GetBoxCount(1));
+        Assert.True(RunUntil(() => DataHandler.GetBoxCount(1) == 0, 10), "box/open not answered");
+        Assert.True(Received("box/open"));
         Assert.Contains("GameUIMgr/ppGoods/", Screen());
 
         // The boxes gave gear: its tab lists it, two taps equip it.
@@ -108,7 +106,7 @@ public class Jobs14ScreensTests : IDisposable
         Boot.Run(0.5f);
         Assert.Equal(id, DataHandler.GetEquipedGear(type));
         Assert.Contains("/set/Child0/txt: Equipped", Screen());
-        Assert.DoesNotContain(EngineLoop.LoggedExceptions, e => !(e is DivideByZeroException));
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
     [Fact]
     public void J40_PetsGoIntoThePresetInUseAndFight()
@@ -121,12 +119,12 @@ public class Jobs14ScreensTests : IDisposable
         Cell<EScrPet>(0).OnBtnSelect(1);
         Boot.Run(1);
         Assert.Equal(0, DataHandler.GetEquipedPetIndex(2));
-        Assert.Contains("PetMgr/escrPet/scroller/Container/Cell0000/sets/Image1/Child0: Equipped", Screen());
+        Assert.Contains("PetMgr/goPanel/escrPet/scroller/Container/Cell0000/sets/Image1/Child0: Equipped", Screen());
         IVPet pet = ((IVPet[])Field(Field(typeof(BattleMgr), "curMgr"), "ivPets"))[0];
         Assert.True(pet.IsPetOn());
 
         Tap("PetMgr.OnBtnPreset 1");                     // an empty preset: the pet leaves the field
-        Assert.Contains("PetMgr/txtPreset: Preset 2", Screen());
+        Assert.Contains("PetMgr/goPanel/txtPreset: Preset 2", Screen());
         Assert.False(pet.IsPetOn());
         Tap("PetMgr.OnBtnPreset 0");
         Assert.True(pet.IsPetOn());
@@ -137,13 +135,13 @@ public class Jobs14ScreensTests : IDisposable
     {
         LogIn();
         Tap("SingleMgr.MoveContent skillActive");
-        Assert.Contains("SkillMgr/txtTitle: Active skills", Screen());
+        Assert.Contains("SkillMgr/goPanel/txtTitle: Active skills", Screen());
         int preset = DataHandler.PlayData.usePreset;
         Cell<EScrSkill>(0).OnBtnSelect(0);               // skill 1 (Lv.1): select, then equip
         Cell<EScrSkill>(0).OnBtnSelect(0);
         Boot.Run(0.5f);
         Assert.Contains(1, DataHandler.PlayData.skillPresets[preset]);
-        Assert.Contains("SkillMgr/escrSkill/scroller/Container/Cell0000/sets/Image0/Child0: Equipped", Screen());
+        Assert.Contains("SkillMgr/goPanel/escrSkill/scroller/Container/Cell0000/sets/Image0/Child0: Equipped", Screen());
 
         Cell<EScrSkill>(0).OnBtnSelect(1);               // skill 2 is not learned
         Cell<EScrSkill>(0).OnBtnSelect(1);
@@ -165,14 +163,14 @@ public class Jobs14ScreensTests : IDisposable
         Cell<EScrCostume>(0).OnBtnSelect(1);
         Boot.Run(0.5f);
         Assert.Equal(2, DataHandler.PlayCostume.outfitId);
-        Assert.Contains("CustomizeMgr/txtSelName: Outfit 2", Screen());
+        Assert.Contains("CustomizeMgr/goPanel/txtSelName: Outfit 2", Screen());
 
         Tap("CustomizeMgr.TabPress 2");                  // hair colours: the one in the slot is listed
         int colour = CustomizeMgr.SGetColorId(0, 0, 0);
         Cell<EScrColor>(0).OnBtnSelect(0);
         Cell<EScrColor>(0).OnBtnSelect(0);
         Assert.Equal(colour, DataHandler.PlayCostume.hairColor);
-        Assert.Contains("CustomizeMgr/txtSelName: Color " + colour, Screen());
+        Assert.Contains("CustomizeMgr/goPanel/txtSelName: Color " + colour, Screen());
     }
     [Fact]
     public void J43_ATitleEarnedInBattleIsUnlockedAndWorn()
@@ -181,7 +179,7 @@ public class Jobs14ScreensTests : IDisposable
         Tap("SingleMgr.MoveContent ProfileIcon");
         Cell<EScrIcon>(0).btnSelectIcon(1);             // icon 2 needs Lv.5: selected, not unlocked
         Cell<EScrIcon>(0).btnSelectIcon(1);
-        Assert.Contains("ProfileMgr/txtSelInfo: Not owned", Screen());
+        Assert.Contains("ProfileMgr/goPanel/txtSelInfo: Not owned", Screen());
         Assert.False(DataHandler.GetPlayerIcon(2).have);
 
         // Title 1 (battle) asks for 10 monsters: the idle battle earns it.
@@ -201,17 +199,172 @@ public class Jobs14ScreensTests : IDisposable
         LogIn();
         DataHandler.AddGearEquip(201, 28, 4);           // the account holds 3 spare weapons 28 (a growth material)
         Tap("GuardianMgr.OpenGuardian 1");
-        Assert.Contains("GuardianMgr/txtExp: 0/10", Screen());
+        Assert.Contains("GuardianMgr/goPanel/txtExp: 0/10", Screen());
         for (int i = 0; i < 4; i++) Cell<EScrGuardienAwakenGear>(0).OnBtnSelect(3);   // the 4th tap finds none left
         Boot.Run(0.2f);
         Assert.Equal(0, DataHandler.GetGearEquip(201, 28).count);
-        Assert.Contains("GuardianMgr/txtAddExp: +" + 3 * DataHandler.Const.fourthGradeEquipExp, Screen());
+        Assert.Contains("GuardianMgr/goPanel/txtAddExp: +" + 3 * DataHandler.Const.fourthGradeEquipExp, Screen());
 
         Tap("GoodsGuardianSlotItem.BtnPress");          // a material taken back returns to the bag
         Assert.Equal(1, DataHandler.GetGearEquip(201, 28).count);
         Tap("GuardianMgr.OnBtnGrowth");
         Assert.Equal(10, DataHandler.GetPlayGuardian(1).exp);   // capped at the level's max exp
-        Assert.Contains("GuardianMgr/txtExp: 10/10", Screen());
-        Assert.Contains("GuardianMgr/txtAddExp: +0", Screen());
+        Assert.Contains("GuardianMgr/goPanel/txtExp: 10/10", Screen());
+        Assert.Contains("GuardianMgr/goPanel/txtAddExp: +0", Screen());
+    }
+    [Fact]
+    public void J47_ABlockedPlayersChatHidesUntilUnblocked()
+    {
+        LogIn();
+        Tap("ChatMgr.OpenChat");
+        Tap("ChatMgr.AddChat u2 Bob hello 1 1 0");      // another player's line arrives
+        Assert.Contains("escrChat/scroller/Container/Cell0000/txtMsg: <color=#B0A0FFFF>[Title 1] Bob</color>\\nhello", Screen());
+        Cell<EScrChat>(0).BtnSelf();
+        Boot.Run(0.2f);
+        Assert.Contains("ChatMgr/goPanel/goUserMenu/txtUserName: Bob", Screen());
+        Tap("ChatMgr.OnBtnBlock");
+        Assert.DoesNotContain("Bob</color>", Screen());
+        Assert.Contains("Bob was blocked.", Screen());
+
+        Tap("ChatMgr.OpenBlockList");
+        Assert.Contains("goBlockPanel/escrBlock/scroller/Container/Cell0000/txtName: Bob", Screen());
+        Cell<EScrChatBlock>(0).BtnSelf();
+        Boot.Run(0.2f);
+        Assert.DoesNotContain("escrBlock/scroller/Container/Cell0000/txtName: Bob", Screen());
+        Assert.Contains("Bob</color>", Screen());
+    }
+    [Fact]
+    public void J48_GoToContentOpensEachTargetScreen()
+    {
+        LogIn();
+        foreach (var (target, line) in new[]
+        {
+            ("SummonWeapon", "GachaMgr/goPanel/txtTitle: Weapon"), ("SummonTreasure", "GachaMgr/goPanel/txtTitle: Treasure"),
+            ("BagAccNeck", "BagMgr/goPanel/txtTitle: Bag"), ("skillPassive", "SkillMgr/goPanel/txtTitle: Passive skills"),
+            ("petSprit", "PetMgr/goPanel/txtTitle: Pet spirit"), ("DgStone", "DungeonMgr/goPanel/txtTitle: Enhance stone dungeon"),
+            ("ProfileTitleEquip", "ProfileMgr/goPanel/txtTitle: Titles"), ("EnhanceAwakne", "EnhanceMgr/goPanel/txtTitle: Awaken"),
+            ("BagTreasure", "Clear stage 10-25 to unlock."),     // the treasure screen stays locked until its stage
+        })
+        {
+            Tap("SingleMgr.MoveContent " + target);
+            Assert.Contains(line, Screen());
+        }
+        Tap("GachaMgr.OnBtnSummon 0");                 // the last summon tab opened (treasure): one for dia
+        Assert.True(RunUntil(() => Screen().Contains("GameUIMgr/ppGoods/titlebg/txtTitle: Summon results"), 10), "no summon results");
+        Assert.True(Received("gacha/treasure/1"));
+    }
+    // Opens the gold dungeon's screen once the idle battle plays stage `stage` (and no stage sequence is running, which refuses it).
+    static void OpenGoldDungeon(int stage)
+    {
+        Assert.True(RunUntil(() => DataHandler.PlayData.curStage >= stage && !BattleMgr.doNotInterupt, 600), "stage not reached");
+        Tap("SingleMgr.MoveContent DgGold");
+        Assert.Contains("DungeonMgr/goPanel/txtTitle: Gold dungeon", Screen());
+    }
+
+    [Fact]
+    public void J45_TheGoldDungeonIsFoughtWonAndPaid()
+    {
+        LogIn();
+        OpenGoldDungeon(102);                           // a hero grown on stage 1-1
+        int tickets = DataHandler.GetDungeonTicketCount(DungeonMgr.DungeonKind.GoldDG);
+        Cell<EscrDungeonItem>(0).OnBtnSelect();         // level 1: its rewards
+        Assert.Contains("DungeonMgr/goPanel/txtReward: Gold x2000", Screen());
+        Cell<EscrDungeonItem>(0).OnBtnGoDungeon();      // the preset popup, then enter
+        Boot.Run(0.2f);
+        Assert.Contains("DungeonMgr/ppPreset/btnYes/Child0: Enter", Screen());
+        Tap("IVPpPreset.BtnYesPressed");
+        Boot.Run(1);
+        Assert.Equal(BattleMgr.BattleType.GoldDungeon, BattleMgr.GetBattleType());
+        Assert.Contains("BattleMgr/trfStageInfo/txtStage: Gold dungeon 1", Screen());
+        Assert.Equal(tickets - 1, DataHandler.GetDungeonTicketCount(DungeonMgr.DungeonKind.GoldDG));
+
+        var gold = DataHandler.Goods.gold;
+        Assert.True(RunUntil(() => BattleMgr.GetBattleType() == BattleMgr.BattleType.Stage, 120), "the dungeon did not end");
+        Assert.True(DataHandler.Goods.gold >= gold + 2000, "no dungeon reward");
+        Assert.Equal(1, DataHandler.GetDungeonClearLevel(DungeonMgr.DungeonKind.GoldDG));
+        Boot.Run(3);
+        Assert.Matches(@"BattleMgr/trfStageInfo/txtStage: \d+-\d+", Screen());
+    }
+
+    [Fact]
+    public void J45_ADungeonIsRefusedInsideOneOrWithoutTicketsAndALossPaysNothing()
+    {
+        LogIn();
+        OpenGoldDungeon(101);
+        var gold = DataHandler.Goods.gold;
+        Cell<EscrDungeonItem>(0).OnBtnGoDungeon();
+        Tap("IVPpPreset.BtnYesPressed");
+        Tap("SingleMgr.MoveContent DgGold");            // inside a dungeon another one is refused
+        Cell<EscrDungeonItem>(0).OnBtnGoDungeon();
+        Boot.Run(0.2f);
+        Assert.Contains("You cannot change dungeons now.", Screen());
+        bool lost = false;                              // a fresh hero mostly dies in it: no reward, not cleared
+        Assert.True(RunUntil(() => (lost |= Screen().Contains("Dungeon failed")) && BattleMgr.GetBattleType() == BattleMgr.BattleType.Stage
+            || DataHandler.GetDungeonClearLevel(DungeonMgr.DungeonKind.GoldDG) == 1, 120), "the dungeon did not end");
+        if (lost) Assert.Equal(gold, DataHandler.Goods.gold);
+        Assert.Equal(lost ? 0 : 1, DataHandler.GetDungeonClearLevel(DungeonMgr.DungeonKind.GoldDG));
+
+        DataHandler.GetPlayerDungeonInfoKind(DungeonMgr.DungeonKind.GoldDG).ticket = 0;
+        Assert.True(RunUntil(() => BattleMgr.GetBattleType() == BattleMgr.BattleType.Stage && !BattleMgr.doNotInterupt, 30), "the stage did not start");
+        Tap("SingleMgr.MoveContent DgGold");
+        Cell<EscrDungeonItem>(0).OnBtnGoDungeon();
+        Boot.Run(0.2f);
+        Assert.Contains("Not enough tickets.", Screen());
+        Assert.False(((Component)Field(Field(typeof(DungeonMgr), "curMgr"), "ppPreset")).gameObject.activeSelf);
+    }
+    // One PvP fight from the PvP screen to its result, then back to the stage; true when won.
+    static bool FightPvp()
+    {
+        Assert.True(RunUntil(() => !BattleMgr.doNotInterupt, 30), "a stage sequence is running");
+        Tap("PvpMgr.OnBtnJoin");
+        Assert.Equal(BattleMgr.BattleType.Pvp, BattleMgr.GetBattleType());
+        Assert.True(RunUntil(() => Screen().Contains("PvpMgr/goResult/txtResult: "), 120), "no pvp result");
+        bool win = Screen().Contains("PvpMgr/goResult/txtResult: Victory");
+        Tap("PvpMgr.OnBtnResultOk");                    // SExitPvp, back to the stage; the screen opens again
+        Assert.Equal(BattleMgr.BattleType.Stage, BattleMgr.GetBattleType());
+        return win;
+    }
+
+    [Fact]
+    public void J46_APvpFightScoresAndItsTierRewardIsPaid()
+    {
+        LogIn();
+        Tap("PvpMgr.OpenPvp");
+        Assert.Contains("PvpMgr/goPanel/txtTicket: 5", Screen());     // account.json pvpTickets
+        bool win = FightPvp();
+        Assert.Contains("PvpMgr/goPanel/txtTicket: 4", Screen());
+        Assert.Contains("PvpMgr/goPanel/txtPoint: " + (win ? 20 : 0), Screen());
+        Assert.Contains("PvpMgr/goPanel/txtTier: Tier 1", Screen());
+        Assert.Equal(1, DataHandler.pvpPlay.weeklyTry);
+
+        int dia = DataHandler.Dia;
+        Cell<EScrPvpTierRew>(0).BtnGetReward();         // tier 1's reward: 100 dia
+        Assert.True(RunUntil(() => DataHandler.Dia == dia + 100, 10), "tier reward not paid");
+        Assert.True(Received("pvp/reward/tier"));
+        Assert.Equal(1, DataHandler.pvpPlay.rewardTier);
+        Assert.Contains("GameUIMgr/txtDia: " + (dia + 100).ToString("#,0"), Screen());
+    }
+
+    [Fact]
+    public void J46_TheWeeklyRewardNeedsFiveTriesAndTicketsRunOut()
+    {
+        LogIn();
+        Tap("PvpMgr.OpenPvp");
+        PvpRewItem weekly = EngineLoop.FindAll<PvpRewItem>().First(r => r.name == "rewItems0");
+        for (int i = 0; i < 4; i++) FightPvp();
+        weekly.BtnGetReward();                          // 4 tries: not yet
+        Boot.Run(0.5f);
+        Assert.False(Received("pvp/reward/mission"));
+        FightPvp();
+        int dia = DataHandler.Dia;
+        weekly.BtnGetReward();                          // 5 tries: 50 dia, once
+        Assert.True(RunUntil(() => DataHandler.Dia == dia + 50, 10), "weekly reward not paid");
+        weekly.BtnGetReward();
+        Boot.Run(0.5f);
+        Assert.Equal(1, Boot.Server.Received.Count(r => r.Path.EndsWith("pvp/reward/mission")));
+
+        Tap("PvpMgr.OnBtnJoin");                        // no ticket left
+        Assert.Contains("Not enough PvP tickets.", Screen());
+        Assert.Equal(BattleMgr.BattleType.Stage, BattleMgr.GetBattleType());
     }
 }

@@ -113,9 +113,22 @@ namespace GameServer
         /// </summary>
         public int clearStage;
         /// <summary>
+        /// The stage played at the start (area * 100 + stage), and the seconds a stage lasts.
+        /// </summary>
+        public int curStage = 101;
+        public int stageTimeout = 200;
+        /// <summary>
+        /// The active skills in the first skill preset at the start (-1: an empty slot; none: all empty).
+        /// </summary>
+        public int[] skillPreset = new int[0];
+        /// <summary>
         /// Treasures owned at the start, each [id, level, spare copies].
         /// </summary>
         public int[][] treasures = new int[0][];
+        /// <summary>
+        /// PvP tickets held at the start.
+        /// </summary>
+        public int pvpTickets;
     }
 
     /// <summary>
@@ -299,7 +312,7 @@ namespace GameServer
             // Playable by a new hero (atk 10, hp 102): the exp curve has one block per 1000 levels (DataHandler.8.cs:418-424;
             // the local 500 leaves it empty and GetPlayerExpRate divides by zero), and 3-5 waves of 50 monsters take about 2 minutes.
             s.constData.playerMaxLv = 9999;
-            s.constData.stageTimeout = 200;
+            s.constData.stageTimeout = Seed.stageTimeout;
             s.sysBox = dBox.LocalDatas();
             s.sysArea = PlayableAreas(dArea.LocalDatas());
             s.sysMonster = dMonster.LocalDatas();
@@ -461,7 +474,8 @@ namespace GameServer
             nPlayData p = new nPlayData();
             p.playUser = new cPlayData();
             p.playUser.server = server;
-            p.playUser.curStage = 101;
+            p.playUser.curStage = Seed.curStage;
+            if (Seed.skillPreset.Length > 0) p.playUser.skillPresets[0] = Seed.skillPreset;
             p.playUser.lastTime = Now();
             p.playCurrency = Currency(Seed.currency);
             p.playCostumeInfo = new cPlayCostume();
@@ -505,9 +519,10 @@ namespace GameServer
             for (int i = 0; i < p.playPass.Length && i < Seed.passProgress.Length; i++) p.playPass[i].progress = Seed.passProgress[i];
             p.playBuff = cAdBuffLevel.LocalData();
             p.playAttend = cAttend.Localdatas();
-            p.playPvp = new cPvpPlay();
+            p.playPvp = new cPvpPlay { ticket = Seed.pvpTickets };
             p.rankPvp = new dPvpRank();
             p.playRecordTotal = cTotalRecord.LocalData();
+            p.playRecordTotal.missionLv = 1;    // the first guide mission (sysQuestMission keys start at 1, as Slot.Mission)
             p.playRecordDaily = cDailyRecord.LocalData();
 
             p.playQuestDaily = cQuestDaily.LocalDatas();

@@ -64,6 +64,8 @@ namespace GameServer
                 case "pass/reward": return PassReward(state, slot, Read<nIdLvInfo>(body));
                 case "buff/up": return BuffUp(slot, Read<nAdBuffReturn>(body));
                 case "box/open": return BoxOpen(state, slot, Read<nIdCnt>(body));
+                case "pvp/reward/mission": return PvpReward(state, slot, Read<nIdCnt>(body), false);
+                case "pvp/reward/tier": return PvpReward(state, slot, Read<nIdCnt>(body), true);
 
                 // attendance, quests, missions, events
                 case "attend/info": return AttendInfo(state, slot, Read<AttendTypeRequest>(body), false);

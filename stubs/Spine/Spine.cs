@@ -197,6 +197,8 @@ namespace Spine
             Name = name;
         }
 
+        public override string ToString() { return Name; }
+
         public void SetAttachment(int slotIndex, string name, Attachment attachment)
         {
             attachments[(slotIndex, name)] = attachment;

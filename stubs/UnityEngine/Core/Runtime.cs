@@ -128,19 +128,39 @@ namespace UnityEngine
         N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122
     }
 
-    // No keyboard, mouse or touch here: the host calls the handlers a tap reaches.
+    // No keyboard, mouse or touch here: the host calls the handlers a tap reaches, and its typed
+    // input can press a key or mouse button 0 for the next frame (PressKey, PressMouse, ReleaseMouse).
     public static class Input
     {
+        static readonly Dictionary<KeyCode, int> s_KeyFrames = new Dictionary<KeyCode, int>();
+        static int s_DownFrame = -1, s_UpFrame = -1;
+        static Vector3 s_Mouse;
+
+        static Input() { EngineLoop.AfterReset += () => { s_KeyFrames.Clear(); s_DownFrame = s_UpFrame = -1; }; }
+
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount { get { return 0; } }
-        public static Vector3 mousePosition { get { return new Vector3(0f, 0f, 0f); } }
+        public static Vector3 mousePosition { get { return s_Mouse; } }
         public static Touch GetTouch(int index) { return new Touch(); }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_KeyFrames.TryGetValue(key, out int f) && f == Time.frameCount; }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return button == 0 && s_DownFrame >= 0 && Time.frameCount >= s_DownFrame && (s_UpFrame < s_DownFrame || Time.frameCount < s_UpFrame); }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_DownFrame; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_UpFrame; }
+
+        // The key is down in the next frame only.
+        public static void PressKey(KeyCode key) { s_KeyFrames[key] = Time.frameCount + 1; }
+
+        // Button 0 at a screen point: pressed in the next frame (if not already held), then held; a later call moves it.
+        public static void PressMouse(Vector3 position)
+        {
+            s_Mouse = position;
+            if (!GetMouseButton(0) && s_DownFrame <= Time.frameCount) s_DownFrame = Time.frameCount + 1;
+        }
+
+        // Button 0 released in the frame after it went down (a press and release typed together make a tap).
+        public static void ReleaseMouse() { s_UpFrame = Math.Max(Time.frameCount, s_DownFrame) + 1; }
     }
 
     public static class Resources

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Ray, RaycastHit, Physics and LayerMask (engine not available here): no physics scene, so raycasts hit nothing.
+// Stand-in for UnityEngine's Ray, RaycastHit, Physics and LayerMask (engine not available here): no physics scene: a raycast tests the live colliders' boxes.
 using System;
 
 namespace UnityEngine
@@ -36,14 +36,35 @@ namespace UnityEngine
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Raycast(ray, out hitInfo, float.PositiveInfinity);
         }
 
+        // The nearest enabled collider whose box the ray enters.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
-            return false;
+            foreach (Component c in UnityStandIn.EngineLoop.FindAll(typeof(Collider), false))
+            {
+                Collider col = (Collider)c;
+                float d = Enter(col.bounds, ray);
+                if (col.enabled && d >= 0f && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
+                    hitInfo = new RaycastHit { collider = col, distance = d, point = ray.GetPoint(d) };
+            }
+            return hitInfo.collider != null;
+        }
+
+        // Slab test: the distance along the ray to where it enters the box, or -1.
+        static float Enter(Bounds b, Ray r)
+        {
+            float near = 0f, far = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = r.origin[i], d = r.direction[i], lo = b.min[i], hi = b.max[i];
+                if (Math.Abs(d) < 1e-8f) { if (o < lo || o > hi) return -1f; continue; }
+                near = Math.Max(near, Math.Min((lo - o) / d, (hi - o) / d));
+                far = Math.Min(far, Math.Max((lo - o) / d, (hi - o) / d));
+            }
+            return near <= far ? near : -1f;
         }
     }
 

@@ -1,0 +1,226 @@
+using System;
+using System.IO;
+using System.Linq;
+using BigInteger = System.Numerics.BigInteger;
+using System.Reflection;
+using GameHost;
+using GameServer;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+// Battle jobs (J07-J14, and J06's rules) played the way the host plays them: its scene builders and loop, the server stand-in in-process, a fresh save folder.
+[Collection("Game")]
+public class Jobs09BattleTests : IDisposable
+{
+    public Jobs09BattleTests()
+    {
+        Boot.Start(new Settings { SaveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), Quiet = true });
+    }
+
+    public void Dispose()
+    {
+        Boot.Stop();
+    }
+
+    static AccountSeed Seed { get { return Boot.Server.State.Seed; } }
+
+    static bool RunUntil(Func<bool> done, float limit)
+    {
+        for (float t = 0; t < limit && !done(); t += 0.1f) Boot.Run(0.1f);
+        return done();
+    }
+
+    static string Screen()
+    {
+        return string.Join("\n", Commands.Screen());
+    }
+
+    static object Field(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(o);
+        }
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
+    static BattleMgr Battle { get { return UnityEngine.Object.FindObjectOfType<BattleMgr>(); } }
+
+    static bool FailOpen { get { return ((Canvas)Field(Battle, "canvasStageFail")).enabled; } }
+
+    // A first launch through the terms, the guest login and server 1, until GameScene plays.
+    static void LogIn()
+    {
+        Boot.Run(3);
+        Commands.Run("MainMgr.CheckAllTermsInteractive");
+        Commands.Run("MainMgr.TermsCheck");
+        Assert.True(RunUntil(() => ((GameObject)Field(UnityEngine.Object.FindObjectOfType<MainMgr>(), "objGuestLogin")).activeSelf, 30), "no login button");
+        Commands.Run("MainMgr.BtnLoginPress");
+        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
+        Commands.Run("MainMgr.SelectServerToggle 1");
+        Commands.Run("MainMgr.ConfirmServer");
+        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && (bool)typeof(SingleMgr).GetField("B_PLAY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), 60), "play did not start");
+        Boot.Run(1);
+    }
+
+    // J06's rules: a first clear pays the next stage's area gold and exp at the buff rates (as the success window shows),
+    // the levels gained give as many level points, and user/stage reports the clear; the stage change does not play the area change.
+    [Fact]
+    public void J06_AFirstClearPaysAreaGoldAndExpAtBuffRatesAndReportsTheClear()
+    {
+        LogIn();
+        BigInteger gold = DataHandler.Goods.gold;
+        int lv = DataHandler.PlayData.playerLv, points = DataHandler.Goods.point;
+        GameObject cover = ((Component)Field(Battle, "imgBattleCover")).gameObject;
+        bool covered = false;
+        Assert.True(RunUntil(() => { covered |= DataHandler.PlayData.clearStage == 101 && cover.activeSelf; return DataHandler.PlayData.curStage == 102 && DataHandler.Goods.gold != gold; }, 400), "stage 1-1 not cleared and paid");
+        TorbeLor.dArea area = DataHandler.GetArea(102);
+        BigInteger paid = area.gold * (BigInteger)BuffMgr.Instance.GetGoldDropRate() / 1000000;
+        Assert.True(BuffMgr.Instance.GetGoldDropRate() > 1000000f, "no gold buff to apply");
+        Assert.Equal(gold + paid, DataHandler.Goods.gold);
+        Assert.True(DataHandler.PlayData.playerLv > lv, "no level-up");
+        Assert.Equal(points + DataHandler.PlayData.playerLv - lv, DataHandler.Goods.point);
+        Assert.Contains("GameUIMgr/txtLvPoint: " + DataHandler.Goods.point, Screen());
+        Assert.Contains(Boot.Server.Received, r => r.Path.EndsWith("user/stage") && r.Body.Contains("\"curStage\":101") && r.Body.Contains("\"clearStage\":101") && r.Body.Contains("\"isClear\":true"));
+        GoodsItem[] window = (GoodsItem[])Field(Battle, "stageSuccessGoodsItem");
+        Assert.Equal(FormatString.BigIntString1(paid), ((TMPro.TMP_Text)Field(window[0], "txtCount")).text);
+        Assert.Equal(FormatString.BigIntString1(area.exp * (BigInteger)BuffMgr.Instance.GetExpDropRate() / 1000000), ((TMPro.TMP_Text)Field(window[1], "txtCount")).text);
+        Boot.Run(3);
+        Assert.False(covered, "a stage change within the area played the area change");
+        Assert.Contains("BattleMgr/trfStageInfo/txtStage: 1-2", Screen());
+    }
+
+    // J07: the hero dies at 10-1 → back one stage, across the area (9-50), the fail scroll opens, repeat is set; the scroll then closes.
+    [Fact]
+    public void J07_LosingStepsBackAStageAndShowsTheFailScroll()
+    {
+        Seed.clearStage = 1000;
+        Seed.curStage = 1001;
+        LogIn();
+        Assert.True(RunUntil(() => FailOpen, 120), "the fail scroll did not open");
+        Assert.Equal(950, DataHandler.PlayData.curStage);
+        Assert.True(DataHandler.PlayData.stageRepeat);
+        string screen = Screen();
+        Assert.Contains("BattleMgr/canvasStageFail/txtFailed: ", screen);
+        Assert.Contains("BattleMgr/txtRetry: Repeat", screen);
+        Assert.True(RunUntil(() => !FailOpen, 10), "the fail scroll did not close");
+        Assert.Contains("BattleMgr/trfStageInfo/txtStage: 9-50", Screen());
+        Assert.Empty(EngineLoop.LoggedExceptions);
+    }
+
+    // J07's time-out: the clock runs out → the stage is lost as by a death; 1-1 is the floor.
+    [Fact]
+    public void J07_TimeOutLosesTheStageAndStage1_1StaysPut()
+    {
+        Boot.Server.State.System.constData.stageTimeout = 8;
+        LogIn();
+        Assert.True(RunUntil(() => FailOpen, 30), "no time-out");
+        Assert.Equal(101, DataHandler.PlayData.curStage);
+        Assert.Equal(0, DataHandler.PlayData.clearStage);
+    }
+
+    // J08: repeat on → toast, saved; a clear then keeps the stage, and a clear already made sends no user/stage; off → advancing.
+    [Fact]
+    public void J08_RepeatKeepsTheStageAndIsSaved()
+    {
+        Seed.clearStage = 101;
+        LogIn();
+        Commands.Run("BattleMgr.BtnRetry");
+        Boot.Run(0.2f);
+        Assert.Contains("GameUIMgr/ppToast/txtMsg: Repeating this stage.", Screen());
+        Assert.Contains("BattleMgr/txtRetry: Repeat", Screen());
+        Assert.True(ES3.Load<TorbeLor.cPlayData>("PlayDatas1", "pd.es3").stageRepeat);
+        BigInteger gold = DataHandler.Goods.gold;
+        Assert.True(RunUntil(() => DataHandler.Goods.gold != gold, 400), "stage not cleared");
+        Assert.Equal(101, DataHandler.PlayData.curStage);
+        Assert.DoesNotContain(Boot.Server.Received, r => r.Path.EndsWith("user/stage"));
+        Commands.Run("BattleMgr.BtnRetry");
+        Boot.Run(0.2f);
+        Assert.Contains("GameUIMgr/ppToast/txtMsg: Advancing to the next stage.", Screen());
+        Assert.False(ES3.Load<TorbeLor.cPlayData>("PlayDatas1", "pd.es3").stageRepeat);
+    }
+
+    // J09: with auto off a skill waits for its button; the tap casts it (its object plays, the cooldown restarts); auto casts it unasked;
+    // a preset switch is saved and empties the buttons, and an index past the presets wraps to the first.
+    [Fact]
+    public void J09_SkillsCastByButtonAndAutoAndPresetsSwitch()
+    {
+        Seed.skillPreset = new[] { 1, -1, -1, -1 };
+        LogIn();
+        GameObject skill = ((System.Collections.Generic.Dictionary<int, IVSkill>)Field(Battle, "dicIvSkill"))[1].gameObject;
+        Commands.Run("BattleMgr.OnOffAuto");
+        Assert.False(BattleMgr.GetAuto());
+        Assert.True(RunUntil(() => !Screen().Contains("btnSkill0/txtSec"), 6), "the cooldown did not end");
+        Boot.Run(2);
+        Assert.False(skill.activeSelf, "cast without a tap");
+        Commands.Run("BattleMgr.UseButtonSkill 0");
+        Commands.Run("BattleMgr.UseButtonSkill 1");     // an empty slot: ignored
+        Assert.True(RunUntil(() => skill.activeSelf, 1), "the skill was not cast");
+        Assert.Contains("BattleMgr/trfRB/btnSkill0/txtSec: 5", Screen());
+        Assert.True(RunUntil(() => !skill.activeSelf, 2), "the skill did not end");
+        Commands.Run("BattleMgr.OnOffAuto");
+        Assert.True(RunUntil(() => skill.activeSelf, 6), "auto did not cast the skill");
+        Commands.Run("BattleMgr.ChangeSkillPreset 1");
+        Assert.Equal(1, ES3.Load<TorbeLor.cPlayData>("PlayDatas1", "pd.es3").usePreset);
+        Assert.DoesNotContain("btnSkill0/txtSec", Screen());
+        Commands.Run("BattleMgr.ChangeSkillPreset 6");
+        Assert.Equal(0, DataHandler.PlayData.usePreset);
+        Assert.Contains("BattleMgr/trfRB/btnSkill0/txtSec: ", Screen());
+        Assert.Empty(EngineLoop.LoggedExceptions);
+    }
+
+    // J10: a drag shows the pad, its stick held within 82 units of where the finger went down, and walks the hero that way each frame; lifting the finger stops it.
+    [Fact]
+    public void J10_DraggingThePadMovesTheHero()
+    {
+        LogIn();
+        Transform hero = ((Component)Field(Battle, "ivChar")).transform;
+        VirtualPad pad = UnityEngine.Object.FindObjectOfType<VirtualPad>();
+        Commands.Run("VirtualPad.OnPointerDown 500,300");
+        Commands.Run("VirtualPad.OnDrag 380,300");
+        Assert.True(((UnityEngine.UI.Image)Field(pad, "Controller")).enabled);
+        Assert.Equal(new Vector2(418, 300), ((UnityEngine.UI.Image)Field(pad, "stick")).rectTransform.anchoredPosition);
+        float x = hero.position.x;
+        Boot.Run(0.5f);
+        Assert.True(hero.position.x < x - 0.5f, "the hero did not walk left: " + x + " -> " + hero.position.x);
+        Commands.Run("VirtualPad.OnPointerUp 380,300");
+        Assert.False(((UnityEngine.UI.Image)Field(pad, "Controller")).enabled);
+        Assert.False(VirtualPad.isTouchScreen());
+    }
+
+    static GameObject Unlock(int i) { return ((GameObject[])Field(Battle, "canvasStageUnlock"))[i]; }
+
+    // J11: the gold dungeon opens at 1-1 and the enhance stone dungeon at 1-2 (the account's data): each first clear shows its popup;
+    // Close only hides it, Go hides it and opens that dungeon's screen.
+    [Fact]
+    public void J11_TheUnlockPopupClosesOrGoesToTheContent()
+    {
+        Boot.Server.State.System.sysDgGold.openStage = 101;
+        Boot.Server.State.System.sysDgReinStone.openStage = 102;
+        LogIn();
+        Assert.True(RunUntil(() => Unlock(0).activeSelf, 400), "no gold dungeon popup");
+        Assert.Contains("BattleMgr/canvasStageUnlock0/txtTitle: Gold dungeon unlocked", Screen());
+        Commands.Run("BattleMgr.ContentUnlockClose 0");
+        Assert.False(Unlock(0).activeSelf);
+        Assert.DoesNotContain("DungeonMgr/goPanel/txtTitle", Screen());
+        Assert.True(RunUntil(() => Unlock(1).activeSelf, 400), "no enhance stone dungeon popup");
+        Commands.Run("BattleMgr.ContentUnlockGoto 1");
+        Assert.False(Unlock(1).activeSelf);
+        Assert.Contains("DungeonMgr/goPanel/txtTitle: Enhance stone dungeon", Screen());
+    }
+
+    // J11's limit: a first clear past every content's opening stage shows no popup, and the checks stop for good.
+    [Fact]
+    public void J11_PastEveryOpeningStageNoPopupShows()
+    {
+        Boot.Server.State.System.constData.gearAccOpenStage = 50;
+        Boot.Server.State.System.constData.gearTreasureOpenStage = 50;
+        LogIn();
+        Assert.True(RunUntil(() => DataHandler.PlayData.curStage == 102, 400), "stage 1-1 not cleared");
+        Boot.Run(5);
+        Assert.DoesNotContain((GameObject[])Field(Battle, "canvasStageUnlock"), go => go.activeSelf);
+        Assert.True((bool)Field(Battle, "doNotUnlockCheck"));
+    }
+}
