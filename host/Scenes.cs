@@ -256,6 +256,7 @@ namespace GameHost
                 AddRow(t, string.Join("/", path, 1, path.Length - 1), r.Comp, r.Count);
             }
             SetArray(mgrs[typeof(StageMgr)], "rewardListItem", 9);    // indices 0..8 (StageMgr.cs:336-)
+            Under(mgrs[typeof(StageMgr)], "canvasUI", "escrStage", "txtRewardList", "rewardListItem");     // the list and the reward preview are on the stage screen
             SetArray(mgrs[typeof(GuardianMgr)], "slotItems", 8);      // the chosen growth materials, one slot each
             SetArray(mgrs[typeof(PvpMgr)], "rewItems", 4);             // one per weekly try reward (dPvp.LocalData missions)
             foreach (var p in Panels) Under(mgrs[p.Mgr], p.Group, p.Fields);

@@ -23,20 +23,14 @@ public class Jobs08StartTests : IDisposable
     public void Dispose() { Boot.Stop(); }
 
     // Starts the program on this test's save folder (a second call is the next launch, with a new server stand-in).
-    // The game's statics are put back as at launch by its own reset, since earlier tests ran in this process
-    // (one may have stopped with a save in flight, which would hold every later save back).
     void Launch()
     {
-        SingleMgr.Instance.ResetAll();
-        SingleMgr.Instance.FinalizeSDK();
-        typeof(SingleMgr).GetField("B_DataSaving", Flags).SetValue(null, false);
-        SvConnectManager.DataSavingCount = 0;
         Boot.Start(new Settings { SaveDir = saves, Quiet = true });
     }
 
     static AccountState Account { get { return Boot.Server.State; } }
 
-    // Runs game time until done; a short real pause per step lets a request that a pool thread has taken but not yet sent be counted (Net.WaitIdle misses it).
+    // Runs game time until done; a short real pause per step lets the sign-in continuations (thread pool) finish.
     static bool RunUntil(Func<bool> done, float limit)
     {
         for (float t = 0; t < limit && !done(); t += 0.5f)

@@ -223,4 +223,40 @@ public class Jobs09BattleTests : IDisposable
         Assert.DoesNotContain((GameObject[])Field(Battle, "canvasStageUnlock"), go => go.activeSelf);
         Assert.True((bool)Field(Battle, "doNotUnlockCheck"));
     }
+
+    static EScrStage StageCell(int i) { return (EScrStage)EngineLoop.FindAll(typeof(EScrStage), false).First(c => c.name == "Cell000" + i); }
+
+    // J12: with 1-5 cleared, the list shows stages up to 1-6 open and 1-7 locked; a cell's info previews its rewards at the buff rates;
+    // Move closes the screen and plays the chosen stage; a second move within 3 s is refused, and a stage past the highest cleared stays refused.
+    [Fact]
+    public void J12_StageSelectPreviewsAndMovesUpToTheHighestCleared()
+    {
+        Seed.clearStage = 105;
+        Seed.curStage = 106;
+        LogIn();
+        Commands.Run("StageMgr.OpenStage");
+        Boot.Run(0.5f);
+        string screen = Screen();
+        Assert.Contains("StageMgr/canvasUI/areabg/txtArea: Area 1", screen);
+        Assert.Contains("Cell0005/Unlock/txtLevel: Stage 6", screen);
+        Assert.Contains("Cell0006/Lock/UnlockCondition: ", screen);
+        StageCell(2).OnInfoSelect();
+        BigInteger gold = DataHandler.GetArea(103).gold * (BigInteger)BuffMgr.Instance.GetGoldDropRate() / 1000000;
+        Assert.Contains("StageMgr/canvasUI/rewardListItem0/txtCount: " + FormatString.BigIntString1(gold), Screen());
+        StageCell(2).OnBtnSelect();
+        Assert.Equal(103, DataHandler.PlayData.curStage);
+        Assert.DoesNotContain("StageMgr/canvasUI/", Screen());
+        Commands.Run("StageMgr.OpenStage");
+        StageCell(3).OnBtnSelect();                     // within the 3 s cooldown
+        Assert.Equal(103, DataHandler.PlayData.curStage);
+        Boot.Run(4);
+        Assert.Contains("BattleMgr/trfStageInfo/txtStage: 1-3", Screen());
+        StageCell(7).OnBtnSelect();                     // 1-8: not yet open
+        Assert.Equal(103, DataHandler.PlayData.curStage);
+        Commands.Run("StageMgr.BtnNextArea");
+        Assert.Contains("StageMgr/canvasUI/areabg/txtArea: Area 2", Screen());
+        Commands.Run("StageMgr.CloseStage");
+        Assert.DoesNotContain("StageMgr/canvasUI/", Screen());
+        Assert.Empty(EngineLoop.LoggedExceptions);
+    }
 }
