@@ -59,6 +59,7 @@ namespace GameHost
             Stop();
             FreshStatics();
             EngineLoop.Reset();
+            DG.Tweening.DOTween.KillAll();      // a sequence left playing by the last run would go on driving the game's statics
             EngineLoop.Quiet = s.Quiet;
             if (!string.IsNullOrEmpty(s.SaveDir)) SaveFolder.Path = s.SaveDir;
             string url = s.ServerUrl;
@@ -90,6 +91,8 @@ namespace GameHost
             typeof(SingleMgr).GetField("B_DataSaving", any).SetValue(null, false);
             typeof(CoverCamera).GetField("CoverCnt", any).SetValue(null, 0);
             SvConnectManager.DataSavingCount = 0;
+            typeof(BattleMgr).GetProperty("doNotInterupt").SetValue(null, false);     // a stage sequence cut short leaves the battle locked
+            CreatureBase.SetBattlePause(false);
         }
 
         public static void Stop()

@@ -29,6 +29,10 @@ namespace GameHost
                     case "wait":
                         Boot.Run(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : Boot.Step);
                         return true;
+                    case "slide":       // `slide PATH V`: drags the slider at that object path to V
+                        foreach (Component c in EngineLoop.FindAll(typeof(UnityEngine.UI.Slider), false))
+                            if (PathOf(c.transform) == parts[1]) ((UnityEngine.UI.Slider)c).value = float.Parse(parts[2], CultureInfo.InvariantCulture);
+                        return true;
                     case "screen":
                         foreach (string s in Screen()) output.WriteLine(s);
                         return true;

@@ -343,6 +343,9 @@ namespace GameHost
                 else { Child(row, "btnOn").AddComponent<ButtonIV>(); Child(row, "btnOff").AddComponent<ButtonIV>(); }
             }
             foreach (string f in new[] { "goPopupName", "goPopupLang", "goPopupCS", "groupTest" }) settingUI.Find(f).gameObject.SetActive(false);
+            // The sleep screen's wake slider, wired to its handler (SleepModeMgr.cs:188; found at :40).
+            SleepModeMgr sleep = (SleepModeMgr)mgrs[typeof(SleepModeMgr)];
+            sleep.canvasUI.transform.Find("SortingCanvas").Find("sldWaken").GetChild(0).GetComponent<Slider>().onValueChanged.AddListener(v => sleep.setSlideValue());
             // Windows that live on a closed canvas, or open by SetActive.
             Under(mgrs[typeof(AdBuffMgr)], "canvasUI", "bg", "imgAd");
             foreach (string f in new[] { "canvasAttendSevenUI", "canvasAttendTenUI" }) ((GameObject)Get(mgrs[typeof(AttendMgr)], f)).SetActive(false);

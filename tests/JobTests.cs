@@ -50,8 +50,7 @@ public class JobTests : IDisposable
     // A first launch: accept the terms, tap the guest login, pick server 1 from the list, then wait for GameScene to start play.
     static void LogIn()
     {
-        Boot.Run(3);
-        Assert.Contains("MainMgr/objTerms/txtTermsTitle: ", Screen());
+        Assert.True(RunUntil(() => Screen().Contains("MainMgr/objTerms/txtTermsTitle: "), 10), "no terms");
         Commands.Run("MainMgr.CheckAllTermsInteractive");
         Commands.Run("MainMgr.TermsCheck");
         Boot.Run(2);

@@ -199,6 +199,7 @@ public class Jobs09BattleTests : IDisposable
     {
         Boot.Server.State.System.sysDgGold.openStage = 101;
         Boot.Server.State.System.sysDgReinStone.openStage = 102;
+        Boot.Server.State.System.sysArea[0].wave = Boot.Server.State.System.sysArea[1].wave = 1;    // short stages, so a fresh hero clears both
         LogIn();
         Assert.True(RunUntil(() => Unlock(0).activeSelf, 400), "no gold dungeon popup");
         Assert.Contains("BattleMgr/canvasStageUnlock0/txtTitle: Gold dungeon unlocked", Screen());
@@ -234,6 +235,7 @@ public class Jobs09BattleTests : IDisposable
         Seed.clearStage = 105;
         Seed.curStage = 106;
         LogIn();
+        Assert.True(RunUntil(() => !BattleMgr.doNotInterupt, 10), "the stage did not start");
         Commands.Run("StageMgr.OpenStage");
         Boot.Run(0.5f);
         string screen = Screen();
@@ -258,5 +260,60 @@ public class Jobs09BattleTests : IDisposable
         Commands.Run("StageMgr.CloseStage");
         Assert.DoesNotContain("StageMgr/canvasUI/", Screen());
         Assert.Empty(EngineLoop.LoggedExceptions);
+    }
+
+    // J13: each zoom tap steps the camera through its three sizes and back, saved; each music tap plays and titles the next track, saved, and after the last track comes the first.
+    [Fact]
+    public void J13_ZoomAndMusicStepRoundAndAreSaved()
+    {
+        LogIn();
+        Camera cam = (Camera)Field(UnityEngine.Object.FindObjectOfType<IVCameraController>(), "cameraControl");
+        int zoom = IVCameraController.SGetZoom();
+        float size = cam.orthographicSize;
+        Assert.Equal((zoom + 1) % 3, IVCameraController.SChangeZoom());
+        Assert.Equal((zoom + 1) % 3, ES3.Load<int>("zoom"));
+        Assert.NotEqual(size, cam.orthographicSize);
+        IVCameraController.SChangeZoom();
+        Assert.Equal(zoom, IVCameraController.SChangeZoom());
+        Assert.Equal(size, cam.orthographicSize);
+        int first = -1, bgm;
+        for (int i = 0; i < 9; i++)
+        {
+            Assert.True(SoundMgr.SChangeBgm());
+            Boot.Run(0.2f);
+            bgm = ES3.Load<int>("bgm");
+            if (i == 0) first = bgm;
+            Assert.Contains("GameUIMgr/txtBgm: Track " + bgm, Screen());
+            Assert.Equal("ac" + DataHandler.GetBgmPath(bgm), ((AudioSource)Field(UnityEngine.Object.FindObjectOfType<SoundMgr>(), "asPlayer")).clip.name);
+            if (bgm == 1) break;
+        }
+        Assert.Equal(1, ES3.Load<int>("bgm"));
+        Assert.True(first > 1);
+    }
+
+    // J14: 300 s without a touch → sleep mode (its screen, sound off); a slide released short of the end snaps back and sleeps on;
+    // a slide to the end with the finger down wakes it (screen closed, sound back); with auto sleep off it never sleeps.
+    [Fact]
+    public void J14_SleepModeAfterIdleAndTheWakeSlider()
+    {
+        LogIn();
+        Assert.True(RunUntil(SleepModeMgr.GetIsSleep, 320), "no sleep after 300 s idle");
+        Assert.Contains("SleepModeMgr/canvasUI/SortingCanvas/txtSlide: Slide to wake", Screen());
+        Assert.False(SoundMgr.EfcOn);
+        const string slider = "SleepModeMgr/canvasUI/SortingCanvas/sldWaken/Child0";
+        Commands.Run("SleepModeMgr.OnPointerDown");
+        Commands.Run("slide " + slider + " 0.6");
+        Commands.Run("SleepModeMgr.OnPointerUp");
+        Boot.Run(2);
+        Assert.True(SleepModeMgr.GetIsSleep());
+        Commands.Run("SleepModeMgr.OnPointerDown");
+        Commands.Run("slide " + slider + " 1");
+        Commands.Run("SleepModeMgr.OnPointerUp");
+        Assert.True(RunUntil(() => !SleepModeMgr.curMgr.canvasUI.enabled, 3), "did not wake");
+        Assert.False(SleepModeMgr.GetIsSleep());
+        Assert.True(SoundMgr.EfcOn);
+        SleepModeMgr.SSetAutoSleep(false);
+        Boot.Run(320);
+        Assert.False(SleepModeMgr.GetIsSleep());
     }
 }

@@ -60,7 +60,7 @@ public class Jobs13GrowthTests : IDisposable
     // Terms, guest login, server 1, then wait for play in GameScene (as JobTests.LogIn).
     static void LogIn()
     {
-        Boot.Run(3);
+        Assert.True(RunUntil(() => Screen().Contains("MainMgr/objTerms/txtTermsTitle: "), 10), "no terms");
         Commands.Run("MainMgr.CheckAllTermsInteractive");
         Commands.Run("MainMgr.TermsCheck");
         Boot.Run(2);
