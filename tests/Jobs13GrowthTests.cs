@@ -347,15 +347,18 @@ public class Jobs13GrowthTests : IDisposable
         MaskMgr mgr = OpenRelic(1000);
         Assert.True(((UnityEngine.Canvas)Get(mgr, "canvasUI")).enabled);
         Assert.Contains("MaskMgr/canvasUI/btnEnhance/txtPrice: 15", Screen());
-        Assert.Equal(20000L, Get(BuffMgr.Instance, "RelicAtkBase"));     // parts 1 and 5 add attack: 1% each at Lv.1
+        Assert.Equal(60000L, Get(BuffMgr.Instance, "RelicAtkBase"));     // three relics, parts 1 and 5 add attack: 1% each at Lv.1
         for (int i = 1; i <= 5; i++) Enhance(mgr, i);     // four assist parts, then the ancient one (100% below Lv.10)
         TorbeLor.cPlayRelic relic = DataHandler.GetPlayRelic(1);
         Assert.Equal(new[] { 2, 2, 2, 2, 2, 1 }, new[] { relic.assistLv1, relic.assistLv2, relic.assistLv3, relic.assistLv4, relic.ancientLv, relic.nextRelic });
         Assert.Equal(1000 - 5 * 15, DataHandler.Goods.condMight);
         Assert.Equal(DataHandler.Goods.condMight, Account.Play.playCurrency.condMight);
-        Assert.Equal(24000L, Get(BuffMgr.Instance, "RelicAtkBase"));     // +0.2% each at Lv.2
+        Assert.Equal(64000L, Get(BuffMgr.Instance, "RelicAtkBase"));     // +0.2% each at Lv.2 on the first relic
         Assert.Contains("MaskMgr/canvasUI/EffectLv/Image4/txtPartLv: Lv. 2", Screen());
         Assert.Contains("MaskMgr/canvasUI/btnEnhance/txtPrice: 20", Screen());
+        mgr.OpenTabMask(2);     // the third relic's tab: its own parts and levels
+        Assert.Contains("MaskMgr/canvasUI/EffectLv/Image0/txtPartName: " + LocalizationText.GetText("mask_part_10"), Screen());
+        Assert.Contains("MaskMgr/canvasUI/EffectLv/Image0/txtPartLv: Lv. 1", Screen());
         mgr.MaskWindowOff();
         Assert.False(((UnityEngine.Canvas)Get(mgr, "canvasUI")).enabled);
         Assert.DoesNotContain("MaskMgr/canvasUI/", Screen());

@@ -23,15 +23,19 @@ namespace TorbeLor
         /// </summary>
         public static cPlayRelic[] LocalDatas()
         {
-            cPlayRelic ret = new cPlayRelic();
-            ret.relicType = 1;
-            ret.assistLv1 = 1;
-            ret.assistLv2 = 1;
-            ret.assistLv3 = 1;
-            ret.assistLv4 = 1;
-            ret.ancientLv = 1;
-            ret.nextRelic = 1;
-            return new cPlayRelic[] { ret };
+            cPlayRelic[] ret = new cPlayRelic[3];
+            for (int i = 0; i < ret.Length; i++)
+            {
+                ret[i] = new cPlayRelic();
+                ret[i].relicType = i + 1;
+                ret[i].assistLv1 = 1;
+                ret[i].assistLv2 = 1;
+                ret[i].assistLv3 = 1;
+                ret[i].assistLv4 = 1;
+                ret[i].ancientLv = 1;
+                ret[i].nextRelic = 1;
+            }
+            return ret;
         }
     }
 }

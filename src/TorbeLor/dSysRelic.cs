@@ -26,12 +26,12 @@ namespace TorbeLor
         public static dSysRelic[] LocalDatas()
         {
             eEffectType[] types = { eEffectType.AtkBase, eEffectType.HpBase, eEffectType.CrtDam, eEffectType.GoldDropRate, eEffectType.AtkBase };
-            dSysRelic[] ret = new dSysRelic[types.Length];
+            dSysRelic[] ret = new dSysRelic[types.Length * 3];     // relic types 1..3, one per tab, five parts each
             for (int i = 0; i < ret.Length; i++)
             {
                 ret[i] = new dSysRelic();
-                ret[i].relicType = 1;
-                ret[i].abilityType = (int)types[i];
+                ret[i].relicType = i / types.Length + 1;
+                ret[i].abilityType = (int)types[i % types.Length];
                 ret[i].abilityValue = 10000;
                 ret[i].abilityValueInc = 2000;
                 ret[i].maxLv = 50;
