@@ -269,28 +269,13 @@ public class BagMgr : MonoBehaviour
 		if (reroll.bAuto) { StopAutoReroll(); return; }
 		if (!reroll.HasSelected() || GetSelectedGear() == null) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
 		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(CAutoReroll());
+		coAutoReroll = StartCoroutine(reroll.Auto(() => GetSelectedGear()?.extraEffects, () => GetChangable(GetSelectedGear()), RerollOnce));
 	}
 
 	private void StopAutoReroll()
 	{
 		reroll.bAuto = false;
 		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
-	}
-
-	private IEnumerator CAutoReroll()
-	{
-		while (reroll.bAuto)
-		{
-			TorbeLor.dGear gear = GetSelectedGear();
-			if (gear == null) break;
-			bool[] changable = GetChangable(gear);
-			if (!RerollOnce()) break;
-			if (reroll.IsHit(gear.extraEffects, changable)) break;
-			yield return YieldInstructionCache.WaitForSeconds(0.2f);
-		}
-		reroll.bAuto = false;
 		coAutoReroll = null;
 	}
 

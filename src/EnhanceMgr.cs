@@ -433,27 +433,13 @@ public class EnhanceMgr : MonoBehaviour
 		if (reroll.bAuto) { StopAutoReroll(); return; }
 		if (!reroll.HasSelected()) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
 		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(CAutoReroll());
+		coAutoReroll = StartCoroutine(reroll.Auto(() => DataHandler.AwakenSlot.extras[DataHandler.AwakenSlot.usePreset], GetChangable, RerollOnce));
 	}
 
 	private void StopAutoReroll()
 	{
 		reroll.bAuto = false;
 		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
-	}
-
-	private IEnumerator CAutoReroll()
-	{
-		while (reroll.bAuto)
-		{
-			bool[] changable = GetChangable();
-			if (!RerollOnce()) break;
-			cAwakenData slot = DataHandler.AwakenSlot;
-			if (reroll.IsHit(slot.extras[slot.usePreset], changable)) break;
-			yield return YieldInstructionCache.WaitForSeconds(0.2f);
-		}
-		reroll.bAuto = false;
 		coAutoReroll = null;
 	}
 

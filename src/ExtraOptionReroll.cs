@@ -1,4 +1,5 @@
 // Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, cost and the roll itself.
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -112,5 +113,22 @@ public class ExtraOptionReroll
 			if (iindex >= 0 && setSelected.Contains(iindex)) return true;
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// The auto reroll every screen runs: one reroll every 0.2 s until a wanted option rolls on a
+	/// changed line, the reroll can't be paid or the item is gone (extras gives null).
+	/// </summary>
+	public IEnumerator Auto(System.Func<int[]> extras, System.Func<bool[]> changable, System.Func<bool> rerollOnce)
+	{
+		while (bAuto)
+		{
+			if (extras() == null) break;
+			bool[] bchangable = changable();
+			if (!rerollOnce()) break;
+			if (IsHit(extras(), bchangable)) break;
+			yield return YieldInstructionCache.WaitForSeconds(0.2f);
+		}
+		bAuto = false;
 	}
 }

@@ -302,28 +302,13 @@ public class GuardianMgr : MonoBehaviour
 		if (reroll.bAuto) { StopAutoReroll(); return; }
 		if (!reroll.HasSelected()) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
 		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(CAutoReroll());
+		coAutoReroll = StartCoroutine(reroll.Auto(() => DataHandler.GetPlayGuardian(iGuardianId)?.extras, () => GetChangable(DataHandler.GetPlayGuardian(iGuardianId)), RerollOnce));
 	}
 
 	private void StopAutoReroll()
 	{
 		reroll.bAuto = false;
 		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
-	}
-
-	private IEnumerator CAutoReroll()
-	{
-		while (reroll.bAuto)
-		{
-			TorbeLor.cPlayGuardian play = DataHandler.GetPlayGuardian(iGuardianId);
-			if (play == null || play.extras == null) break;
-			bool[] changable = GetChangable(play);
-			if (!RerollOnce()) break;
-			if (reroll.IsHit(play.extras, changable)) break;
-			yield return YieldInstructionCache.WaitForSeconds(0.2f);
-		}
-		reroll.bAuto = false;
 		coAutoReroll = null;
 	}
 

@@ -284,28 +284,13 @@ public class PetMgr : MonoBehaviour
 		if (reroll.bAuto) { StopAutoReroll(); return; }
 		if (!reroll.HasSelected() || GetSelectedPet() == null) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
 		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(CAutoReroll());
+		coAutoReroll = StartCoroutine(reroll.Auto(() => GetSelectedPet()?.extraEffects, () => GetChangable(GetSelectedPet()), RerollOnce));
 	}
 
 	private void StopAutoReroll()
 	{
 		reroll.bAuto = false;
 		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
-	}
-
-	private IEnumerator CAutoReroll()
-	{
-		while (reroll.bAuto)
-		{
-			TorbeLor.dPet pet = GetSelectedPet();
-			if (pet == null) break;
-			bool[] changable = GetChangable(pet);
-			if (!RerollOnce()) break;
-			if (reroll.IsHit(pet.extraEffects, changable)) break;
-			yield return YieldInstructionCache.WaitForSeconds(0.2f);
-		}
-		reroll.bAuto = false;
 		coAutoReroll = null;
 	}
 
