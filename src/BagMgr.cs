@@ -23,7 +23,6 @@ public class BagMgr : MonoBehaviour
 
 	private List<int> listConsume = new List<int>();
 	private ExtraOptionReroll reroll = new ExtraOptionReroll();
-	private Coroutine coAutoReroll = null;
 
 	private int iTreasureKey = -1;
 	private int iTreasureLevel = 0;
@@ -94,7 +93,7 @@ public class BagMgr : MonoBehaviour
 	public void CloseBag()
 	{
 		if (!IsOpen()) return;
-		StopAutoReroll();
+		reroll.StopAuto(this);
 		goPanel.SetActive(false);
 		SoundMgr.PlaySfx(SoundName.BtnPress);
 	}
@@ -266,17 +265,9 @@ public class BagMgr : MonoBehaviour
 
 	public void OnBtnEfcAddAuto()
 	{
-		if (reroll.bAuto) { StopAutoReroll(); return; }
+		if (reroll.bAuto) { reroll.StopAuto(this); return; }
 		if (!reroll.HasSelected() || GetSelectedGear() == null) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
-		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(reroll.Auto(() => GetSelectedGear()?.extraEffects, () => GetChangable(GetSelectedGear()), RerollOnce));
-	}
-
-	private void StopAutoReroll()
-	{
-		reroll.bAuto = false;
-		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
+		reroll.StartAuto(this, () => GetSelectedGear()?.extraEffects, () => GetChangable(GetSelectedGear()), RerollOnce);
 	}
 
 	public static bool GetEfcAddAuto()	{ return curMgr != null && curMgr.reroll.bAuto; }

@@ -23,7 +23,6 @@ public class EnhanceMgr : MonoBehaviour
 	private TorbeLor.nIdEnhance pointPending = null;
 
 	private ExtraOptionReroll reroll = new ExtraOptionReroll();
-	private Coroutine coAutoReroll = null;
 
 	[SerializeField] private GameObject goPanel;
 	[SerializeField] private GameObject goBadge;
@@ -430,17 +429,9 @@ public class EnhanceMgr : MonoBehaviour
 	/// </summary>
 	public void OnBtnAutoReroll()
 	{
-		if (reroll.bAuto) { StopAutoReroll(); return; }
+		if (reroll.bAuto) { reroll.StopAuto(this); return; }
 		if (!reroll.HasSelected()) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
-		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(reroll.Auto(() => DataHandler.AwakenSlot.extras[DataHandler.AwakenSlot.usePreset], GetChangable, RerollOnce));
-	}
-
-	private void StopAutoReroll()
-	{
-		reroll.bAuto = false;
-		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
+		reroll.StartAuto(this, () => DataHandler.AwakenSlot.extras[DataHandler.AwakenSlot.usePreset], GetChangable, RerollOnce);
 	}
 
 	public static void SetAutoRareity(TorbeLor.eRarity rarity)	{ if (curMgr != null) curMgr.reroll.iStopRarity = (int)rarity; }

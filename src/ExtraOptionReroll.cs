@@ -12,6 +12,7 @@ public class ExtraOptionReroll
 	private HashSet<int> setSelected = new HashSet<int>();
 
 	public bool bAuto = false;
+	private Coroutine coAuto = null;
 	// Lowest rarity (1..7) that stops an auto reroll when a wanted option rolls.
 	public int iStopRarity = 1;
 
@@ -119,7 +120,7 @@ public class ExtraOptionReroll
 	/// The auto reroll every screen runs: one reroll every 0.2 s until a wanted option rolls on a
 	/// changed line, the reroll can't be paid or the item is gone (extras gives null).
 	/// </summary>
-	public IEnumerator Auto(System.Func<int[]> extras, System.Func<bool[]> changable, System.Func<bool> rerollOnce)
+	private IEnumerator Auto(System.Func<int[]> extras, System.Func<bool[]> changable, System.Func<bool> rerollOnce)
 	{
 		while (bAuto)
 		{
@@ -130,5 +131,21 @@ public class ExtraOptionReroll
 			yield return YieldInstructionCache.WaitForSeconds(0.2f);
 		}
 		bAuto = false;
+	}
+
+	/// <summary>
+	/// Starts the auto reroll as a coroutine of the screen that shows it.
+	/// </summary>
+	public void StartAuto(MonoBehaviour owner, System.Func<int[]> extras, System.Func<bool[]> changable, System.Func<bool> rerollOnce)
+	{
+		bAuto = true;
+		coAuto = owner.StartCoroutine(Auto(extras, changable, rerollOnce));
+	}
+
+	public void StopAuto(MonoBehaviour owner)
+	{
+		bAuto = false;
+		if (coAuto != null) owner.StopCoroutine(coAuto);
+		coAuto = null;
 	}
 }

@@ -22,7 +22,6 @@ public class GuardianMgr : MonoBehaviour
 	private List<int> listMatIds = new List<int>();
 
 	private ExtraOptionReroll reroll = new ExtraOptionReroll();
-	private Coroutine coAutoReroll = null;
 
 	[SerializeField] private GameObject goPanel;
 	[SerializeField] private GameObject goAwakenPanel;
@@ -94,7 +93,7 @@ public class GuardianMgr : MonoBehaviour
 	public void CloseGuardian()
 	{
 		if (!IsOpen()) return;
-		StopAutoReroll();
+		reroll.StopAuto(this);
 		ClearMaterials();
 		CloseAwaken();
 		goPanel.SetActive(false);
@@ -235,7 +234,7 @@ public class GuardianMgr : MonoBehaviour
 
 	public void CloseAwaken()
 	{
-		StopAutoReroll();
+		reroll.StopAuto(this);
 		bOpenAwaken = false;
 		if (goAwakenPanel != null) goAwakenPanel.SetActive(false);
 	}
@@ -299,17 +298,9 @@ public class GuardianMgr : MonoBehaviour
 
 	public void OnBtnEfcAddAuto()
 	{
-		if (reroll.bAuto) { StopAutoReroll(); return; }
+		if (reroll.bAuto) { reroll.StopAuto(this); return; }
 		if (!reroll.HasSelected()) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
-		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(reroll.Auto(() => DataHandler.GetPlayGuardian(iGuardianId)?.extras, () => GetChangable(DataHandler.GetPlayGuardian(iGuardianId)), RerollOnce));
-	}
-
-	private void StopAutoReroll()
-	{
-		reroll.bAuto = false;
-		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
+		reroll.StartAuto(this, () => DataHandler.GetPlayGuardian(iGuardianId)?.extras, () => GetChangable(DataHandler.GetPlayGuardian(iGuardianId)), RerollOnce);
 	}
 
 	public static eEffectType SGetEfcAddAutoType(int index)	{ return curMgr != null ? curMgr.reroll.GetEffectType(index) : eEffectType.None; }

@@ -16,7 +16,6 @@ public class PetMgr : MonoBehaviour
 	private bool bUnlock = false;
 
 	private ExtraOptionReroll reroll = new ExtraOptionReroll();
-	private Coroutine coAutoReroll = null;
 
 	[SerializeField] private GameObject goPanel;
 	[SerializeField] private GameObject goBadge;
@@ -84,7 +83,7 @@ public class PetMgr : MonoBehaviour
 	public void ClosePet()
 	{
 		if (!IsOpen()) return;
-		StopAutoReroll();
+		reroll.StopAuto(this);
 		goPanel.SetActive(false);
 		SoundMgr.PlaySfx(SoundName.BtnPress);
 	}
@@ -281,17 +280,9 @@ public class PetMgr : MonoBehaviour
 
 	public void OnBtnEfcAddAuto()
 	{
-		if (reroll.bAuto) { StopAutoReroll(); return; }
+		if (reroll.bAuto) { reroll.StopAuto(this); return; }
 		if (!reroll.HasSelected() || GetSelectedPet() == null) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_option"), 2f, 1); return; }
-		reroll.bAuto = true;
-		coAutoReroll = StartCoroutine(reroll.Auto(() => GetSelectedPet()?.extraEffects, () => GetChangable(GetSelectedPet()), RerollOnce));
-	}
-
-	private void StopAutoReroll()
-	{
-		reroll.bAuto = false;
-		if (coAutoReroll != null) StopCoroutine(coAutoReroll);
-		coAutoReroll = null;
+		reroll.StartAuto(this, () => GetSelectedPet()?.extraEffects, () => GetChangable(GetSelectedPet()), RerollOnce);
 	}
 
 	public static bool GetEfcAddAuto()	{ return curMgr != null && curMgr.reroll.bAuto; }
