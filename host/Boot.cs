@@ -1,9 +1,7 @@
 // The host's settings and start: server address, save folder and account token, then the start scene (what the engine does on launch).
 using System;
-using System.Net.Http;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
