@@ -91,6 +91,7 @@ namespace GameHost
             SvConnectManager.DataSavingCount = 0;
             typeof(BattleMgr).GetProperty("doNotInterupt").SetValue(null, false);     // a stage sequence cut short leaves the battle locked
             CreatureBase.SetBattlePause(false);
+            BuffMgr.Instance = null;        // BuffMgr.Init keeps an instance it finds, with the last run's costume and hot-time values
         }
 
         public static void Stop()

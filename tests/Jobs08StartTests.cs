@@ -75,7 +75,7 @@ public class Jobs08StartTests : IDisposable
         Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
     }
 
-    // The sign-in stand-in's task is done at once, but the game's ContinueWith runs on the thread pool, outside the frames: waits for it in real time.
+    // The sign-in stand-in answers after a moment and the game's ContinueWith runs on the thread pool, outside the frames: waits for it in real time.
     static void AwaitSignIn(Func<bool> done)
     {
         Assert.True(System.Threading.SpinWait.SpinUntil(done, 5000), "the sign-in continuation did not run");

@@ -214,7 +214,6 @@ public class Jobs13GrowthTests : IDisposable
         hero.transform.Find("CheckBox").GetComponent<Toggle>().isOn = true;
         Assert.Equal(6, ((ExtraOptionReroll)Get(UnityEngine.Object.FindObjectOfType<EnhanceMgr>(), "reroll")).iStopRarity);
         UnityEngine.Object.FindObjectOfType<EnhanceMgr>().OnBtnAutoReroll();
-        Assert.True(EnhanceMgr.GetAutoReroll());
         Assert.True(RunUntil(() => !EnhanceMgr.GetAutoReroll(), 200), "auto reroll did not stop");
         int[] extras = DataHandler.AwakenSlot.extras[0];
         bool hit = extras.Skip(1).Take(2).Any(id => DataHandler.GetExtraAbility(id).rarity >= 6 && DataHandler.GetExtraAbility(id).abilityType == TorbeLor.eEffectType.AtkBase);

@@ -47,6 +47,7 @@ namespace GameServer
         private HttpListener listener;
         private Thread thread;
         private readonly List<ReceivedRequest> received = new List<ReceivedRequest>();
+        private ReceivedRequest current;
         private readonly object lockState = new object();
         private readonly string assetsDir;
 
@@ -120,7 +121,7 @@ namespace GameServer
             {
                 using (StreamReader sr = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = sr.ReadToEnd();
             }
-            lock (received) received.Add(new ReceivedRequest { Method = ctx.Request.HttpMethod, Path = path, Body = body });
+            current = new ReceivedRequest { Method = ctx.Request.HttpMethod, Path = path, Body = body };
 
             if (path.StartsWith("/cdn/"))
             {
@@ -175,7 +176,7 @@ namespace GameServer
             WriteError(ctx, ResCode.NO_FILE, "no such file: " + file);
         }
 
-        private static void WriteError(HttpListenerContext ctx, int status, string message)
+        private void WriteError(HttpListenerContext ctx, int status, string message)
         {
             Console.Error.WriteLine("GameServer: " + status + " " + ctx.Request.Url.AbsolutePath + ": " + message);
             SvError err = new SvError(eErrorCode.HTTP_ERROR);
@@ -184,8 +185,10 @@ namespace GameServer
             Write(ctx, status, "application/json", AsteriskCode.EncodeJson(err));
         }
 
-        private static void Write(HttpListenerContext ctx, int status, string type, byte[] data)
+        // Records the request just before its answer goes out: whoever sees it also sees what it changed in State.
+        private void Write(HttpListenerContext ctx, int status, string type, byte[] data)
         {
+            lock (received) received.Add(current);
             ctx.Response.StatusCode = status;
             ctx.Response.ContentType = type;
             ctx.Response.ContentLength64 = data.Length;

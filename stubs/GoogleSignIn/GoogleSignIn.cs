@@ -1,4 +1,4 @@
-// Stand-in for the Google Sign-In plugin (not available here): sign-in completes at once with a made-up user, or fails once when a test or the host asks for it.
+// Stand-in for the Google Sign-In plugin (not available here): sign-in completes after a moment with a made-up user, or fails once when a test or the host asks for it.
 using System;
 using System.Threading.Tasks;
 
@@ -58,16 +58,13 @@ namespace Google
         // Set only by tests or the host: the next SignIn or SignInSilently fails with this status, then the switch resets.
         public static GoogleSignInStatusCode? NextSignInFails { get; set; }
 
+        // The account picker answers after a moment, as a player's tap does: the Firebase check the game starts in the same call ends first.
         public Task<GoogleSignInUser> SignIn()
         {
-            if (NextSignInFails.HasValue)
-            {
-                GoogleSignInStatusCode status = NextSignInFails.Value;
-                NextSignInFails = null;
-                return Task.FromException<GoogleSignInUser>(new SignInException(status));
-            }
+            GoogleSignInStatusCode? fails = NextSignInFails;
+            NextSignInFails = null;
             bool idToken = Configuration == null || Configuration.RequestIdToken;
-            return Task.FromResult(new GoogleSignInUser
+            return Task.Delay(200).ContinueWith(_ => fails.HasValue ? throw new SignInException(fails.Value) : new GoogleSignInUser
             {
                 UserId = "100000000000000000001",
                 DisplayName = "Player",
