@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameHost;
 using GameServer;
 using Google;
@@ -12,55 +10,13 @@ using UnityStandIn;
 using Xunit;
 
 // The start scene's jobs (terms, server choice, Google sign-in, version gate) and the game-wide pause and quit paths, played through the host.
-[Collection("Game")]
-public class Jobs08StartTests : IDisposable
+public class Jobs08StartTests : GameTest
 {
-    const BindingFlags Flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-    readonly string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-    public Jobs08StartTests() { Launch(); }
-
-    public void Dispose() { Boot.Stop(); }
-
-    // Starts the program on this test's save folder (a second call is the next launch, with a new server stand-in).
-    void Launch()
-    {
-        Boot.Start(new Settings { SaveDir = saves, Quiet = true });
-    }
-
     static AccountState Account { get { return Boot.Server.State; } }
-
-    // Runs game time until done; a short real pause per step lets the sign-in continuations (thread pool) finish.
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.5f)
-        {
-            Boot.Run(0.5f);
-            System.Threading.Thread.Sleep(2);
-        }
-        return done();
-    }
-
-    static string Screen() { return string.Join("\n", Commands.Screen()); }
-
-    static int Count(string path) { return Boot.Server.Received.Count(r => r.Path.EndsWith(path)); }
-
-    static object Get(object target, string name)
-    {
-        Type t = target as Type ?? target.GetType();
-        for (; t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, Flags | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(target is Type ? null : target);
-        }
-        throw new MissingFieldException(name);
-    }
 
     static MainMgr Main { get { return UnityEngine.Object.FindObjectOfType<MainMgr>(); } }
 
     static Toggle[] Terms { get { return (Toggle[])Get(Main, "toggleTermsCheck"); } }
-
-    static bool Playing() { return EngineLoop.ActiveScene == "GameScene" && (bool)Get(typeof(SingleMgr), "B_PLAY"); }
 
     static bool Active(string field) { return ((GameObject)Get(Main, field)).activeSelf; }
 

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using BigInteger = System.Numerics.BigInteger;
-using System.Reflection;
 using GameHost;
 using GameServer;
 using UnityEngine;
@@ -10,60 +8,15 @@ using UnityStandIn;
 using Xunit;
 
 // Battle jobs (J07-J14, and J06's rules) played the way the host plays them: its scene builders and loop, the server stand-in in-process, a fresh save folder.
-[Collection("Game")]
-public class Jobs09BattleTests : IDisposable
+public class Jobs09BattleTests : GameTest
 {
-    public Jobs09BattleTests()
-    {
-        Boot.Start(new Settings { SaveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), Quiet = true });
-    }
-
-    public void Dispose()
-    {
-        Boot.Stop();
-    }
+    public Jobs09BattleTests() { Step = 0.1f; }
 
     static AccountSeed Seed { get { return Boot.Server.State.Seed; } }
 
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.1f) Boot.Run(0.1f);
-        return done();
-    }
-
-    static string Screen()
-    {
-        return string.Join("\n", Commands.Screen());
-    }
-
-    static object Field(object o, string name)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(o);
-        }
-        throw new MissingFieldException(o.GetType().Name, name);
-    }
-
     static BattleMgr Battle { get { return UnityEngine.Object.FindObjectOfType<BattleMgr>(); } }
 
-    static bool FailOpen { get { return ((Canvas)Field(Battle, "canvasStageFail")).enabled; } }
-
-    // A first launch through the terms, the guest login and server 1, until GameScene plays.
-    static void LogIn()
-    {
-        Boot.Run(3);
-        Commands.Run("MainMgr.CheckAllTermsInteractive");
-        Commands.Run("MainMgr.TermsCheck");
-        Assert.True(RunUntil(() => ((GameObject)Field(UnityEngine.Object.FindObjectOfType<MainMgr>(), "objGuestLogin")).activeSelf, 30), "no login button");
-        Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
-        Commands.Run("MainMgr.SelectServerToggle 1");
-        Commands.Run("MainMgr.ConfirmServer");
-        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && (bool)typeof(SingleMgr).GetField("B_PLAY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), 60), "play did not start");
-        Boot.Run(1);
-    }
+    static bool FailOpen { get { return ((Canvas)Get(Battle, "canvasStageFail")).enabled; } }
 
     // J06's rules: a first clear pays the next stage's area gold and exp at the buff rates (as the success window shows),
     // the levels gained give as many level points, and user/stage reports the clear; the stage change does not play the area change.
@@ -73,7 +26,7 @@ public class Jobs09BattleTests : IDisposable
         LogIn();
         BigInteger gold = DataHandler.Goods.gold;
         int lv = DataHandler.PlayData.playerLv, points = DataHandler.Goods.point;
-        GameObject cover = ((Component)Field(Battle, "imgBattleCover")).gameObject;
+        GameObject cover = ((Component)Get(Battle, "imgBattleCover")).gameObject;
         bool covered = false;
         Assert.True(RunUntil(() => { covered |= DataHandler.PlayData.clearStage == 101 && cover.activeSelf; return DataHandler.PlayData.curStage == 102 && DataHandler.Goods.gold != gold; }, 400), "stage 1-1 not cleared and paid");
         TorbeLor.dArea area = DataHandler.GetArea(102);
@@ -84,9 +37,9 @@ public class Jobs09BattleTests : IDisposable
         Assert.Equal(points + DataHandler.PlayData.playerLv - lv, DataHandler.Goods.point);
         Assert.Contains("GameUIMgr/txtLvPoint: " + DataHandler.Goods.point, Screen());
         Assert.Contains(Boot.Server.Received, r => r.Path.EndsWith("user/stage") && r.Body.Contains("\"curStage\":101") && r.Body.Contains("\"clearStage\":101") && r.Body.Contains("\"isClear\":true"));
-        GoodsItem[] window = (GoodsItem[])Field(Battle, "stageSuccessGoodsItem");
-        Assert.Equal(FormatString.BigIntString1(paid), ((TMPro.TMP_Text)Field(window[0], "txtCount")).text);
-        Assert.Equal(FormatString.BigIntString1(area.exp * (BigInteger)BuffMgr.Instance.GetExpDropRate() / 1000000), ((TMPro.TMP_Text)Field(window[1], "txtCount")).text);
+        GoodsItem[] window = (GoodsItem[])Get(Battle, "stageSuccessGoodsItem");
+        Assert.Equal(FormatString.BigIntString1(paid), ((TMPro.TMP_Text)Get(window[0], "txtCount")).text);
+        Assert.Equal(FormatString.BigIntString1(area.exp * (BigInteger)BuffMgr.Instance.GetExpDropRate() / 1000000), ((TMPro.TMP_Text)Get(window[1], "txtCount")).text);
         Boot.Run(3);
         Assert.False(covered, "a stage change within the area played the area change");
         Assert.Contains("BattleMgr/trfStageInfo/txtStage: 1-2", Screen());
@@ -149,7 +102,7 @@ public class Jobs09BattleTests : IDisposable
     {
         Seed.skillPreset = new[] { 1, -1, -1, -1 };
         LogIn();
-        GameObject skill = ((System.Collections.Generic.Dictionary<int, IVSkill>)Field(Battle, "dicIvSkill"))[1].gameObject;
+        GameObject skill = ((System.Collections.Generic.Dictionary<int, IVSkill>)Get(Battle, "dicIvSkill"))[1].gameObject;
         Commands.Run("BattleMgr.OnOffAuto");
         Assert.False(BattleMgr.GetAuto());
         Assert.True(RunUntil(() => !Screen().Contains("btnSkill0/txtSec"), 6), "the cooldown did not end");
@@ -176,21 +129,21 @@ public class Jobs09BattleTests : IDisposable
     public void J10_DraggingThePadMovesTheHero()
     {
         LogIn();
-        Transform hero = ((Component)Field(Battle, "ivChar")).transform;
+        Transform hero = ((Component)Get(Battle, "ivChar")).transform;
         VirtualPad pad = UnityEngine.Object.FindObjectOfType<VirtualPad>();
         Commands.Run("VirtualPad.OnPointerDown 500,300");
         Commands.Run("VirtualPad.OnDrag 380,300");
-        Assert.True(((UnityEngine.UI.Image)Field(pad, "Controller")).enabled);
-        Assert.Equal(new Vector2(418, 300), ((UnityEngine.UI.Image)Field(pad, "stick")).rectTransform.anchoredPosition);
+        Assert.True(((UnityEngine.UI.Image)Get(pad, "Controller")).enabled);
+        Assert.Equal(new Vector2(418, 300), ((UnityEngine.UI.Image)Get(pad, "stick")).rectTransform.anchoredPosition);
         float x = hero.position.x;
         Boot.Run(0.5f);
         Assert.True(hero.position.x < x - 0.5f, "the hero did not walk left: " + x + " -> " + hero.position.x);
         Commands.Run("VirtualPad.OnPointerUp 380,300");
-        Assert.False(((UnityEngine.UI.Image)Field(pad, "Controller")).enabled);
+        Assert.False(((UnityEngine.UI.Image)Get(pad, "Controller")).enabled);
         Assert.False(VirtualPad.isTouchScreen());
     }
 
-    static GameObject Unlock(int i) { return ((GameObject[])Field(Battle, "canvasStageUnlock"))[i]; }
+    static GameObject Unlock(int i) { return ((GameObject[])Get(Battle, "canvasStageUnlock"))[i]; }
 
     // J11: the gold dungeon opens at 1-1 and the enhance stone dungeon at 1-2 (the account's data): each first clear shows its popup;
     // Close only hides it, Go hides it and opens that dungeon's screen.
@@ -221,8 +174,8 @@ public class Jobs09BattleTests : IDisposable
         LogIn();
         Assert.True(RunUntil(() => DataHandler.PlayData.curStage == 102, 400), "stage 1-1 not cleared");
         Boot.Run(5);
-        Assert.DoesNotContain((GameObject[])Field(Battle, "canvasStageUnlock"), go => go.activeSelf);
-        Assert.True((bool)Field(Battle, "doNotUnlockCheck"));
+        Assert.DoesNotContain((GameObject[])Get(Battle, "canvasStageUnlock"), go => go.activeSelf);
+        Assert.True((bool)Get(Battle, "doNotUnlockCheck"));
     }
 
     static EScrStage StageCell(int i) { return (EScrStage)EngineLoop.FindAll(typeof(EScrStage), false).First(c => c.name == "Cell000" + i); }
@@ -267,7 +220,7 @@ public class Jobs09BattleTests : IDisposable
     public void J13_ZoomAndMusicStepRoundAndAreSaved()
     {
         LogIn();
-        Camera cam = (Camera)Field(UnityEngine.Object.FindObjectOfType<IVCameraController>(), "cameraControl");
+        Camera cam = (Camera)Get(UnityEngine.Object.FindObjectOfType<IVCameraController>(), "cameraControl");
         int zoom = IVCameraController.SGetZoom();
         float size = cam.orthographicSize;
         Assert.Equal((zoom + 1) % 3, IVCameraController.SChangeZoom());
@@ -284,7 +237,7 @@ public class Jobs09BattleTests : IDisposable
             bgm = ES3.Load<int>("bgm");
             if (i == 0) first = bgm;
             Assert.Contains("GameUIMgr/txtBgm: Track " + bgm, Screen());
-            Assert.Equal("ac" + DataHandler.GetBgmPath(bgm), ((AudioSource)Field(UnityEngine.Object.FindObjectOfType<SoundMgr>(), "asPlayer")).clip.name);
+            Assert.Equal("ac" + DataHandler.GetBgmPath(bgm), ((AudioSource)Get(UnityEngine.Object.FindObjectOfType<SoundMgr>(), "asPlayer")).clip.name);
             if (bgm == 1) break;
         }
         Assert.Equal(1, ES3.Load<int>("bgm"));

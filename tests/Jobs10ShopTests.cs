@@ -1,56 +1,14 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameHost;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
 
 // Shop, pass and ads (J15-J20) played the way the host plays them: its scene builders and loop, the server stand-in in-process, a fresh save folder.
-[Collection("Game")]
-public class Jobs10ShopTests : IDisposable
+public class Jobs10ShopTests : GameTest
 {
-    public Jobs10ShopTests()
-    {
-        Boot.Start(new Settings { SaveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), Quiet = true });
-    }
-
-    public void Dispose()
-    {
-        Boot.Stop();
-    }
-
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.1f) Boot.Run(0.1f);
-        return done();
-    }
-
-    static string Screen()
-    {
-        return string.Join("\n", Commands.Screen());
-    }
-
-    static int Sent(string path)
-    {
-        return Boot.Server.Received.Count(r => r.Path.EndsWith(path));
-    }
-
-    // A first launch through the terms, the guest login and server 1, until GameScene plays.
-    static void LogIn()
-    {
-        Boot.Run(3);
-        Commands.Run("MainMgr.CheckAllTermsInteractive");
-        Commands.Run("MainMgr.TermsCheck");
-        Boot.Run(2);
-        Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
-        Commands.Run("MainMgr.SelectServerToggle 1");
-        Commands.Run("MainMgr.ConfirmServer");
-        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && (bool)typeof(SingleMgr).GetField("B_PLAY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), 60), "play did not start");
-        Boot.Run(1);
-    }
+    public Jobs10ShopTests() { Step = 0.1f; }
 
     static void OpenShop(int tab)
     {
@@ -69,8 +27,7 @@ public class Jobs10ShopTests : IDisposable
     // The rewarded ad SampleAdsMgr holds: a shown ad is replaced by a newly loaded one.
     static object AdSlot()
     {
-        object mgr = typeof(SampleAdsMgr).GetField("curMgr", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        return typeof(SampleAdsMgr).GetField("_rewardedAd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mgr);
+        return Get(Get(typeof(SampleAdsMgr), "curMgr"), "_rewardedAd");
     }
 
     [Fact]
@@ -164,7 +121,7 @@ public class Jobs10ShopTests : IDisposable
         int dia = DataHandler.Dia, mails = DataHandler.MailCount;
         Cell<EScrShop>().OnBtnBuy(0);
         Assert.True(RunUntil(() => Screen().Contains("ShopMgr/canvasUI/popup1Button/txtMsg: Purchase complete. Your items were sent by mail."), 5), "no mail popup");
-        Assert.Equal(1, Sent("shop/buy"));
+        Assert.Equal(1, Count("shop/buy"));
         Assert.Equal(mails + 1, DataHandler.MailCount);
         Assert.Equal(dia, DataHandler.Dia);
         Assert.Equal(10, DataHandler.Goods.mileage);
@@ -197,12 +154,12 @@ public class Jobs10ShopTests : IDisposable
         lv1.BtnGetRewardPaid();     // the paid line is locked until the page is bought
         lv1.BtnGetRewardFree();
         Assert.True(RunUntil(() => DataHandler.Dia == dia + 20, 5), "no free rewards");
-        Assert.Equal(1, Sent("pass/reward"));
+        Assert.Equal(1, Count("pass/reward"));
         Assert.Contains("GameUIMgr/ppGoods/wrapper/GoodsNameItem1/txtName: Diamond", Screen());
         Assert.True(lv1.transform.Find("clearFree").gameObject.activeSelf);
         lv1.BtnGetRewardFree();     // taken: nothing is sent
         Boot.Run(0.5f);
-        Assert.Equal(1, Sent("pass/reward"));
+        Assert.Equal(1, Count("pass/reward"));
 
         Commands.Run("PassMgr.BuyPass");
         Assert.True(RunUntil(() => Screen().Contains("PassMgr/canvasUI/btnBuy/Child0: Purchased"), 5), "the page was not bought");
@@ -230,8 +187,8 @@ public class Jobs10ShopTests : IDisposable
 
         Assert.True(RunUntil(() => DataHandler.PlayBuff.atkExp >= DataHandler.GetSysAdBuffLevel(2).exp, 120), "no buff exp");
         Commands.Run("AdBuffMgr.BuffAtkLevelUp");
-        Assert.True(RunUntil(() => Sent("buff/up") > 0, 5));
-        Assert.Equal(1, Sent("buff/up"));
+        Assert.True(RunUntil(() => Count("buff/up") > 0, 5));
+        Assert.Equal(1, Count("buff/up"));
         Assert.Equal(2, Boot.Server.State.Current.Play.playBuff.atkLv);
         Assert.Contains("AdBuffMgr/canvasUI/bg/BuffTabSetAtk/txtBuffLv: Lv. 2", Screen());
     }

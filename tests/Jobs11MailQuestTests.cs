@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameHost;
@@ -8,45 +7,15 @@ using UnityStandIn;
 using Xunit;
 
 // J21-J26 (mail, attendance, quests, guide mission, notices, goods info), played the way the host plays them.
-[Collection("Game")]
-public class Jobs11MailQuestTests : IDisposable
+public class Jobs11MailQuestTests : GameTest
 {
-    public Jobs11MailQuestTests()
-    {
-        string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Boot.Start(new Settings { SaveDir = saves, Quiet = true });
-        // Statics carried over from earlier tests in this process, as a fresh start has them: the mail refresh times due (DataHandler.ResetAll), no cover hold.
-        MailDue();
-        typeof(CoverCamera).GetField("CoverCnt", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-    }
-
-    public void Dispose()
-    {
-        Boot.Stop();
-    }
-
-    // ---- helpers (as in JobTests) ----
-
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.5f) Boot.Run(0.5f);
-        return done();
-    }
-
-    static int Count(string path)
-    {
-        return Boot.Server.Received.Count(r => r.Path.EndsWith("/" + path));
-    }
+    // The mail refresh times are statics a fresh start has due (DataHandler.ResetAll).
+    public Jobs11MailQuestTests() { MailDue(); }
 
     // Whether a request to `path` carried `part` in its body.
     static bool Sent(string path, string part)
     {
         return Boot.Server.Received.Any(r => r.Path.EndsWith("/" + path) && r.Body.Contains(part));
-    }
-
-    static string Screen()
-    {
-        return string.Join("\n", Commands.Screen());
     }
 
     static Slot Account { get { return Boot.Server.State.Current; } }
@@ -56,27 +25,6 @@ public class Jobs11MailQuestTests : IDisposable
     {
         foreach (string p in new[] { "MailRefreshTime", "MailReadRefreshTime" })
             typeof(DataHandler).GetProperty(p).SetValue(null, DateTime.UtcNow.AddSeconds(-1));
-    }
-
-    static void LogIn()
-    {
-        Boot.Run(3);
-        Commands.Run("MainMgr.CheckAllTermsInteractive");
-        Commands.Run("MainMgr.TermsCheck");
-        Boot.Run(2);
-        Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 30), "no server list");
-        Commands.Run("MainMgr.SelectServerToggle 1");
-        Commands.Run("MainMgr.ConfirmServer");
-        Func<bool> playing = () => (bool)typeof(SingleMgr).GetField("B_PLAY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && playing(), 60), "play did not start in GameScene");
-        Boot.Run(1);
-    }
-
-    static T Field<T>(object o, string name)
-    {
-        Type t = o as Type ?? o.GetType();
-        return (T)t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(o is Type ? null : o);
     }
 
     static T Live<T>() where T : UnityEngine.Component
@@ -193,19 +141,19 @@ public class Jobs11MailQuestTests : IDisposable
         LogIn();
         Assert.True(Sent("attend/info", "\"attendType\":2"));      // fetched at game start
         AttendMgr attend = Live<AttendMgr>();
-        Assert.True(Field<UnityEngine.GameObject>(attend, "attendBedge").activeSelf);
+        Assert.True(Get<UnityEngine.GameObject>(attend, "attendBedge").activeSelf);
         Tap("AttendMgr.OpenAttendRepeat");
         Assert.Contains("attendanceBox/GoodsItemAttent/txtDay: Day 1", Screen());
         Assert.Contains("attendanceBox/GoodsItemAttent (13)/txtDay: Day 14", Screen());
 
         int dia = DataHandler.Goods.diaFree;
-        GoodsAttendItem day1 = Field<GoodsAttendItem[]>(attend, "attendList")[0];
+        GoodsAttendItem day1 = Get<GoodsAttendItem[]>(attend, "attendList")[0];
         TapOn(day1, "CheckAttend");
         Assert.True(Sent("attend/get", "\"attendType\":2"));
         Assert.Equal(dia + 50, DataHandler.Goods.diaFree);
         Assert.Contains("GameUIMgr/ppGoods/wrapper/GoodsNameItem0/txtName: Diamond", Screen());
         Assert.False(day1.GetBadge());
-        Assert.False(Field<UnityEngine.GameObject>(attend, "attendBedge").activeSelf);
+        Assert.False(Get<UnityEngine.GameObject>(attend, "attendBedge").activeSelf);
         Assert.Equal(1, Account.Attends[1].day);
 
         TapOn(day1, "CheckAttend");             // the same day again: refused, nothing granted
@@ -226,29 +174,29 @@ public class Jobs11MailQuestTests : IDisposable
         Assert.True(Sent("attend/info", "\"attendType\":3"));
         Assert.Contains("canvasAttendSevenUI/attendBox/GoodsItemEventAttent (6)/txtDay: Day 7", Screen());
         int dia = DataHandler.Goods.diaFree;
-        TapOn(Field<GoodsAttendItem[]>(attend, "attendListSeven")[0], "CheckAttend");
+        TapOn(Get<GoodsAttendItem[]>(attend, "attendListSeven")[0], "CheckAttend");
         Assert.True(Sent("attend/get", "\"attendType\":3"));
         Assert.Equal(dia + 50, DataHandler.Goods.diaFree);
         Tap("AttendMgr.CloseAttendSeven");
 
         Tap("AttendMgr.OpenAttendTen");
         Assert.Contains("canvasAttendTenUI/attendBox/GoodsItemEventAttent (9)/txtDay: Day 10", Screen());
-        UnityEngine.GameObject tenBadge = Field<UnityEngine.GameObject[]>(Live<EventMgr>(), "TabEventBadge")[0];
+        UnityEngine.GameObject tenBadge = Get<UnityEngine.GameObject[]>(Live<EventMgr>(), "TabEventBadge")[0];
         tenBadge.SetActive(true);
-        TapOn(Field<GoodsAttendItem[]>(attend, "attendListTen")[0], "CheckAttend");
+        TapOn(Get<GoodsAttendItem[]>(attend, "attendListTen")[0], "CheckAttend");
         Assert.True(Sent("attend/get", "\"attendType\":1"));
         Assert.False(tenBadge.activeSelf);      // a ten-day claim clears the event tab's badge
         Tap("AttendMgr.CloseAttendTen");
 
         // The next day: the repeat board's day 2 pays 20,000 gold, added once (gold is the client's, AddGoods leaves it).
         Tap("AttendMgr.OpenAttendRepeat");
-        TapOn(Field<GoodsAttendItem[]>(attend, "attendList")[0], "CheckAttend");
+        TapOn(Get<GoodsAttendItem[]>(attend, "attendList")[0], "CheckAttend");
         Tap("AttendMgr.CloseAttendRepeat");
         foreach (TorbeLor.cAttend a in Account.Attends) a.attendAt = DateTime.MinValue;
         AttendMgr.AttendReckeck();
         Tap("AttendMgr.OpenAttendRepeat");
         var gold = DataHandler.Goods.gold;
-        GoodsAttendItem day2 = Field<GoodsAttendItem[]>(attend, "attendList")[1];
+        GoodsAttendItem day2 = Get<GoodsAttendItem[]>(attend, "attendList")[1];
         Assert.True(day2.GetBadge());
         TapOn(day2, "CheckAttend");
         Assert.InRange(DataHandler.Goods.gold - gold, 20000, 39999);      // once (the idle battle may drop a little gold meanwhile)
@@ -265,7 +213,7 @@ public class Jobs11MailQuestTests : IDisposable
 
     static bool Claimable(EScrQuest cell)
     {
-        return Field<UnityEngine.UI.Button>(cell, "btnGet").interactable;
+        return Get<UnityEngine.UI.Button>(cell, "btnGet").interactable;
     }
 
     [Fact]
@@ -322,7 +270,7 @@ public class Jobs11MailQuestTests : IDisposable
         LogIn();
         Tap("QuestMgr.OpenQuest");
         Assert.False(Claimable(QuestCell("EScrDailyQuest", 0)));
-        Assert.False(Field<UnityEngine.UI.Button>(Live<QuestMgr>(), "btnGet").interactable);      // the last daily
+        Assert.False(Get<UnityEngine.UI.Button>(Live<QuestMgr>(), "btnGet").interactable);      // the last daily
         Tap("QuestMgr.btnClearAll");             // nothing done: no request, and the cover comes off (QuestMgr.cs:484)
         Assert.Equal(0, Count("quest/dailyall"));
         Assert.False(CoverCamera.IsOn());
@@ -344,7 +292,7 @@ public class Jobs11MailQuestTests : IDisposable
 
     // ---- J24 guide mission ----
 
-    static UnityEngine.Transform MissionUI { get { return Field<UnityEngine.Canvas>(Live<MissionMgr>(), "canvasUi").transform; } }
+    static UnityEngine.Transform MissionUI { get { return Get<UnityEngine.Canvas>(Live<MissionMgr>(), "canvasUi").transform; } }
 
     [Fact]
     public void J24_GuideMissionClaimWhenDoneElseGoToItsScreenAndFold()
@@ -368,7 +316,7 @@ public class Jobs11MailQuestTests : IDisposable
         Assert.Contains("MissionMgr/canvasUi/MainPanel/imgBubble/txtGo: Go", Screen());
         Tap("MissionMgr.btnMission");
         Assert.Equal(1, Count("mission"));
-        Assert.True(Field<UnityEngine.GameObject>(Live<EnhanceMgr>(), "goPanel").activeSelf);
+        Assert.True(Get<UnityEngine.GameObject>(Live<EnhanceMgr>(), "goPanel").activeSelf);
 
         Tap("MissionMgr.FoldOpenCloseUi false");
         Assert.Equal(-260f, MissionUI.Find("MainPanel").GetComponent<UnityEngine.RectTransform>().anchoredPosition.x);
@@ -397,7 +345,7 @@ public class Jobs11MailQuestTests : IDisposable
         Assert.Contains("MainPanel/AllClear/txtTitle: ", Screen());
         Tap("MissionMgr.btnMission");
         Assert.Equal(0, Count("mission"));
-        Assert.False(Field<UnityEngine.GameObject>(Live<EnhanceMgr>(), "goPanel").activeSelf);
+        Assert.False(Get<UnityEngine.GameObject>(Live<EnhanceMgr>(), "goPanel").activeSelf);
     }
 
     // ---- J25 notices, J26 goods info ----

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameHost;
 using GameServer;
 using TorbeLor;
@@ -11,74 +9,27 @@ using UnityStandIn;
 using Xunit;
 
 // The events screen (J27-J33) played the way the host plays it, on the server stand-in's running events (sysEvent ids 4-7).
-[Collection("Game")]
-public class Jobs12EventTests : IDisposable
+public class Jobs12EventTests : GameTest
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
     public Jobs12EventTests()
     {
-        string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Boot.Start(new Settings { SaveDir = saves, Quiet = true });
         LogIn();
+        Boot.Run(1);
+        s_Cover0 = 0;
+        s_Cover0 = Cover;
     }
-
-    public void Dispose()
-    {
-        Boot.Stop();
-    }
-
-    // ---- helpers ----
-
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.5f) Boot.Run(0.5f);
-        return done();
-    }
-
-    static string Screen() { return string.Join("\n", Commands.Screen()); }
-
-    static int Sent(string path) { return Boot.Server.Received.Count(r => r.Path.EndsWith("/" + path)); }
 
     static Slot Account { get { return Boot.Server.State.Current; } }
 
-    static T Get<T>(object o, string name)
-    {
-        for (Type t = o as Type ?? o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(o is Type ? null : o);
-        }
-        throw new MissingFieldException(o.GetType().Name, name);
-    }
-
     static EventMgr Ev { get { return EngineLoop.FindAll<EventMgr>()[0]; } }
 
-    // Holds of the screen cover beyond those left by earlier tests (the count is static).
+    // Holds of the screen cover beyond those held once play has started.
     static int s_Cover0;
     static int Cover { get { return Get<int>(typeof(CoverCamera), "CoverCnt") - s_Cover0; } }
 
     static T[] Live<T>() where T : Component
     {
         return EngineLoop.FindAll<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
-    }
-
-    // A first launch: terms, guest login, server 1, then play in GameScene.
-    static void LogIn()
-    {
-        Boot.Run(3);
-        Commands.Run("MainMgr.CheckAllTermsInteractive");
-        Commands.Run("MainMgr.TermsCheck");
-        Boot.Run(2);
-        Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 15), "no server list");
-        Commands.Run("MainMgr.SelectServerToggle 1");
-        Commands.Run("MainMgr.ConfirmServer");
-        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && EngineLoop.FindAll<EventMgr>().Count > 0
-            && (bool)typeof(SingleMgr).GetField("B_PLAY", Any).GetValue(null), 60), "play did not start");
-        Boot.Run(2);
-        s_Cover0 = 0;
-        s_Cover0 = Cover;
     }
 
     // The events menu, then the tab of that event key (tabs follow the keys 0..7).
@@ -148,7 +99,7 @@ public class Jobs12EventTests : IDisposable
 
         cell.OnBtnGet();
         Assert.True(RunUntil(() => DataHandler.GetPlayEventQuestPlay(2).cond == 2, 5), "event/mission not applied");
-        Assert.Equal(1, Sent("event/mission"));
+        Assert.Equal(1, Count("event/mission"));
         Assert.Equal(dia + 50, DataHandler.Goods.diaFree);
         Assert.Contains("escrEventQuest/scroller/Container/Cell0000/btnGet/txt: Done", Screen());
         Assert.Contains("PanelDayMission/sldClearRate/txtValue: 1/6", Screen());
@@ -156,7 +107,7 @@ public class Jobs12EventTests : IDisposable
         // The day's all: what is left claimable (quest 3), in one request.
         Ev.ClearGrowMissionQuestAll();
         Assert.True(RunUntil(() => DataHandler.GetPlayEventQuestPlay(3).cond == 2, 5), "event/missionAll not applied");
-        Assert.Equal(1, Sent("event/missionAll"));
+        Assert.Equal(1, Count("event/missionAll"));
         Assert.Equal(2, Account.Play.playQuestEvent[2].cond);
         Assert.Equal(0, Account.Play.playQuestEvent[3].cond);
         Assert.Equal(0, Cover);
@@ -169,7 +120,7 @@ public class Jobs12EventTests : IDisposable
         OpenTab(3);
         Ev.ClearGrowMissionQuestAll();
         Boot.Run(1);
-        Assert.Equal(0, Sent("event/missionAll"));
+        Assert.Equal(0, Count("event/missionAll"));
         Assert.Equal(0, Cover);     // was held for good (EventMgr.cs:1056)
 
         Ev.BtnDayPanel(2);          // attendance day 1: day 2 locked
@@ -242,14 +193,14 @@ public class Jobs12EventTests : IDisposable
         OpenTab(6);
         Assert.Contains("groupRight/btnRoulette10/txt: Spin x30", Screen());
         Ev.BtnRouletteOne();
-        Assert.True(RunUntil(() => Sent("event/roulette/1") == 1 && Cover == 0, 8), "spin did not end");
+        Assert.True(RunUntil(() => Count("event/roulette/1") == 1 && Cover == 0, 8), "spin did not end");
         Transform wheel = Get<Image>(Ev, "imgRoulettePanel").transform;
         Assert.Equal(3 * 45f, Mathf.Repeat(wheel.eulerAngles.z, 360f), 1);
         Assert.Equal(290, DataHandler.GetPlayEventRoulette().item);
         Assert.Contains("goCanvasRouletteUI/txtCount: Spins 1/40", Screen());
 
         Ev.BtnRouletteMulti();
-        Assert.True(RunUntil(() => Sent("event/roulette/29") == 1 && Cover == 0, 8), "29 spins not sent");
+        Assert.True(RunUntil(() => Count("event/roulette/29") == 1 && Cover == 0, 8), "29 spins not sent");
         Assert.Equal(0, DataHandler.GetPlayEventRoulette().item);
         Assert.False(Get<ButtonIV>(Ev, "btnRoulette1").interactable);
         Assert.True(Get<ButtonIV[]>(Ev, "btnRouletteGet")[0].interactable);     // 30 spins: the 5-spin reward is open
@@ -268,7 +219,7 @@ public class Jobs12EventTests : IDisposable
         Assert.False(Get<ButtonIV[]>(Ev, "btnRouletteGet")[0].interactable);     // no spin yet
         Ev.btnRouletteReward(1);
         Boot.Run(2);
-        Assert.Equal(1, Sent("event/roulette"));
+        Assert.Equal(1, Count("event/roulette"));
         Assert.Equal(0, DataHandler.GetPlayEventRoulette().rewards[0].cond);
         Assert.Equal(0, Cover);
     }
@@ -281,13 +232,13 @@ public class Jobs12EventTests : IDisposable
         OpenTab(7);
         Assert.Contains("goCanvasRaiseUI/groupLeft/Child3/txt: Get 30", Screen());
         Ev.BtnRaise1Button();
-        Assert.True(RunUntil(() => Sent("event/raise/1") == 1 && Cover == 0, 8), "draw did not end");
+        Assert.True(RunUntil(() => Count("event/raise/1") == 1 && Cover == 0, 8), "draw did not end");
         Assert.Equal(1, DataHandler.GetPlayEventRaise().rewards.Sum(r => r.cnt));
         Assert.Contains("goCanvasRaiseUI/txtHave: 290", Screen());
         Assert.Contains("goCanvasRaiseUI/groupLeft/Child3/txt: Get 29", Screen());
 
         Ev.BtnRaise30Button();
-        Assert.True(RunUntil(() => Sent("event/raise/29") == 1 && Cover == 0, 8), "29 draws not sent");
+        Assert.True(RunUntil(() => Count("event/raise/29") == 1 && Cover == 0, 8), "29 draws not sent");
         Assert.Equal(30, Account.Play.playEventRaise.rewards.Sum(r => r.cnt));
         Assert.Equal(300, DataHandler.GetPlayEventRaise().itemUsed);
         Assert.Equal("raise2", Get<Image>(Ev, "imgRaiseFront").sprite.name);    // 30 draws / 10 a stage: the last stage
@@ -326,7 +277,7 @@ public class Jobs12EventTests : IDisposable
 
         Ev.btnGetEventReward();     // taken: no second request
         Boot.Run(1);
-        Assert.Equal(1, Sent("event/reward"));
+        Assert.Equal(1, Count("event/reward"));
         Assert.Equal(0, Cover);
     }
 
@@ -357,7 +308,7 @@ public class Jobs12EventTests : IDisposable
         Assert.Contains("EventMgr/eventPopUp/canvasHotTimeUI/hotTimeBox1/txtMultiful: x 1.5", screen);
 
         // The window ends: the game clock's minute check turns it off.
-        typeof(EventMgr).GetField("endDay", Any).SetValue(Ev, DateTime.Now.AddSeconds(-1));
+        Set(Ev, "endDay", DateTime.Now.AddSeconds(-1));
         Boot.Run(61);
         Assert.False(hud.activeSelf);
         Assert.Equal(off, BuffMgr.Instance.GetGoldDropRate(), 3);

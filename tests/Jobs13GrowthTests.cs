@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Numerics;
-using System.Reflection;
 using GameHost;
 using GameServer;
 using UnityStandIn;
@@ -10,66 +8,9 @@ using UnityEngine.UI;
 using Xunit;
 
 // Growth jobs (J34-J38) played the way the host plays them: enhance a stat with gold and with level points, awakening, treasure, relic.
-[Collection("Game")]
-public class Jobs13GrowthTests : IDisposable
+public class Jobs13GrowthTests : GameTest
 {
-    public Jobs13GrowthTests()
-    {
-        string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Boot.Start(new Settings { SaveDir = saves, Quiet = true });
-    }
-
-    public void Dispose()
-    {
-        Boot.Stop();
-    }
-
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-    static FieldInfo Field(object o, string name)
-    {
-        for (Type t = o as Type ?? o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(name);
-    }
-
-    static object Get(object o, string name) { return Field(o, name).GetValue(o is Type ? null : o); }
-
-    static void Set(object o, string name, object v) { Field(o, name).SetValue(o, v); }
-
-    // Runs game time until the condition holds; a little real time each step lets work the game left on the thread pool (sign-in continuations) come in.
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.5f)
-        {
-            Boot.Run(0.5f);
-            System.Threading.Thread.Sleep(5);
-        }
-        return done();
-    }
-
-    static string Screen() { return string.Join("\n", Commands.Screen()); }
-
     static Slot Account { get { return Boot.Server.State.Current; } }
-
-    static int Sent(string path) { return Boot.Server.Received.Count(r => r.Path.EndsWith(path)); }
-
-    // Terms, guest login, server 1, then wait for play in GameScene (as JobTests.LogIn).
-    static void LogIn()
-    {
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/objTerms/txtTermsTitle: "), 10), "no terms");
-        Commands.Run("MainMgr.CheckAllTermsInteractive");
-        Commands.Run("MainMgr.TermsCheck");
-        Boot.Run(2);
-        Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
-        Commands.Run("MainMgr.SelectServerToggle 1");
-        Commands.Run("MainMgr.ConfirmServer");
-        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && (bool)Get(typeof(SingleMgr), "B_PLAY"), 60), "play did not start");
-    }
 
     static T Cell<T>(string list, int index) where T : class
     {
@@ -98,7 +39,7 @@ public class Jobs13GrowthTests : IDisposable
         BigInteger gold = DataHandler.Goods.gold;
         BigInteger price = EnhanceMgr.SSingleRecalcGoldPrice(1);
         HoldGold(1f);
-        Assert.True(RunUntil(() => Sent("char/enhance/gold") == 1, 5), "char/enhance/gold not sent");
+        Assert.True(RunUntil(() => Count("char/enhance/gold") == 1, 5), "char/enhance/gold not sent");
         Boot.Run(1);
         int lv = DataHandler.GetCharStat(1).level;
         Assert.True(lv >= 5, "level " + lv);
@@ -114,7 +55,7 @@ public class Jobs13GrowthTests : IDisposable
         BigInteger gold = DataHandler.Goods.gold;
         Account.Play.playCharEnhanceGold = Account.Play.playCharEnhanceGold.Where(x => x.sid != 1).ToArray();   // the server refuses stat 1
         HoldGold(1f);
-        Assert.True(RunUntil(() => Sent("char/enhance/gold") == 1, 5), "char/enhance/gold not sent");
+        Assert.True(RunUntil(() => Count("char/enhance/gold") == 1, 5), "char/enhance/gold not sent");
         Boot.Run(1);
         Assert.Equal(0, DataHandler.GetCharStat(1).level);
         Assert.InRange(DataHandler.Goods.gold - gold, 0, 300);     // refunded once (battle drops may add a little)
@@ -134,7 +75,7 @@ public class Jobs13GrowthTests : IDisposable
         cell.OnBtnLvPointDown();
         Boot.Run(1f);
         cell.OnBtnLvPointUp();
-        Assert.True(RunUntil(() => Sent("char/enhance/point") == 1, 5), "char/enhance/point not sent");
+        Assert.True(RunUntil(() => Count("char/enhance/point") == 1, 5), "char/enhance/point not sent");
         Boot.Run(1);
     }
 
@@ -169,7 +110,7 @@ public class Jobs13GrowthTests : IDisposable
         cell.OnBtnLvPointDown();
         Boot.Run(0.2f);
         cell.OnBtnLvPointUp();
-        Assert.True(RunUntil(() => Sent("char/enhance/point") == 2, 5), "second hold not sent");
+        Assert.True(RunUntil(() => Count("char/enhance/point") == 2, 5), "second hold not sent");
         Boot.Run(1);
         Assert.Equal(DataHandler.GetCharLvPoint(1).level, rows.First(x => x.sid == 1).lv);
         Assert.True(DataHandler.GetCharLvPoint(1).level > 0);
@@ -279,7 +220,7 @@ public class Jobs13GrowthTests : IDisposable
         cell.OnBtnEnhanceDown();
         Boot.Run(0.55f);
         cell.OnBtnEnhanceUp();
-        Assert.True(RunUntil(() => Sent("gear/enhance/treasure") == 1, 5), "gear/enhance/treasure not sent");
+        Assert.True(RunUntil(() => Count("gear/enhance/treasure") == 1, 5), "gear/enhance/treasure not sent");
         Boot.Run(1);
         TorbeLor.dTreasure trs = DataHandler.GetGearTreasure(1);
         TorbeLor.nIdLvInfo row = Account.Play.playGearTreasure.First(x => x.sid == 1);
@@ -290,7 +231,7 @@ public class Jobs13GrowthTests : IDisposable
 
         int dia = DataHandler.Dia;
         TreasureCell(mgr, 1).OnBtnSell();               // the spare copies of the max-level treasure
-        Assert.True(RunUntil(() => Sent("gear/treasure/sell") == 1, 5), "gear/treasure/sell not sent");
+        Assert.True(RunUntil(() => Count("gear/treasure/sell") == 1, 5), "gear/treasure/sell not sent");
         Boot.Run(1);
         Assert.Equal(dia + 3, DataHandler.Dia);
         Assert.Equal(0, DataHandler.GetGearTreasure(2).count);
@@ -315,7 +256,7 @@ public class Jobs13GrowthTests : IDisposable
         mgr.OnBtnTreasureEnhanceDown(1);
         Boot.Run(0.35f);
         mgr.OnBtnTreasureEnhanceUp(1);
-        Assert.True(RunUntil(() => Sent("gear/enhance/treasure") == 1, 5), "gear/enhance/treasure not sent");
+        Assert.True(RunUntil(() => Count("gear/enhance/treasure") == 1, 5), "gear/enhance/treasure not sent");
         Boot.Run(1);
         Assert.Equal((1, 20), (DataHandler.GetGearTreasure(1).level, DataHandler.GetGearTreasure(1).count));
         mgr.OnBtnTreasureEnhanceDown(1);               // the loading count was released: a new hold starts
@@ -336,7 +277,7 @@ public class Jobs13GrowthTests : IDisposable
     static void Enhance(MaskMgr mgr, int sent)
     {
         mgr.MaskEnhance();
-        Assert.True(RunUntil(() => Sent("relic/enhance") == sent, 5), "relic/enhance " + sent + " not sent");
+        Assert.True(RunUntil(() => Count("relic/enhance") == sent, 5), "relic/enhance " + sent + " not sent");
         Boot.Run(0.5f);
     }
 
@@ -377,6 +318,6 @@ public class Jobs13GrowthTests : IDisposable
         Assert.False(((ButtonIV)Get(mgr, "btnEnhance")).interactable);
         Enhance(mgr, 2);                 // the server refuses: nothing changes
         Assert.Equal((1, 5, 0), (DataHandler.GetPlayRelic(1).ancientLv, DataHandler.GetPlayRelic(1).nextRelic, DataHandler.Goods.condMight));
-        Assert.Empty(EngineLoop.LoggedExceptions.Where(e => e.StackTrace.Contains("MaskMgr")));
+        Assert.DoesNotContain(EngineLoop.LoggedExceptions, e => e.StackTrace.Contains("MaskMgr"));
     }
 }

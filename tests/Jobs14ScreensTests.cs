@@ -1,44 +1,13 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameHost;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
 
 // J39-J48, the screens whose manager was missing, played the way the host plays them: its scene builders and loop, the server stand-in in-process, a fresh save folder.
-[Collection("Game")]
-public class Jobs14ScreensTests : IDisposable
+public class Jobs14ScreensTests : GameTest
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-    public Jobs14ScreensTests()
-    {
-        Fresh.Start(Fresh.Saves());
-    }
-
-    public void Dispose()
-    {
-        Boot.Stop();
-    }
-
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.5f) Boot.Run(0.5f);
-        return done();
-    }
-
-    static bool Received(string path)
-    {
-        return Boot.Server.Received.Any(r => r.Path.EndsWith(path));
-    }
-
-    static string Screen()
-    {
-        return string.Join("\n", Commands.Screen());
-    }
-
     static void Tap(string line)
     {
         Commands.Run(line);
@@ -49,30 +18,6 @@ public class Jobs14ScreensTests : IDisposable
     static T Cell<T>(int row) where T : Component
     {
         return EngineLoop.FindAll<T>().First(c => c.gameObject.activeInHierarchy && c.name == "Cell" + row.ToString("D4"));
-    }
-
-    static object Field(object owner, string name)
-    {
-        for (Type t = owner as Type ?? owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(owner is Type ? null : owner);
-        }
-        throw new MissingFieldException(name);
-    }
-
-    // A first launch: terms, guest login, server 1, until play starts in GameScene.
-    static void LogIn()
-    {
-        Boot.Run(3);
-        Commands.Run("MainMgr.CheckAllTermsInteractive");
-        Commands.Run("MainMgr.TermsCheck");
-        Boot.Run(2);
-        Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 30), "no server list");
-        Commands.Run("MainMgr.SelectServerToggle 1");
-        Commands.Run("MainMgr.ConfirmServer");
-        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && (bool)Field(typeof(SingleMgr), "B_PLAY"), 60), "play did not start");
     }
 
     static readonly int[] GearTypes = { 201, 211, 212, 213, 221, 222, 223 };
@@ -93,7 +38,7 @@ public class Jobs14ScreensTests : IDisposable
         Assert.Contains("BagMgr/goPanel/ppItemUse/txtUse: -5", Screen());
         Tap("IVPpItemUse.BtnYesPressed");
         Assert.True(RunUntil(() => DataHandler.GetBoxCount(1) == 0, 10), "box/open not answered");
-        Assert.True(Received("box/open"));
+        Assert.True(Count("box/open") > 0);
         Assert.Contains("GameUIMgr/ppGoods/", Screen());
 
         // The boxes gave gear: its tab lists it, two taps equip it.
@@ -113,14 +58,14 @@ public class Jobs14ScreensTests : IDisposable
     {
         LogIn();
         Tap("SettingMgr.GetPetT");                       // the test panel's grant: pets 1-3
-        Assert.True(RunUntil(() => Received("test/property"), 5), "test/property not sent");
+        Assert.True(RunUntil(() => Count("test/property") > 0, 5), "test/property not sent");
         Tap("SingleMgr.MoveContent pet");
         Cell<EScrPet>(0).OnBtnSelect(1);                 // pet 2: select, then equip
         Cell<EScrPet>(0).OnBtnSelect(1);
         Boot.Run(1);
         Assert.Equal(0, DataHandler.GetEquipedPetIndex(2));
         Assert.Contains("PetMgr/goPanel/escrPet/scroller/Container/Cell0000/sets/Image1/Child0: Equipped", Screen());
-        IVPet pet = ((IVPet[])Field(Field(typeof(BattleMgr), "curMgr"), "ivPets"))[0];
+        IVPet pet = ((IVPet[])Get(Get(typeof(BattleMgr), "curMgr"), "ivPets"))[0];
         Assert.True(pet.IsPetOn());
 
         Tap("PetMgr.OnBtnPreset 1");                     // an empty preset: the pet leaves the field
@@ -251,7 +196,7 @@ public class Jobs14ScreensTests : IDisposable
         }
         Tap("GachaMgr.OnBtnSummon 0");                 // the last summon tab opened (treasure): one for dia
         Assert.True(RunUntil(() => Screen().Contains("GameUIMgr/ppGoods/titlebg/txtTitle: Summon results"), 10), "no summon results");
-        Assert.True(Received("gacha/treasure/1"));
+        Assert.True(Count("gacha/treasure/1") > 0);
     }
     // Opens the gold dungeon's screen once the idle battle plays stage `stage` (and no stage sequence is running, which refuses it).
     static void OpenGoldDungeon(int stage)
@@ -264,8 +209,10 @@ public class Jobs14ScreensTests : IDisposable
     [Fact]
     public void J45_TheGoldDungeonIsFoughtWonAndPaid()
     {
+        foreach (TorbeLor.nIdLv stat in Boot.Server.State.GetSlot(1).Play.playCharEnhanceGold.Where(x => x.sid <= 2))
+            stat.lv = 20;                               // attack and health enhanced with gold: a fresh hero may lose the fight
         LogIn();
-        OpenGoldDungeon(102);                           // a hero grown on stage 1-1
+        OpenGoldDungeon(102);
         int tickets = DataHandler.GetDungeonTicketCount(DungeonMgr.DungeonKind.GoldDG);
         Cell<EscrDungeonItem>(0).OnBtnSelect();         // level 1: its rewards
         Assert.Contains("DungeonMgr/goPanel/txtReward: Gold x2000", Screen());
@@ -310,7 +257,7 @@ public class Jobs14ScreensTests : IDisposable
         Cell<EscrDungeonItem>(0).OnBtnGoDungeon();
         Boot.Run(0.2f);
         Assert.Contains("Not enough tickets.", Screen());
-        Assert.False(((Component)Field(Field(typeof(DungeonMgr), "curMgr"), "ppPreset")).gameObject.activeSelf);
+        Assert.False(((Component)Get(Get(typeof(DungeonMgr), "curMgr"), "ppPreset")).gameObject.activeSelf);
     }
     // One PvP fight from the PvP screen to its result, then back to the stage; true when won.
     static bool FightPvp()
@@ -340,7 +287,7 @@ public class Jobs14ScreensTests : IDisposable
         int dia = DataHandler.Dia;
         Cell<EScrPvpTierRew>(0).BtnGetReward();         // tier 1's reward: 100 dia
         Assert.True(RunUntil(() => DataHandler.Dia == dia + 100, 10), "tier reward not paid");
-        Assert.True(Received("pvp/reward/tier"));
+        Assert.True(Count("pvp/reward/tier") > 0);
         Assert.Equal(1, DataHandler.pvpPlay.rewardTier);
         Assert.Contains("GameUIMgr/txtDia: " + (dia + 100).ToString("#,0"), Screen());
     }
@@ -354,14 +301,14 @@ public class Jobs14ScreensTests : IDisposable
         for (int i = 0; i < 4; i++) FightPvp();
         weekly.BtnGetReward();                          // 4 tries: not yet
         Boot.Run(0.5f);
-        Assert.False(Received("pvp/reward/mission"));
+        Assert.False(Count("pvp/reward/mission") > 0);
         FightPvp();
         int dia = DataHandler.Dia;
         weekly.BtnGetReward();                          // 5 tries: 50 dia, once
         Assert.True(RunUntil(() => DataHandler.Dia == dia + 50, 10), "weekly reward not paid");
         weekly.BtnGetReward();
         Boot.Run(0.5f);
-        Assert.Equal(1, Boot.Server.Received.Count(r => r.Path.EndsWith("pvp/reward/mission")));
+        Assert.Equal(1, Count("pvp/reward/mission"));
 
         Tap("PvpMgr.OnBtnJoin");                        // no ticket left
         Assert.Contains("Not enough PvP tickets.", Screen());

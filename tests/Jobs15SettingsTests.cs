@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Numerics;
-using System.Reflection;
 using GameHost;
 using TMPro;
 using UnityEngine;
@@ -11,63 +10,23 @@ using UnityStandIn;
 using Xunit;
 
 // J49-J57, settings and the game clock, played the way the host plays them: its scene builders and loop, the server stand-in in-process, a fresh save folder.
-[Collection("Game")]
-public class Jobs15SettingsTests : IDisposable
+public class Jobs15SettingsTests : GameTest
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-    public Jobs15SettingsTests()
-    {
-        string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Boot.Start(new Settings { SaveDir = saves, Quiet = true });
-    }
-
-    public void Dispose()
-    {
-        Boot.Stop();
-    }
-
-    static bool RunUntil(Func<bool> done, float limit)
-    {
-        for (float t = 0; t < limit && !done(); t += 0.5f) Boot.Run(0.5f);
-        return done();
-    }
-
-    static int Count(string path)
-    {
-        return Boot.Server.Received.Count(r => r.Path.EndsWith(path));
-    }
-
-    static string Screen()
-    {
-        return string.Join("\n", Commands.Screen());
-    }
-
     static void Tap(string line)
     {
         Commands.Run(line);
         Boot.Run(0.5f);
     }
 
-    static object Field(object owner, string name)
-    {
-        for (Type t = owner as Type ?? owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(owner is Type ? null : owner);
-        }
-        throw new MissingFieldException(name);
-    }
-
     // Holds of the loading cover (start-up leaves its own).
-    static int Cover() { return (int)Field(typeof(CoverCamera), "CoverCnt"); }
+    static int Cover() { return (int)Get(typeof(CoverCamera), "CoverCnt"); }
 
     static SettingMgr Setting { get { return EngineLoop.FindAll<SettingMgr>()[0]; } }
 
-    static GameObject Part(string name) { return (GameObject)Field(Setting, name); }
+    static GameObject Part(string name) { return (GameObject)Get(Setting, name); }
 
     // Types into one of the settings screen's input fields.
-    static void Enter(string field, string text) { ((TMP_InputField)Field(Setting, field)).text = text; }
+    static void Enter(string field, string text) { ((TMP_InputField)Get(Setting, field)).text = text; }
 
     // The message of the open one-button popup, then closes it (its OK button).
     static string Popup()
@@ -80,16 +39,7 @@ public class Jobs15SettingsTests : IDisposable
     // A first launch: terms, guest login, server 1, until play starts in GameScene; then the settings' account tab.
     static void LogInAndOpenAccount()
     {
-        Boot.Run(3);
-        Commands.Run("MainMgr.CheckAllTermsInteractive");
-        Commands.Run("MainMgr.TermsCheck");
-        Boot.Run(2);
-        Commands.Run("MainMgr.BtnLoginPress");
-        Assert.True(RunUntil(() => Screen().Contains("MainMgr/groupServer_2/txtSvNames_20: "), 10), "no server list");
-        Commands.Run("MainMgr.SelectServerToggle 1");
-        Commands.Run("MainMgr.ConfirmServer");
-        Assert.True(RunUntil(() => EngineLoop.ActiveScene == "GameScene" && (bool)Field(typeof(SingleMgr), "B_PLAY"), 60), "play did not start");
-        Boot.Run(1);
+        LogIn();
         Tap("SettingMgr.OpenSetting");
         Tap("SettingMgr.TabAccount");
     }
@@ -105,17 +55,17 @@ public class Jobs15SettingsTests : IDisposable
         Assert.DoesNotContain("groupName/txtName", screen);
 
         foreach (string s in new[] { "SwitchShakeOff", "SwitchDamageOff", "SwitchSkillOff", "SwitchLowOptionOn", "SwitchAutoSleepOff", "SwitchNotifyOff" }) Tap("SettingMgr." + s);
-        Slider bgm = ((Slider[])Field(Setting, "sldSounds"))[0];
+        Slider bgm = ((Slider[])Get(Setting, "sldSounds"))[0];
         bgm.value = 0f;      // dragged to zero: its change event
         Boot.Run(0.5f);
         Tap("SettingMgr.CloseSetting");
 
-        Assert.False(((Canvas)Field(Setting, "canvasUI")).enabled);
+        Assert.False(((Canvas)Get(Setting, "canvasUI")).enabled);
         Assert.False(ES3.Load("shake", true) || ES3.Load("dmgtxt", true) || ES3.Load("skilleffect", true) || ES3.Load("autosleep", true) || ES3.Load("notify", true));
         Assert.True(ES3.Load("lowoption", false));
         Assert.Equal(0f, ES3.Load("bgmvol", 0.75f));
         Assert.False(IVCameraController.SgetShake());
-        Assert.False((bool)Field(EngineLoop.FindAll<BattleMgr>()[0], "bOnDamageText"));
+        Assert.False((bool)Get(EngineLoop.FindAll<BattleMgr>()[0], "bOnDamageText"));
         Assert.False(SleepModeMgr.SGetAutoSleep());
         Assert.Equal(30, Application.targetFrameRate);
         Assert.False(SoundMgr.BgmOn);
@@ -133,8 +83,8 @@ public class Jobs15SettingsTests : IDisposable
         Assert.Equal(30, Application.targetFrameRate);
         Assert.False(SleepModeMgr.SGetAutoSleep());
         Assert.False(SoundMgr.EfcOn);
-        Assert.Equal(0f, ((Slider[])Field(Setting, "sldSounds"))[1].value);
-        ButtonIV[] ons = (ButtonIV[])Field(Setting, "btnSwitchOns"), offs = (ButtonIV[])Field(Setting, "btnSwitchOffs");
+        Assert.Equal(0f, ((Slider[])Get(Setting, "sldSounds"))[1].value);
+        ButtonIV[] ons = (ButtonIV[])Get(Setting, "btnSwitchOns"), offs = (ButtonIV[])Get(Setting, "btnSwitchOffs");
         Assert.True(!ons[3].interactable && offs[3].interactable, "low option shows on");
         Assert.True(ons[4].interactable && !offs[4].interactable, "auto sleep shows off");
     }
@@ -158,7 +108,7 @@ public class Jobs15SettingsTests : IDisposable
         Assert.Contains("SettingMgr/canvasUI/svAccount/Contents/groupName/txtName: Hero7", screen);
         Assert.Contains("GameUIMgr/ppToastTop/txtMsg: Your name was changed.", screen);
         Assert.False(Part("goPopupName").activeSelf);
-        Assert.False(((ButtonIV)Field(Setting, "btnName")).interactable, "a second rename is not affordable");
+        Assert.False(((ButtonIV)Get(Setting, "btnName")).interactable, "a second rename is not affordable");
         Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
@@ -179,7 +129,7 @@ public class Jobs15SettingsTests : IDisposable
         Assert.Equal(0, Count("user/rename"));
         Assert.Equal(name, DataHandler.PlayData.playerName);
         Assert.True(Part("goPopupName").activeSelf);
-        Assert.Equal(0, (int)Field(Setting, "iLoading"));
+        Assert.Equal(0, (int)Get(Setting, "iLoading"));
     }
 
     [Fact]
@@ -218,7 +168,7 @@ public class Jobs15SettingsTests : IDisposable
         }
         Assert.Equal(3, Count("coupon/use"));
         Assert.Equal(gold + 100000, DataHandler.Goods.gold);     // granted once
-        Assert.Equal(0, (int)Field(Setting, "iLoading"));
+        Assert.Equal(0, (int)Get(Setting, "iLoading"));
         Assert.Equal(cover, Cover());
     }
 
@@ -234,7 +184,7 @@ public class Jobs15SettingsTests : IDisposable
         Assert.Equal(saves + 1, Count("user/save"));
         Assert.Equal(DataHandler.Goods.gold, Boot.Server.State.Current.Play.playCurrency.gold);
         Assert.Equal("Saved.", Popup());
-        Assert.Equal(0, (int)Field(Setting, "iLoading"));
+        Assert.Equal(0, (int)Get(Setting, "iLoading"));
         Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
@@ -246,10 +196,10 @@ public class Jobs15SettingsTests : IDisposable
         int cover = Cover();
         Boot.Stop();
         Tap("SettingMgr.BtnSave");
-        Assert.True(RunUntil(() => (int)Field(Setting, "iLoading") == 0, 40), "the save never failed");
+        Assert.True(RunUntil(() => (int)Get(Setting, "iLoading") == 0, 40), "the save never failed");
         Assert.Null(Popup());
         Assert.Equal(cover, Cover());
-        Assert.False((bool)Field(typeof(SingleMgr), "B_DataSaving"));     // a later save can go
+        Assert.False((bool)Get(typeof(SingleMgr), "B_DataSaving"));     // a later save can go
     }
 
     [Fact]
@@ -336,14 +286,14 @@ public class Jobs15SettingsTests : IDisposable
     public void J56_TestModeGrantsAndResets()
     {
         LogInAndOpenAccount();
-        Button btnTest = (Button)Field(Setting, "btnTest");
+        Button btnTest = (Button)Get(Setting, "btnTest");
         Assert.False(btnTest.gameObject.activeSelf);
         Tap("SettingMgr.SetTestMod");
         Assert.True(btnTest.gameObject.activeSelf);
         Assert.True(ES3.Load("testmod", false));
         Assert.Contains("GameUIMgr/ppToastTop/txtMsg: Test Mode On", Screen());
         Tap("SettingMgr.OpenTest");
-        Assert.True(((GameObject)Field(Setting, "groupTest")).activeSelf);
+        Assert.True(((GameObject)Get(Setting, "groupTest")).activeSelf);
 
         int dia = DataHandler.Dia;
         Tap("SettingMgr.TestDia");
@@ -395,17 +345,17 @@ public class Jobs15SettingsTests : IDisposable
         Tap("SettingMgr.CloseSetting");
         Tap("ShopMgr.OpenShop");
         Tap("QuestMgr.OpenQuest");
-        TorbeLor.dShop row = ((System.Collections.IDictionary)Field(typeof(DataHandler), "dicShop")).Values.Cast<TorbeLor.dShop>().First();
+        TorbeLor.dShop row = ((System.Collections.IDictionary)Get(typeof(DataHandler), "dicShop")).Values.Cast<TorbeLor.dShop>().First();
         row.buyCnt = 1;
         row.refreshAt = TimeUtils.Now();
         AttendMgr attend = EngineLoop.FindAll<AttendMgr>()[0];
-        attend.GetType().GetField("iAttendRepeatOpen", Any).SetValue(attend, true);
+        Set(attend, "iAttendRepeatOpen", true);
         TimeUtils.NextDaySec = 2;
         Boot.Run(3);
 
         Assert.True(SingleMgr.B_NewDay && SingleMgr.IsNeedAttend);
         Assert.Equal(0, row.buyCnt);
-        Assert.False((bool)Field(attend, "iAttendRepeatOpen"));
+        Assert.False((bool)Get(attend, "iAttendRepeatOpen"));
         Assert.True(TimeUtils.NextDaySec > 0);
         Assert.Empty(EngineLoop.LoggedExceptions);
     }

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameHost;
 using Spine;
 using Spine.Unity;
@@ -13,36 +11,19 @@ using Xunit;
 
 // J59, the first commit's test scenes and demos, each started as the host starts it (`--scene NAME`: its scene builder and loop,
 // the server stand-in in-process, a fresh save folder) and driven by typed input (taps, keys, the scene's button wiring).
-[Collection("Game")]
-public class Jobs16DemoTests : IDisposable
+public class Jobs16DemoTests : GameTest
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+    public Jobs16DemoTests() : base(false) { }
 
-    public void Dispose()
+    void Start(string scene)
     {
-        Boot.Stop();
-    }
-
-    static void Start(string scene)
-    {
-        string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Boot.Start(new Settings { SaveDir = saves, Quiet = true, Scene = scene });
+        Launch(scene);
         Boot.Run(0.1f);
     }
 
     static T Live<T>() where T : Component
     {
         return (T)EngineLoop.FindAll(typeof(T), true).FirstOrDefault();
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, Any).GetValue(target);
-    }
-
-    static string Screen()
-    {
-        return string.Join("\n", Commands.Screen());
     }
 
     static bool[] Active(Transform parent)
@@ -152,7 +133,7 @@ public class Jobs16DemoTests : IDisposable
     [Fact]
     public void J59_ZTest_StartLoadsEveryAssetGroup()
     {
-        typeof(AddressableMgr).GetField("bInit", Any).SetValue(null, false);     // as in a new process
+        Set(typeof(AddressableMgr), "bInit", false);     // as in a new process
         typeof(AddressableMgr).GetProperty("I_LoadingCnt").SetValue(null, 19);
         AddressableMgr.goodsIcons = null;
         Start("ZTest");
