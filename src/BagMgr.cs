@@ -211,21 +211,9 @@ public class BagMgr : MonoBehaviour
 	////////////////////////////////////////////////////////////////////////////////////////////////////
 	// Gear extra options
 
-	private bool[] GetChangable(TorbeLor.dGear gear)
-	{
-		bool[] changable = new bool[gear.extraEffects.Length];
-		for (int i = 0; i < changable.Length; ++i)
-			changable[i] = i < gear.awaken && (i >= efcItems.Length || efcItems[i].IsChangable());
-		return changable;
-	}
+	private bool[] GetChangable(TorbeLor.dGear gear)	{ return ExtraOptionReroll.GetChangable(gear.extraEffects.Length, gear.awaken, efcItems); }
 
-	private int GetLockedCount(TorbeLor.dGear gear)
-	{
-		bool[] changable = GetChangable(gear);
-		int ilocked = 0;
-		for (int i = 0; i < changable.Length && i < gear.awaken; ++i) if (!changable[i]) ++ilocked;
-		return ilocked;
-	}
+	private int GetLockedCount(TorbeLor.dGear gear)	{ return ExtraOptionReroll.CountLocked(GetChangable(gear), gear.awaken); }
 
 	private TorbeLor.dGear GetSelectedGear()
 	{

@@ -1,4 +1,4 @@
-// Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, cost and the roll itself.
+// Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, locked lines, cost and the roll itself.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -54,6 +54,28 @@ public class ExtraOptionReroll
 	public static bool CanPay(int ilocked)	{ return DataHandler.Goods.changeStone >= GetCost(ilocked); }
 
 	public static void Pay(int ilocked)	{ DataHandler.SubChangeStone(GetCost(ilocked)); }
+
+	/// <summary>
+	/// The lines a reroll may change: the first iopen of ilength lines whose lock toggle is off (a
+	/// line without a toggle is never locked).
+	/// </summary>
+	public static bool[] GetChangable(int ilength, int iopen, EfcAddItem[] efcItems)
+	{
+		bool[] changable = new bool[ilength];
+		for (int i = 0; i < changable.Length; ++i)
+			changable[i] = i < iopen && (i >= efcItems.Length || efcItems[i].IsChangable());
+		return changable;
+	}
+
+	/// <summary>
+	/// Open lines that may not change: each adds to the reroll's cost.
+	/// </summary>
+	public static int CountLocked(bool[] changable, int iopen)
+	{
+		int ilocked = 0;
+		for (int i = 0; i < changable.Length && i < iopen; ++i) if (!changable[i]) ++ilocked;
+		return ilocked;
+	}
 
 	/// <summary>
 	/// Rolls one extra-ability id: a rarity weighted by the rarity rates, then any option of it.

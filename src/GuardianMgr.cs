@@ -252,21 +252,9 @@ public class GuardianMgr : MonoBehaviour
 		SSetEfcAddCost();
 	}
 
-	private bool[] GetChangable(TorbeLor.cPlayGuardian play)
-	{
-		bool[] changable = new bool[play.extras.Length];
-		for (int i = 0; i < changable.Length; ++i)
-			changable[i] = i < play.lv && (i >= efcItems.Length || efcItems[i].IsChangable());
-		return changable;
-	}
+	private bool[] GetChangable(TorbeLor.cPlayGuardian play)	{ return ExtraOptionReroll.GetChangable(play.extras.Length, play.lv, efcItems); }
 
-	private int GetLockedCount(TorbeLor.cPlayGuardian play)
-	{
-		bool[] changable = GetChangable(play);
-		int ilocked = 0;
-		for (int i = 0; i < changable.Length && i < play.lv; ++i) if (!changable[i]) ++ilocked;
-		return ilocked;
-	}
+	private int GetLockedCount(TorbeLor.cPlayGuardian play)	{ return ExtraOptionReroll.CountLocked(GetChangable(play), play.lv); }
 
 	public static void SSetEfcAddCost()
 	{

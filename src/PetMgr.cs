@@ -234,21 +234,9 @@ public class PetMgr : MonoBehaviour
 		return pet;
 	}
 
-	private bool[] GetChangable(TorbeLor.dPet pet)
-	{
-		bool[] changable = new bool[pet.extraEffects.Length];
-		for (int i = 0; i < changable.Length; ++i)
-			changable[i] = i < pet.awaken && (i >= efcItems.Length || efcItems[i].IsChangable());
-		return changable;
-	}
+	private bool[] GetChangable(TorbeLor.dPet pet)	{ return ExtraOptionReroll.GetChangable(pet.extraEffects.Length, pet.awaken, efcItems); }
 
-	private int GetLockedCount(TorbeLor.dPet pet)
-	{
-		bool[] changable = GetChangable(pet);
-		int ilocked = 0;
-		for (int i = 0; i < changable.Length && i < pet.awaken; ++i) if (!changable[i]) ++ilocked;
-		return ilocked;
-	}
+	private int GetLockedCount(TorbeLor.dPet pet)	{ return ExtraOptionReroll.CountLocked(GetChangable(pet), pet.awaken); }
 
 	public static void SSetEfcAddCost()
 	{
