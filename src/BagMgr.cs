@@ -1,4 +1,3 @@
-// Bag screen: gear of each slot (select, equip, extra-option reroll and auto-reroll), consumable boxes (select, open through box/open), and the treasure cell buttons handed on to TreasureMgr.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,6 +5,9 @@ using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Bag screen: gear of each slot (select, equip, extra-option reroll and auto-reroll), consumable boxes (select, open through box/open), and the treasure cell buttons handed on to TreasureMgr.
+/// </summary>
 public class BagMgr : MonoBehaviour
 {
 	private static BagMgr curMgr;

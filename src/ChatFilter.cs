@@ -1,10 +1,12 @@
-// Ban-word filter for player names, coupon codes and chat; the word list comes from BanWord.xml on the asset host.
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 
 namespace ChatFilter
 {
+    /// <summary>
+    /// Ban-word filter for player names, coupon codes and chat; the word list comes from BanWord.xml on the asset host.
+    /// </summary>
     public static class BanWordFilter
     {
         static List<string> banWords = new List<string>();

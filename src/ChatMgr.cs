@@ -1,9 +1,11 @@
-// Chat window: message ring buffer (own messages filtered for ban words), user menu of a row with block, the block list and unblock, own nickname.
 using System.Collections.Generic;
 using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Chat window: message ring buffer (own messages filtered for ban words), user menu of a row with block, the block list and unblock, own nickname.
+/// </summary>
 public class ChatMgr : MonoBehaviour
 {
 	private static ChatMgr curMgr;

@@ -1,9 +1,11 @@
-// Customize screen: outfit and weapon-skin sets and the hair/top/eye colour lists; selection, wearing an owned costume or colour (PlayData costume), and the character skeleton it dresses.
 using System.Collections.Generic;
 using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Customize screen: outfit and weapon-skin sets and the hair/top/eye colour lists; selection, wearing an owned costume or colour (PlayData costume), and the character skeleton it dresses.
+/// </summary>
 public class CustomizeMgr : MonoBehaviour
 {
 	private static CustomizeMgr curMgr;

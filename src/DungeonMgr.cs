@@ -1,9 +1,11 @@
-// Dungeon lobby and the dungeon being played: kind and level, ticket check, preset popup, entry into BattleMgr's dungeon battle, clear rewards and the way back to the stage.
 using System.Numerics;
 using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Dungeon lobby and the dungeon being played: kind and level, ticket check, preset popup, entry into BattleMgr's dungeon battle, clear rewards and the way back to the stage.
+/// </summary>
 public class DungeonMgr : MonoBehaviour
 {
 	public enum DungeonKind

@@ -1,4 +1,3 @@
-// Character enhance screen: gold stats, level-point stats (synced with char/enhance/point), awaken slots with their presets, reroll and auto-reroll, and the enhance badge.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,6 +6,9 @@ using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Character enhance screen: gold stats, level-point stats (synced with char/enhance/point), awaken slots with their presets, reroll and auto-reroll, and the enhance badge.
+/// </summary>
 public class EnhanceMgr : MonoBehaviour
 {
 	private static EnhanceMgr curMgr;

@@ -1,8 +1,10 @@
-// Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, locked lines, cost and the roll itself.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, locked lines, cost and the roll itself.
+/// </summary>
 public class ExtraOptionReroll
 {
 	// Change stones paid for one reroll, plus this much for every locked line.

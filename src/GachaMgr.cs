@@ -1,7 +1,9 @@
-// Summon screen: weapon, armor, accessory and treasure tabs; a summon of 1/10/30 is rolled by the server (gacha/{kind}/{count}) and its goods are added and shown.
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Summon screen: weapon, armor, accessory and treasure tabs; a summon of 1/10/30 is rolled by the server (gacha/{kind}/{count}) and its goods are added and shown.
+/// </summary>
 public class GachaMgr : MonoBehaviour
 {
 	private static GachaMgr curMgr;

@@ -1,4 +1,3 @@
-// The game scene's hub: starts play (battle, managers' texts, timers) and hosts the HUD, popups and toasts.
 using System;
 using System.Collections;
 using System.Numerics;
@@ -7,6 +6,9 @@ using UnityEngine.UI;
 using TMPro;
 using Vector3 = UnityEngine.Vector3;
 
+/// <summary>
+/// The game scene's hub: starts play (battle, managers' texts, timers) and hosts the HUD, popups and toasts.
+/// </summary>
 public class GameUIMgr : MonoBehaviour
 {
     static GameUIMgr curMgr = null;

@@ -1,10 +1,12 @@
-// Guardian screen and guardian-dungeon context: the chosen guardian, growth with gear materials (exp), the awaken panel with its extra options (reroll and auto-reroll), and the guardian model in battle.
 using System.Collections;
 using System.Collections.Generic;
 using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Guardian screen and guardian-dungeon context: the chosen guardian, growth with gear materials (exp), the awaken panel with its extra options (reroll and auto-reroll), and the guardian model in battle.
+/// </summary>
 public class GuardianMgr : MonoBehaviour
 {
 	private static GuardianMgr curMgr;

@@ -1,7 +1,9 @@
-// The game's string table: Localization.xml from the asset host, <Text key="..." en="..." ko="..." ja="..."/> rows.
 using System.Collections.Generic;
 using System.Xml;
 
+/// <summary>
+/// The game's string table: Localization.xml from the asset host, <Text key="..." en="..." ko="..." ja="..."/> rows.
+/// </summary>
 public static class LocalizationText
 {
     static Dictionary<string, string> dicEn = new Dictionary<string, string>();

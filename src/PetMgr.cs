@@ -1,10 +1,12 @@
-// Pet screen: pets and pet spirits (select), pet presets (equip, switch, saved in PlayData.petPresets), pet extra-option reroll and auto-reroll, menu lock and badge.
 using System.Collections;
 using System.Collections.Generic;
 using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Pet screen: pets and pet spirits (select), pet presets (equip, switch, saved in PlayData.petPresets), pet extra-option reroll and auto-reroll, menu lock and badge.
+/// </summary>
 public class PetMgr : MonoBehaviour
 {
 	private static PetMgr curMgr;

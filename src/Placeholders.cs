@@ -1,7 +1,7 @@
-// Stand-ins for the game's own namespaces and classes that files only import (their sources are lost; nothing in them is used), plus the aliases the code names.
 global using eAbilityType = TorbeLor.eEffectType;
 global using E_BattleType = BattleMgr.BattleType;
 
+// Stand-ins for the game's own namespaces and classes that files only import (their sources are lost; nothing in them is used), plus the aliases the code names.
 namespace IVData { internal class IVDataPlaceholder { } }
 namespace EXPTableEnum { internal class EXPTableEnumPlaceholder { } }
 namespace DataFormat { internal class DataFormatPlaceholder { } }

@@ -1,9 +1,11 @@
-// Profile screen: icon and title lists (by title category), selection, unlock of cleared ones, equip, detail labels and the profile badges.
 using System.Collections.Generic;
 using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Profile screen: icon and title lists (by title category), selection, unlock of cleared ones, equip, detail labels and the profile badges.
+/// </summary>
 public class ProfileMgr : MonoBehaviour
 {
 	private static ProfileMgr curMgr;

@@ -1,4 +1,3 @@
-// PvP lobby: tier, points and ticket; a match against an opponent built from the player's own spec through BattleMgr's PvP battle; the result (points, tier, weekly tries), weekly-try and tier rewards, tier and rank sprites.
 using System.Collections.Generic;
 using System.Numerics;
 using EnhancedUI;
@@ -6,6 +5,9 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.U2D;
 
+/// <summary>
+/// PvP lobby: tier, points and ticket; a match against an opponent built from the player's own spec through BattleMgr's PvP battle; the result (points, tier, weekly tries), weekly-try and tier rewards, tier and rank sprites.
+/// </summary>
 public class PvpMgr : MonoBehaviour
 {
 	private static PvpMgr curMgr;

@@ -1,9 +1,11 @@
-// Skill screen: active (251) and passive (252) skill lists, selection, and the skill presets (equip into PlayData.skillPresets, switch preset).
 using System.Collections.Generic;
 using EnhancedUI;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Skill screen: active (251) and passive (252) skill lists, selection, and the skill presets (equip into PlayData.skillPresets, switch preset).
+/// </summary>
 public class SkillMgr : MonoBehaviour
 {
 	private static SkillMgr curMgr;

@@ -1,4 +1,6 @@
-// The game's sound-effect names: SoundMgr plays sfx[(int)name], so the inspector array follows this order.
+/// <summary>
+/// The game's sound-effect names: SoundMgr plays sfx[(int)name], so the inspector array follows this order.
+/// </summary>
 public enum SoundName
 {
     BtnPress = 0,

@@ -1,4 +1,3 @@
-// The game's network layer: JSON over HTTP to the game server (UrlApi.GetUrl) and the asset host (UrlApi.GetAssetUrl).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -9,6 +8,9 @@ using System.Threading.Tasks;
 using UnityEngine;
 using ZenlaVia;
 
+/// <summary>
+/// The game's network layer: JSON over HTTP to the game server (UrlApi.GetUrl) and the asset host (UrlApi.GetAssetUrl).
+/// </summary>
 public class SvConnectManager : Singleton<SvConnectManager>
 {
     public static string DeviceID;

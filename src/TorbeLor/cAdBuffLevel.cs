@@ -1,8 +1,10 @@
-// The game's ad buff play state (levels, exp and running timers of the attack, gold and exp buffs), kept per server in ab.es3.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's ad buff play state (levels, exp and running timers of the attack, gold and exp buffs), kept per server in ab.es3.
+    /// </summary>
     [Serializable]
     public class cAdBuffLevel
     {

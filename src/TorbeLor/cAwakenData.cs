@@ -1,4 +1,3 @@
-// The game's awaken slot state: unlocked slot count and, per preset, the extra option and lock of each slot; kept in cawa.es3.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's dungeon preset: the skill and pet preset used in each kind of dungeon; kept in dps.es3.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's play state of a trade, raise or roulette event: event items held and used, and per-reward counters.
 using System;
 
 namespace TorbeLor

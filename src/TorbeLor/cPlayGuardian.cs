@@ -1,4 +1,3 @@
-// The game's guardian play state: level, exp and extra options of one guardian.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's relic play state: the levels of the five parts and the part enhanced next.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's dungeon play state of one dungeon: cleared level, tickets and counters.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's arena play state: tickets, weekly tries, claimed rewards and the presets used.
 using System;
 
 namespace TorbeLor

@@ -1,8 +1,10 @@
-// The game's event attendance state: the number of days attended during the event quest.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's event attendance state: the number of days attended during the event quest.
+    /// </summary>
     [Serializable]
     public class cQuestAttend
     {

@@ -1,8 +1,10 @@
-// The game's event quest progress of one quest (same shape as cQuestDaily); cond 2 = reward claimed.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's event quest progress of one quest (same shape as cQuestDaily); cond 2 = reward claimed.
+    /// </summary>
     [Serializable]
     public class cQuestEvent
     {

@@ -1,8 +1,10 @@
-// The game's repeat quest progress of one quest (same shape as cQuestDaily).
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's repeat quest progress of one quest (same shape as cQuestDaily).
+    /// </summary>
     [Serializable]
     public class cQuestRepeat
     {

@@ -1,8 +1,10 @@
-// The game's reward event play state: sid 0 = not claimed yet.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's reward event play state: sid 0 = not claimed yet.
+    /// </summary>
     [Serializable]
     public class cRewardEvent
     {

@@ -1,4 +1,3 @@
-// The game's ad buff level table: per level the ad-watch exp needed and the attack, gold and exp boosts.
 using System;
 
 namespace TorbeLor

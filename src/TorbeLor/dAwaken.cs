@@ -1,4 +1,3 @@
-// The game's awaken step table (gear, skills, pets): the level cap of each awaken step.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's awaken dungeon effect table: the attack boost reached at each cleared level.
 using System;
 
 namespace TorbeLor

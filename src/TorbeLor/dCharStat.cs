@@ -1,4 +1,3 @@
-// The game's character enhance table row (gold enhance and level-point enhance) with the player's level merged in.
 using System;
 using System.Numerics;
 using UnityEngine;

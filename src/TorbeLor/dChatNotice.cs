@@ -1,8 +1,10 @@
-// The game's chat notice row: a message shown in the chat.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's chat notice row: a message shown in the chat.
+    /// </summary>
     [Serializable]
     public class dChatNotice
     {

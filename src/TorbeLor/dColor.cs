@@ -1,9 +1,11 @@
-// The game's dye colour table row (hair, top and eye palettes).
 using System;
 using UnityEngine;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's dye colour table row (hair, top and eye palettes).
+    /// </summary>
     [Serializable]
     public class dColor
     {

@@ -1,4 +1,3 @@
-// The game's costume table row (outfits and weapon skins) with ownership merged in.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's costume set row: a bonus once every costume of the set is owned.
 using System;
 
 namespace TorbeLor

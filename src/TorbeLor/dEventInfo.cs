@@ -1,4 +1,3 @@
-// The game's trade, raise and roulette event configuration: the event item price and the reward rows.
 using System;
 
 namespace TorbeLor

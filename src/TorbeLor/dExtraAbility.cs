@@ -1,8 +1,10 @@
-// The game's extra (random option) ability table row rolled into awaken slots of gear, pets and guardians.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's extra (random option) ability table row rolled into awaken slots of gear, pets and guardians.
+    /// </summary>
     [Serializable]
     public class dExtraAbility
     {

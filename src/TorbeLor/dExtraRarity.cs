@@ -1,8 +1,10 @@
-// The game's extra ability rarity rate table: the chance (millionths) of rolling each rarity 1..7.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's extra ability rarity rate table: the chance (millionths) of rolling each rarity 1..7.
+    /// </summary>
     [Serializable]
     public class dExtraRarity
     {

@@ -1,4 +1,3 @@
-// The game's gacha level row (weapon, armour, accessory summons): exp to the next level and rarity rates.
 using System;
 
 namespace TorbeLor

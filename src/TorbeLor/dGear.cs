@@ -1,4 +1,3 @@
-// The game's gear table row (weapon, armour and accessory slots) with the player's state merged in.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's profile icon row with ownership merged in.
 using System;
 
 namespace TorbeLor

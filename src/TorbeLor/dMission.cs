@@ -1,4 +1,3 @@
-// The game's mission (guide quest) row: a condition to reach, its reward and the screen it leads to.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's notice row shown in the notice board.
 using System;
 using UnityEngine;
 

@@ -1,8 +1,10 @@
-// The game's response of GET game/notice: the current notices.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's response of GET game/notice: the current notices.
+    /// </summary>
     [Serializable]
     public class dNoticeDatas
     {

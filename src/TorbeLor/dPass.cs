@@ -1,4 +1,3 @@
-// The game's pass definition (levels with free and paid rewards) with the player's pass state merged in.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's pass level row: the progress needed and the free and paid rewards.
 using System;
 using System.Numerics;
 using UnityEngine;

@@ -1,4 +1,3 @@
-// The game's pet table row with the player's state merged in.
 using System;
 
 namespace TorbeLor

@@ -1,8 +1,10 @@
-// The game's player level table; the experience curve comes from dConst, so the table carries no columns.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's player level table; the experience curve comes from dConst, so the table carries no columns.
+    /// </summary>
     [Serializable]
     public class dPlayerLv
     {

@@ -1,4 +1,3 @@
-// The game's arena configuration: battle background and time limit, weekly try rewards and tiers.
 using System;
 
 namespace TorbeLor

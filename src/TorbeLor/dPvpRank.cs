@@ -1,4 +1,3 @@
-// The game's arena ranking row (also the player's own rank sent with the play data).
 using System;
 
 namespace TorbeLor

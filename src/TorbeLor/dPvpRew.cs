@@ -1,4 +1,3 @@
-// The game's arena weekly try reward row.
 using System;
 using System.Numerics;
 using UnityEngine;

@@ -1,4 +1,3 @@
-// The game's arena battle spec of one side: stats, skill preset with levels and cool times.
 using System;
 using System.Numerics;
 using UnityEngine;

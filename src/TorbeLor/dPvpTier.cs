@@ -1,4 +1,3 @@
-// The game's arena tier row: points needed, tier bonuses and the tier reward.
 using System;
 using System.Numerics;
 using UnityEngine;

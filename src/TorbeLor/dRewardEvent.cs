@@ -1,4 +1,3 @@
-// The game's time-window reward event: rewards claimable once between startAt and endAt.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's shop product row with the player's buy counters merged in.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's active skill table row with the player's level and awaken merged in.
 using System;
 
 namespace TorbeLor

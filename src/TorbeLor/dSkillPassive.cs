@@ -1,4 +1,3 @@
-// The game's passive skill table row with the player's level merged in.
 using System;
 
 namespace TorbeLor

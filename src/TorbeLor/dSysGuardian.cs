@@ -1,8 +1,10 @@
-// The game's guardian definition: its type and the exp needed at each guardian level.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's guardian definition: its type and the exp needed at each guardian level.
+    /// </summary>
     [Serializable]
     public class dSysGuardian
     {

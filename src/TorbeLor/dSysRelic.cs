@@ -1,4 +1,3 @@
-// The game's relic (mask) part row: ability and enhance cost of one of the five parts of a relic.
 using System;
 
 namespace TorbeLor

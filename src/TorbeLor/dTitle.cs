@@ -1,4 +1,3 @@
-// The game's profile title row with ownership merged in; owned titles are kept in pt.es3.
 using System;
 
 namespace TorbeLor

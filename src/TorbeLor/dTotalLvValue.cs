@@ -1,4 +1,3 @@
-// The game's collection level table: a bonus once the summed level of a kind of item reaches totalLv.
 using System;
 
 namespace TorbeLor

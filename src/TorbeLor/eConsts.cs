@@ -1,4 +1,3 @@
-// Item/reward type numbers used as plain ints (switch cases, dictionary keys); the other names of these numbers point here.
 namespace TorbeLor
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Enums of the game data and UI (condition, effect, shop, item, rarity, ...); numbers are the ones the code fixes, the rest run in order.
 using System;
 
 namespace TorbeLor

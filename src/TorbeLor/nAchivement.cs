@@ -1,4 +1,3 @@
-// The game's achievement descriptor: which list it belongs to, its id and the condition to reach.
 namespace TorbeLor
 {
     /// <summary>

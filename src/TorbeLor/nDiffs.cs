@@ -1,4 +1,3 @@
-// The game's dungeon difficulty row (monster stats and rewards of one level of a dungeon).
 using System;
 using System.Numerics;
 using UnityEngine;

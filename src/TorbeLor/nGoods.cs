@@ -1,4 +1,3 @@
-// The game's goods triple (type, id, count) sent by the server and shown by the goods popups.
 using System;
 using System.Numerics;
 using UnityEngine;

@@ -1,8 +1,10 @@
-// The game's {sid, buyCnt} row: a shop/event buy request, and the per-reward play counters of an event.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's {sid, buyCnt} row: a shop/event buy request, and the per-reward play counters of an event.
+    /// </summary>
     [Serializable]
     public class nIdBuyCnt
     {

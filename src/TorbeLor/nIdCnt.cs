@@ -1,8 +1,10 @@
-// The game's {sid, cnt} row: a request body and an id-count pair (boxes, colours).
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's {sid, cnt} row: a request body and an id-count pair (boxes, colours).
+    /// </summary>
     [Serializable]
     public class nIdCnt
     {

@@ -1,8 +1,10 @@
-// The game's {sid, lv} row: a request body and the play level of a character stat.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's {sid, lv} row: a request body and the play level of a character stat.
+    /// </summary>
     [Serializable]
     public class nIdLv
     {

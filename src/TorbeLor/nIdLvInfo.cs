@@ -1,8 +1,10 @@
-// The game's owned-item row (gear, treasure, skill, pet): ownership, spare count, level, awaken and extra options.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's owned-item row (gear, treasure, skill, pet): ownership, spare count, level, awaken and extra options.
+    /// </summary>
     [Serializable]
     public class nIdLvInfo
     {

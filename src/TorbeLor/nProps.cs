@@ -1,8 +1,10 @@
-// The game's treasure enhance rate table: success rate (millionths) from each level threshold on.
 using System;
 
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's treasure enhance rate table: success rate (millionths) from each level threshold on.
+    /// </summary>
     [Serializable]
     public class nProps
     {

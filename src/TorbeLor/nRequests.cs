@@ -1,4 +1,3 @@
-// Request bodies the client posts to the game server (serialized as JSON, public fields only).
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// Responses of the game server posts: the goods granted, the currency snapshot and the play rows that changed.
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's reward triple (type, id, count) used by quests, mails, shop products, missions and dungeon rewards.
 using System;
 using System.Numerics;
 using UnityEngine;

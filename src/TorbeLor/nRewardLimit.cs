@@ -1,4 +1,3 @@
-// The game's limited reward row: a reward with a price and a buy limit (event trade/raise/roulette tables).
 using System;
 
 namespace TorbeLor

@@ -1,4 +1,3 @@
-// The game's pass play state of one pass: progress and per-page paid flags and claimed levels.
 using System;
 using UnityEngine;
 

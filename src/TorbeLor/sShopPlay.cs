@@ -1,4 +1,3 @@
-// The game's shop play counters of one product (also the shop/buy response part).
 using System;
 using UnityEngine;
 

@@ -1,6 +1,8 @@
-// The game's offline default arrays that belong to no single table (costume ownership, gacha grade rates).
 namespace TorbeLor
 {
+    /// <summary>
+    /// The game's offline default arrays that belong to no single table (costume ownership, gacha grade rates).
+    /// </summary>
     public static class tLocalDatas
     {
         /// <summary>

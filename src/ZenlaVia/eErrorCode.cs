@@ -1,6 +1,8 @@
-// Error codes of a server request (SvError.code): NONE is success, the others say why a request failed.
 namespace ZenlaVia
 {
+    /// <summary>
+    /// Error codes of a server request (SvError.code): NONE is success, the others say why a request failed.
+    /// </summary>
     public enum eErrorCode
     {
         NONE = 0,
