@@ -26,6 +26,10 @@ public class SvConnectManager : Singleton<SvConnectManager>
     // Work finished on a pool thread waits here until the next Update runs it on the main thread.
     readonly ConcurrentQueue<Action> queMain = new ConcurrentQueue<Action>();
     CancellationTokenSource ctsConnect = new CancellationTokenSource();
+    /// <summary>
+    /// The request sent last: the next one goes out once it is answered, so the server sees them in the order they are called.
+    /// </summary>
+    Task taskLastSend = Task.CompletedTask;
     bool bStopped = false;
     int iSessionServer = 0;
 
@@ -177,8 +181,8 @@ public class SvConnectManager : Singleton<SvConnectManager>
     }
 
     /// <summary>
-    /// Runs the request off the main thread and queues exactly one of succ (non-empty body of a
-    /// 2xx answer) or fail for the next Update.
+    /// Runs the request off the main thread after the one before it is answered and queues exactly
+    /// one of succ (non-empty body of a 2xx answer) or fail for the next Update.
     /// </summary>
     void Send(HttpMethod method, int ikind, string url, byte[] body, bool bsave, int iserver, Action<string> succ, Action<SvError> fail)
     {
@@ -213,8 +217,10 @@ public class SvConnectManager : Singleton<SvConnectManager>
 
         CancellationToken token = ctsConnect.Token;
         Interlocked.Increment(ref InFlight);
-        Task.Run(async () =>
+        Task taskBefore = taskLastSend;
+        taskLastSend = Task.Run(async () =>
         {
+            await taskBefore;
             try
             {
                 using (HttpResponseMessage res = await client.SendAsync(req, token))
