@@ -40,6 +40,15 @@ public abstract class GameTest : IDisposable
         Boot.Start(new Settings { SaveDir = saves, Quiet = true, Scene = scene });
     }
 
+    // The next launch on a new save folder against the same server stand-in: only what the server keeps carries over.
+    protected static void Relaunch()
+    {
+        GameServer.GameServerHost server = Boot.Server;
+        Boot.Server = null;
+        Boot.Start(new Settings { SaveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), Quiet = true, ServerUrl = server.BaseUrl });
+        Boot.Server = server;
+    }
+
     // Runs game time until the condition holds or `limit` seconds have passed.
     protected static bool RunUntil(Func<bool> done, float limit)
     {
