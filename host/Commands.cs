@@ -128,6 +128,11 @@ namespace GameHost
                     if (self == null) throw new InvalidOperationException("no live " + type.Name);
                 }
                 isVoid = m.ReturnType == typeof(void);
+                if (isVoid && !Input.GetMouseButton(0))     // the tap a typed handler call stands for: button 0 down and up in the next frame
+                {
+                    Input.PressMouse(Input.mousePosition);
+                    Input.ReleaseMouse();
+                }
                 return m.Invoke(self, args);
             }
             // No such method: a field or property is read (`Type.member`), e.g. to look at a value.
@@ -171,6 +176,7 @@ namespace GameHost
         static object Convert(string s, Type type)
         {
             if (s == "null") return null;
+            if (Nullable.GetUnderlyingType(type) != null) type = Nullable.GetUnderlyingType(type);
             if (type == typeof(string)) return s;
             if (type.IsEnum) return Enum.Parse(type, s, true);
             if (type == typeof(System.Numerics.BigInteger)) return System.Numerics.BigInteger.Parse(s, CultureInfo.InvariantCulture);

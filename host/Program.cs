@@ -37,7 +37,7 @@ namespace GameHost
                 while (!EngineLoop.QuitRequested)
                 {
                     bool more = true;
-                    while (more && lines.TryTake(out string line))
+                    while (more && !EngineLoop.QuitRequested && lines.TryTake(out string line))
                     {
                         if (line == null || !Commands.Run(line, Console.Out)) more = false;
                         due = clock.Elapsed.TotalSeconds;   // a `wait` ran frames of its own: pace from now

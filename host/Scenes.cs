@@ -169,6 +169,7 @@ namespace GameHost
             List<GameObject> roots = new List<GameObject>();
 
             GameUIMgr ui = Add<GameUIMgr>("GameUIMgr", roots);
+            Under(ui, "goHotTime", "txtHotTime");       // the hot-time timer shows only while its box does
             // The goods popup's tiles, up to 3 lines of 11 (IVPpGoods.cs:26,40-60).
             Transform ppGoods = ((Component)Get(ui, "ppGoods")).transform.Find("wrapper");
             for (int i = 0; i < 33; i++) Child(ppGoods, "GoodsNameItem" + i).AddComponent<GoodsNameItem>();

@@ -115,7 +115,7 @@ public class Jobs08StartTests : GameTest
         Commands.Run("MainMgr.CheckAllTermsInteractive");
         Commands.Run("MainMgr.TermsCheck");
         Assert.True(RunUntil(() => Active("objGuestLogin"), 5), "no guest login");
-        GoogleSignIn.NextSignInFails = GoogleSignInStatusCode.Canceled;
+        Commands.Run("GoogleSignIn.set_NextSignInFails Canceled");     // as typed in the host
         int loading = (int)Get(Main, "iLoading");
         Commands.Run("FirebaseLoginMgr.SignInWithGoogleMain");
         AwaitSignIn(() => (int)Get(Main, "iLoading") != loading);     // SLoginFail ran

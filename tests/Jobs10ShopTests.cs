@@ -178,9 +178,12 @@ public class Jobs10ShopTests : GameTest
         Assert.True(RunUntil(() => DataHandler.Dia > dia, 5));
         Commands.Run("ShopMgr.CloseShop");
 
+        Commands.Run("AdBuffMgr.btnOnAdBuffAttack");   // before the window is opened: the table's level 1 all the same
+        Assert.True(RunUntil(() => Get<long>(BuffMgr.Instance, "adBuffAttack") > 0, 2), "the buff did not start");
+        Assert.Equal(DataHandler.GetSysAdBuffLevel(1).atkValue, Get<long>(BuffMgr.Instance, "adBuffAttack"));
         Commands.Run("AdBuffMgr.BuffWindowOn");
+        Assert.Contains("BuffTabSetAtk/txtBuffDesc: ATK + 100%", Screen());     // what the window shows is what was given
         Commands.Run("AdBuffMgr.BuffGoldLevelUp");     // no exp yet: nothing is sent
-        Commands.Run("AdBuffMgr.btnOnAdBuffAttack");
         Assert.True(RunUntil(() => Screen().Contains("AdBuffMgr/canvasUI/bg/BuffTabSetAtk/txtTimer: 30 : 0"), 2), "the buff did not start");
         Assert.True(RunUntil(() => Screen().Contains("AdBuffMgr/canvasUI/bg/BuffTabSetAtk/txtTimer: 29 : 5"), 120), "the buff timer does not count down");
         Assert.Contains("AdBuffMgr/buttonWrap/buffatk/timer: 29m", Screen());

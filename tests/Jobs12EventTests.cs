@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Numerics;
 using GameHost;
 using GameServer;
 using TorbeLor;
@@ -186,7 +187,7 @@ public class Jobs12EventTests : GameTest
     // ---- J30 ----
 
     [Fact]
-    public void J30_RouletteStopsOnTheWonSlot_SpinsN_ThenTakesTheCountReward()
+    public void J30_RouletteStopsOnTheWonSlot_KeepsEachPrize_SpinsN_ThenTakesTheCountReward()
     {
         foreach (nRewardLimit p in Boot.Server.State.System.sysEventRoulette.props) p.cnt = 0;
         Boot.Server.State.System.sysEventRoulette.props[3].cnt = 1;     // every spin lands on slot 3
@@ -199,9 +200,20 @@ public class Jobs12EventTests : GameTest
         Assert.Equal(290, DataHandler.GetPlayEventRoulette().item);
         Assert.Contains("goCanvasRouletteUI/txtCount: Spins 1/40", Screen());
 
+        Boot.Server.State.System.sysEventRoulette.props[3].cnt = 0;
+        Boot.Server.State.System.sysEventRoulette.props[0].cnt = 1;     // the next spins land on slot 0, gold 10,000
+        BigInteger gold = DataHandler.Goods.gold;
+        for (int i = 2; i <= 20; i++)
+        {
+            Ev.BtnRouletteOne();
+            Assert.True(RunUntil(() => Count("event/roulette/1") == i && Cover == 0, 8), "spin " + i + " did not end");
+        }
+        Assert.True(DataHandler.Goods.gold >= gold + 19 * 10000, "a gold prize was lost");     // the save sent with each spin reaches the server first
+
+        int n = DataHandler.GetPlayEventRoulette().item / 10;      // 10 or more: the battle may have dropped some
         Ev.BtnRouletteMulti();
-        Assert.True(RunUntil(() => Count("event/roulette/29") == 1 && Cover == 0, 8), "29 spins not sent");
-        Assert.Equal(0, DataHandler.GetPlayEventRoulette().item);
+        Assert.True(RunUntil(() => Count("event/roulette/" + n) == 1 && Cover == 0, 8), n + " spins not sent");
+        Assert.True(DataHandler.GetPlayEventRoulette().item < 10);
         Assert.False(Get<ButtonIV>(Ev, "btnRoulette1").interactable);
         Assert.True(Get<ButtonIV[]>(Ev, "btnRouletteGet")[0].interactable);     // 30 spins: the 5-spin reward is open
 
@@ -311,6 +323,7 @@ public class Jobs12EventTests : GameTest
         Set(Ev, "endDay", DateTime.Now.AddSeconds(-1));
         Boot.Run(61);
         Assert.False(hud.activeSelf);
+        Assert.DoesNotContain("txtHotTime:", Screen());
         Assert.Equal(off, BuffMgr.Instance.GetGoldDropRate(), 3);
         NoEventErrors();
     }

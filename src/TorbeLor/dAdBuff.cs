@@ -15,7 +15,8 @@ namespace TorbeLor
         public int expValue;
 
         /// <summary>
-        /// Five levels at 0, 10, 30, 60 and 100 exp, boosting 50% to 90%.
+        /// Five levels at 0, 10, 30, 60 and 100 exp, boosting attack 100% to 140% and gold and exp 50% to 90%
+        /// (level 1 as AdBuffMgr starts).
         /// </summary>
         public static dAdBuff[] LocalData()
         {
@@ -25,7 +26,7 @@ namespace TorbeLor
             {
                 ret[i] = new dAdBuff();
                 ret[i].exp = exps[i];
-                ret[i].atkValue = 500000 + 100000 * i;
+                ret[i].atkValue = 1000000 + 100000 * i;
                 ret[i].goldValue = 500000 + 100000 * i;
                 ret[i].expValue = 500000 + 100000 * i;
             }
