@@ -95,7 +95,8 @@ namespace GameHost
         // The screens whose manager was missing show and hide by a panel (goPanel and its sub-panels): their parts sit under it.
         static readonly (Type Mgr, string Group, string[] Fields)[] Panels =
         {
-            (typeof(BagMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtSelName", "txtSelInfo", "txtEfcAddCost", "efcItems", "escrGear", "escrConsume", "escrOption", "ppItemUse" }),
+            (typeof(BagMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtSelName", "txtSelInfo", "txtEfcAddCost", "efcItems", "escrGear", "escrConsume", "escrOption", "ppItemUse",
+                "txtEnhanceCost", "txtAwakenCost", "ppItemUseTo" }),
             (typeof(PetMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEfcAddCost", "efcItems", "escrPet", "escrOption" }),
             (typeof(SkillMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "escrSkill" }),
             (typeof(CustomizeMgr), "goPanel", new[] { "txtTitle", "txtSelName", "escrCostume", "escrColor" }),
@@ -259,6 +260,16 @@ namespace GameHost
             Under(mgrs[typeof(StageMgr)], "canvasUI", "escrStage", "txtRewardList", "rewardListItem");     // the list and the reward preview are on the stage screen
             SetArray(mgrs[typeof(GuardianMgr)], "slotItems", 8);      // the chosen growth materials, one slot each
             SetArray(mgrs[typeof(PvpMgr)], "rewItems", 4);             // one per weekly try reward (dPvp.LocalData missions)
+            // The three extra-option lines of the bag, pet and guardian screens, each lock toggle wired to ToggleLock; iType names the screen it reprices (EfcAddItem.cs:149-159).
+            foreach (var (t, itype) in new[] { (typeof(BagMgr), 200), (typeof(PetMgr), 241), (typeof(GuardianMgr), 900) })
+            {
+                SetArray(mgrs[t], "efcItems", 3);
+                foreach (EfcAddItem e in (EfcAddItem[])Get(mgrs[t], "efcItems"))
+                {
+                    Set(e, "iType", itype);
+                    e.GetComponent<Toggle>().onValueChanged.AddListener(on => e.ToggleLock(on));
+                }
+            }
             foreach (var p in Panels) Under(mgrs[p.Mgr], p.Group, p.Fields);
             // The enhance screen's 6 awaken slots, each lock toggle wired to its AwakenLockButton, and the 2 stop-rarity toggles (Legend, Mystic: RareityAutoReroll.cs:23-31).
             Component enh = mgrs[typeof(EnhanceMgr)];

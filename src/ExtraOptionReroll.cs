@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, locked lines, cost and the roll itself.
+/// Extra-option auto-reroll shared by BagMgr, PetMgr, GuardianMgr and EnhanceMgr: option list, wanted options, auto mode, locked lines, cost, the roll itself and the request that keeps it on the server.
 /// </summary>
 public class ExtraOptionReroll
 {
-	// Change stones paid for one reroll, plus this much for every locked line.
+	// Change stones paid for one reroll, plus this much for every locked line (a screen may give its own price).
 	public const int I_CostBase = 1;
 
 	private List<eEffectType> listTypes = new List<eEffectType>();
@@ -15,6 +15,8 @@ public class ExtraOptionReroll
 
 	public bool bAuto = false;
 	private Coroutine coAuto = null;
+	// Reroll requests sent and not answered yet: the auto reroll waits for them.
+	private int iPending = 0;
 	// Lowest rarity (1..7) that stops an auto reroll when a wanted option rolls.
 	public int iStopRarity = 1;
 
@@ -51,11 +53,11 @@ public class ExtraOptionReroll
 
 	public bool HasSelected()	{ return setSelected.Count > 0; }
 
-	public static int GetCost(int ilocked)	{ return I_CostBase * (1 + ilocked); }
+	public static int GetCost(int ilocked, int iprice = I_CostBase)	{ return iprice * (1 + ilocked); }
 
-	public static bool CanPay(int ilocked)	{ return DataHandler.Goods.changeStone >= GetCost(ilocked); }
+	public static bool CanPay(int ilocked, int iprice = I_CostBase)	{ return DataHandler.Goods.changeStone >= GetCost(ilocked, iprice); }
 
-	public static void Pay(int ilocked)	{ DataHandler.SubChangeStone(GetCost(ilocked)); }
+	public static void Pay(int ilocked, int iprice = I_CostBase)	{ DataHandler.SubChangeStone(GetCost(ilocked, iprice)); }
 
 	/// <summary>
 	/// The lines a reroll may change: the first iopen of ilength lines whose lock toggle is off (a
@@ -148,7 +150,8 @@ public class ExtraOptionReroll
 	{
 		while (bAuto)
 		{
-			if (extras() == null) break;
+			while (iPending > 0) yield return null;
+			if (!bAuto || extras() == null) break;
 			bool[] bchangable = changable();
 			if (!rerollOnce()) break;
 			if (IsHit(extras(), bchangable)) break;
@@ -171,5 +174,37 @@ public class ExtraOptionReroll
 		bAuto = false;
 		if (coAuto != null) owner.StopCoroutine(coAuto);
 		coAuto = null;
+	}
+
+	/// <summary>
+	/// Keeps a reroll the screen has paid and shown: the server checks and takes the change stones
+	/// and keeps the lines. A refusal gives the stones back, puts the lines from before back
+	/// (actionset) and stops the auto reroll.
+	/// </summary>
+	public void Send(string url, int sid, int[] before, int[] after, bool[] changable, int icost, System.Action<int[]> actionset)
+	{
+		++iPending;
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(url), typeof(TorbeLor.nExtraReturn),
+			(result, request) =>
+			{
+				TorbeLor.nExtraReturn ret = result as TorbeLor.nExtraReturn;
+				if (ret == null) { ASendFail(before, icost, actionset); return; }
+				CoverCamera.Release();
+				--iPending;
+				DataHandler.SetGoods(ret.playCurrency);
+			},
+			(error, request) => ASendFail(before, icost, actionset),
+			new TorbeLor.nIdExtras(sid, after, changable), true, true, -1);
+	}
+
+	private void ASendFail(int[] before, int icost, System.Action<int[]> actionset)
+	{
+		CoverCamera.Release();
+		--iPending;
+		bAuto = false;
+		DataHandler.AddChangeStone(icost);
+		actionset(before);
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
 	}
 }

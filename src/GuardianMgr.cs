@@ -262,7 +262,7 @@ public class GuardianMgr : MonoBehaviour
 	{
 		if (curMgr == null) return;
 		TorbeLor.cPlayGuardian play = DataHandler.GetPlayGuardian(iGuardianId);
-		curMgr.txtEfcAddCost.text = play == null || play.extras == null ? "-" : ExtraOptionReroll.GetCost(curMgr.GetLockedCount(play)).ToString();
+		curMgr.txtEfcAddCost.text = play == null || play.extras == null ? "-" : ExtraOptionReroll.GetCost(curMgr.GetLockedCount(play), DataHandler.Const.guardianExtraChangeStonePrice).ToString();
 	}
 
 	public void OnBtnEfcAdd()
@@ -276,14 +276,24 @@ public class GuardianMgr : MonoBehaviour
 		TorbeLor.cPlayGuardian play = DataHandler.GetPlayGuardian(iGuardianId);
 		if (play == null || play.extras == null) return false;
 		int ilocked = GetLockedCount(play);
-		if (!ExtraOptionReroll.CanPay(ilocked)) return false;
-		ExtraOptionReroll.Pay(ilocked);
-		DataHandler.SetPlayGuardianExtra(iGuardianId, ExtraOptionReroll.Reroll(play.extras, GetChangable(play)));
+		int iprice = DataHandler.Const.guardianExtraChangeStonePrice;
+		if (!ExtraOptionReroll.CanPay(ilocked, iprice)) return false;
+		ExtraOptionReroll.Pay(ilocked, iprice);
+		int id = iGuardianId;
+		int[] before = play.extras;
+		bool[] changable = GetChangable(play);
+		SetGuardianExtras(id, ExtraOptionReroll.Reroll(before, changable));
+		reroll.Send(ZenlaVia.UrlApi.GuardianAwaken, id, before, play.extras, changable, ExtraOptionReroll.GetCost(ilocked, iprice), extras => SetGuardianExtras(id, extras));
+		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
+		return true;
+	}
+
+	private void SetGuardianExtras(int id, int[] extras)
+	{
+		DataHandler.SetPlayGuardianExtra(id, extras);
 		BuffMgr.Instance.SetGuardianAwakenStat();
 		BattleMgr.StatRecalc();
 		ShowExtras();
-		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
-		return true;
 	}
 
 	public void OnBtnEfcAddAuto()

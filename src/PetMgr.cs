@@ -130,7 +130,7 @@ public class PetMgr : MonoBehaviour
 			txtSelInfo.text = FormatString.StringFormat("x{0}", DataHandler.GetPetSpiritCount(iSelectPet));
 		for (int i = 0; i < efcItems.Length; ++i)
 		{
-			bool bopen = pet.extraEffects != null && i < pet.extraEffects.Length && i < pet.awaken;
+			bool bopen = pet.extraEffects != null && i < pet.extraEffects.Length && i < pet.awaken - 1;
 			efcItems[i].SetOpen(bopen);
 			efcItems[i].SetEffect(pet.extraEffects != null && i < pet.extraEffects.Length ? pet.extraEffects[i] : -1);
 		}
@@ -232,19 +232,20 @@ public class PetMgr : MonoBehaviour
 	{
 		if (iSelectPet < 0) return null;
 		TorbeLor.dPet pet = DataHandler.GetPet(iSelectPet);
-		if (pet == null || !pet.have || pet.extraEffects == null || pet.awaken <= 0) return null;
+		if (pet == null || !pet.have || pet.extraEffects == null || pet.awaken <= 1) return null;
 		return pet;
 	}
 
-	private bool[] GetChangable(TorbeLor.dPet pet)	{ return ExtraOptionReroll.GetChangable(pet.extraEffects.Length, pet.awaken, efcItems); }
+	// Extra lines count from awaken 2 on (DataHandler.CalcPetEquipExtra).
+	private bool[] GetChangable(TorbeLor.dPet pet)	{ return ExtraOptionReroll.GetChangable(pet.extraEffects.Length, pet.awaken - 1, efcItems); }
 
-	private int GetLockedCount(TorbeLor.dPet pet)	{ return ExtraOptionReroll.CountLocked(GetChangable(pet), pet.awaken); }
+	private int GetLockedCount(TorbeLor.dPet pet)	{ return ExtraOptionReroll.CountLocked(GetChangable(pet), pet.awaken - 1); }
 
 	public static void SSetEfcAddCost()
 	{
 		if (curMgr == null) return;
 		TorbeLor.dPet pet = curMgr.GetSelectedPet();
-		curMgr.txtEfcAddCost.text = pet == null ? "-" : ExtraOptionReroll.GetCost(curMgr.GetLockedCount(pet)).ToString();
+		curMgr.txtEfcAddCost.text = pet == null ? "-" : ExtraOptionReroll.GetCost(curMgr.GetLockedCount(pet), DataHandler.Const.petExtraChangeStonePrice).ToString();
 	}
 
 	public void OnBtnEfcAdd()
@@ -258,14 +259,24 @@ public class PetMgr : MonoBehaviour
 		TorbeLor.dPet pet = GetSelectedPet();
 		if (pet == null) return false;
 		int ilocked = GetLockedCount(pet);
-		if (!ExtraOptionReroll.CanPay(ilocked)) return false;
-		ExtraOptionReroll.Pay(ilocked);
-		DataHandler.ChangePetExtras(iSelectPet, ExtraOptionReroll.Reroll(pet.extraEffects, GetChangable(pet)));
+		int iprice = DataHandler.Const.petExtraChangeStonePrice;
+		if (!ExtraOptionReroll.CanPay(ilocked, iprice)) return false;
+		ExtraOptionReroll.Pay(ilocked, iprice);
+		int id = iSelectPet;
+		int[] before = pet.extraEffects;
+		bool[] changable = GetChangable(pet);
+		SetPetExtras(id, ExtraOptionReroll.Reroll(before, changable));
+		reroll.Send(ZenlaVia.UrlApi.PetEfcAdd, id, before, pet.extraEffects, changable, ExtraOptionReroll.GetCost(ilocked, iprice), extras => SetPetExtras(id, extras));
+		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
+		return true;
+	}
+
+	private void SetPetExtras(int id, int[] extras)
+	{
+		DataHandler.ChangePetExtras(id, extras);
 		DataHandler.CalcPetEquipExtra(DataHandler.PlayData.usePetPreset);
 		BattleMgr.StatRecalc();
 		ShowSelected();
-		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
-		return true;
 	}
 
 	public void OnBtnEfcAddAuto()

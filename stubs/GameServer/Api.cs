@@ -36,6 +36,7 @@ namespace GameServer
             if (path.StartsWith("event/roulette/") && method == "GET") return RouletteSpin(state, slot, Count(parts[2]));
             if (path.StartsWith("event/raise/") && method == "GET") return RaiseDraw(state, slot, Count(parts[2]));
             if (path.StartsWith("gacha/") && parts.Length == 3) return Gacha(state, slot, parts[1], Count(parts[2]));
+            if (path.StartsWith("gear/") && parts.Length == 3 && parts[1] != "treasure" && parts[2] != "treasure") return Gear(state, slot, parts[1], parts[2], body);
 
             switch (path)
             {
@@ -87,6 +88,8 @@ namespace GameServer
                 case "gear/enhance/treasure": return TreasureEnhance(state, slot, Read<nIdEnhance>(body));
                 case "gear/treasure/sell": return TreasureSell(state, slot, Read<nIdCnt>(body));
                 case "relic/enhance": return RelicEnhance(state, slot, Read<nMaskEnhancePost>(body));
+                case "pet/extra": return PetExtra(state, slot, Read<nIdExtras>(body));
+                case "guardian/extra": return GuardianExtra(state, slot, Read<nIdExtras>(body));
             }
             throw new ApiError(ResCode.NO_FILE, "no such api: " + method + " " + path);
         }
