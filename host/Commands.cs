@@ -1,4 +1,4 @@
-// The typed input: `Type.Method args…` (a tap or the scene's button wiring), `type Type.field text`, `wait S`, `screen`, `key K`, `tap X Y`, `hold X Y`, `release`, `quit`.
+// The typed input: `Type.Method args…` (a tap or the scene's button wiring), `type Type.field text`, `wait S`, `screen`, `toggle PATH on|off`, `key K`, `tap X Y`, `hold X Y`, `release`, `quit`.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,6 +32,10 @@ namespace GameHost
                     case "slide":       // `slide PATH V`: drags the slider at that object path to V
                         foreach (Component c in EngineLoop.FindAll(typeof(UnityEngine.UI.Slider), false))
                             if (PathOf(c.transform) == parts[1]) ((UnityEngine.UI.Slider)c).value = float.Parse(parts[2], CultureInfo.InvariantCulture);
+                        return true;
+                    case "toggle":      // `toggle PATH on|off`: sets the toggle at that object path (its change event fires)
+                        foreach (Component c in EngineLoop.FindAll(typeof(UnityEngine.UI.Toggle), false))
+                            if (PathOf(c.transform) == parts[1]) ((UnityEngine.UI.Toggle)c).isOn = parts[2] == "on";
                         return true;
                     case "screen":
                         foreach (string s in Screen()) output.WriteLine(s);

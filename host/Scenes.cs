@@ -90,14 +90,15 @@ namespace GameHost
             (typeof(MaskMgr), "canvasUI/EffectLv", typeof(Image), 6),                 // 5 parts and the mask (MaskMgr.cs:126-145,265)
             (typeof(MaskMgr), "canvasUI/Arrows", typeof(Image), 5),                   // one between parts (MaskMgr.cs:347-354)
             (typeof(TreasureMgr), "canvasUI/tabWrapTop", typeof(ButtonIV), 2),        // TreasureMgr.cs:243-247
+            (typeof(PetMgr), "ppRarityCheck/tgls", typeof(Toggle), 7),               // Normal..Myth (IVPpRarityCheck.cs:42,64-70)
         };
 
         // The screens whose manager was missing show and hide by a panel (goPanel and its sub-panels): their parts sit under it.
         static readonly (Type Mgr, string Group, string[] Fields)[] Panels =
         {
             (typeof(BagMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtSelName", "txtSelInfo", "txtEfcAddCost", "efcItems", "escrGear", "escrConsume", "escrOption", "ppItemUse" }),
-            (typeof(PetMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEfcAddCost", "efcItems", "escrPet", "escrOption" }),
-            (typeof(SkillMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "escrSkill" }),
+            (typeof(PetMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEfcAddCost", "txtEnhanceCost", "txtAwakenCost", "efcItems", "escrPet", "escrOption", "ppRarityCheck" }),
+            (typeof(SkillMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEnhanceCost", "txtAwakenCost", "escrSkill" }),
             (typeof(CustomizeMgr), "goPanel", new[] { "txtTitle", "txtSelName", "escrCostume", "escrColor" }),
             (typeof(ProfileMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "escrIcon", "escrTitle" }),
             (typeof(GuardianMgr), "goAwakenPanel", new[] { "txtEfcAddCost", "efcItems", "escrOption" }),
@@ -260,6 +261,9 @@ namespace GameHost
             SetArray(mgrs[typeof(GuardianMgr)], "slotItems", 8);      // the chosen growth materials, one slot each
             SetArray(mgrs[typeof(PvpMgr)], "rewItems", 4);             // one per weekly try reward (dPvp.LocalData missions)
             foreach (var p in Panels) Under(mgrs[p.Mgr], p.Group, p.Fields);
+            // The spirit-compose popup's rarity toggles, each wired to its ToggleCheck.
+            IVPpRarityCheck rarity = (IVPpRarityCheck)Get(mgrs[typeof(PetMgr)], "ppRarityCheck");
+            foreach (Toggle t in rarity.transform.Find("tgls").GetComponentsInChildren<Toggle>(true)) t.onValueChanged.AddListener(on => rarity.ToggleCheck());
             // The enhance screen's 6 awaken slots, each lock toggle wired to its AwakenLockButton, and the 2 stop-rarity toggles (Legend, Mystic: RareityAutoReroll.cs:23-31).
             Component enh = mgrs[typeof(EnhanceMgr)];
             SetArray(enh, "awakenItems", 6);

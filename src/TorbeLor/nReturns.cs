@@ -64,6 +64,24 @@ namespace TorbeLor
         public nIdLvInfo playGearTreasure;
     }
 
+    /// <summary>
+    /// Response of pet/enhance, pet/awaken, pet/compose and pet/composeall: the pet rows changed.
+    /// </summary>
+    [Serializable]
+    public class nPetReturn : nGoodsGet
+    {
+        public nIdLvInfo[] playPet;
+    }
+
+    /// <summary>
+    /// Response of skill/enhance/active, skill/enhance/passive and skill/awaken: the skill row changed.
+    /// </summary>
+    [Serializable]
+    public class nSkillReturn : nGoodsGet
+    {
+        public nIdLvInfo playCharSkill;
+    }
+
     [Serializable]
     public class nMaskEnhanceReturn : nGoodsGet
     {

@@ -87,6 +87,15 @@ namespace GameServer
                 case "gear/enhance/treasure": return TreasureEnhance(state, slot, Read<nIdEnhance>(body));
                 case "gear/treasure/sell": return TreasureSell(state, slot, Read<nIdCnt>(body));
                 case "relic/enhance": return RelicEnhance(state, slot, Read<nMaskEnhancePost>(body));
+
+                // pets and skills
+                case "pet/enhance": return PetEnhance(state, slot, Read<nIdLv>(body));
+                case "pet/awaken": return PetAwaken(state, slot, Read<nIdLv>(body));
+                case "pet/compose": return PetCompose(state, slot, Read<nIdCnt>(body));
+                case "pet/composeall": return PetCompose(state, slot, Read<nIdCnts>(body));
+                case "skill/enhance/active": return SkillEnhance(state, slot, Read<nIdLv>(body), true);
+                case "skill/enhance/passive": return SkillEnhance(state, slot, Read<nIdLv>(body), false);
+                case "skill/awaken": return SkillAwaken(state, slot, Read<nIdLv>(body));
             }
             throw new ApiError(ResCode.NO_FILE, "no such api: " + method + " " + path);
         }
