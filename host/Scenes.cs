@@ -90,6 +90,7 @@ namespace GameHost
             (typeof(MaskMgr), "canvasUI/EffectLv", typeof(Image), 6),                 // 5 parts and the mask (MaskMgr.cs:126-145,265)
             (typeof(MaskMgr), "canvasUI/Arrows", typeof(Image), 5),                   // one between parts (MaskMgr.cs:347-354)
             (typeof(TreasureMgr), "canvasUI/tabWrapTop", typeof(ButtonIV), 2),        // TreasureMgr.cs:243-247
+            (typeof(CustomizeMgr), "ppItemsUseTo/uses", typeof(GoodsItem), 1),        // the colour compose popup's one use slot (IVPpItemsUseTo.cs:38)
         };
 
         // The screens whose manager was missing show and hide by a panel (goPanel and its sub-panels): their parts sit under it.
@@ -98,15 +99,15 @@ namespace GameHost
             (typeof(BagMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtSelName", "txtSelInfo", "txtEfcAddCost", "efcItems", "escrGear", "escrConsume", "escrOption", "ppItemUse" }),
             (typeof(PetMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEfcAddCost", "efcItems", "escrPet", "escrOption" }),
             (typeof(SkillMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "escrSkill" }),
-            (typeof(CustomizeMgr), "goPanel", new[] { "txtTitle", "txtSelName", "escrCostume", "escrColor" }),
-            (typeof(ProfileMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "escrIcon", "escrTitle" }),
+            (typeof(CustomizeMgr), "goPanel", new[] { "txtTitle", "txtSelName", "escrCostume", "escrColor", "txtPalette", "ppItemsUseTo" }),
+            (typeof(ProfileMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtOwnEffect", "escrIcon", "escrTitle" }),
             (typeof(GuardianMgr), "goAwakenPanel", new[] { "txtEfcAddCost", "efcItems", "escrOption" }),
             (typeof(GuardianMgr), "goPanel", new[] { "goAwakenPanel", "txtTitle", "txtLevel", "txtExp", "txtAddExp", "slotItems", "escrGear", "escrDungeon" }),
             (typeof(DungeonMgr), "goPanel", new[] { "txtTitle", "txtTicket", "txtReward", "goodsRewards", "escrDungeon" }),
             (typeof(ChatMgr), "goUserMenu", new[] { "txtUserName" }),
             (typeof(ChatMgr), "goBlockPanel", new[] { "escrBlock" }),
             (typeof(ChatMgr), "goPanel", new[] { "goUserMenu", "goBlockPanel", "txtTitle", "txtMyName", "inputChat", "escrChat" }),
-            (typeof(GachaMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtLevel" }),
+            (typeof(GachaMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtLevel", "txtExp", "txtLvReward" }),
             (typeof(PvpMgr), "goPanel", new[] { "txtTitle", "txtTier", "txtPoint", "txtTicket", "escrRank", "escrTier", "escrReward", "rewItems" }),
             (typeof(PvpMgr), "goResult", new[] { "txtResult", "txtResultInfo" }),
             (typeof(PassMgr), "canvasUI", new[] { "escrPass" }),

@@ -82,7 +82,7 @@ public static partial class DataHandler
                 if (achive.contentType == eContentType.DailyQuest)
                     rCheck = ((PlayerDailyRecord.gachaWeaponCnt + PlayerDailyRecord.gachaArmorCnt + PlayerDailyRecord.gachaAccCnt + PlayerDailyRecord.gachaTreasureCnt) >= achive.condValue) ? 1 : 0;
                 else
-                    rCheck = ((PlayerTotalRecord.gachaWeaponCnt + PlayerTotalRecord.gachaArmorCnt + PlayerTotalRecord.gachaAccCnt + PlayerTotalRecord.gachaTreasureCnt) > achive.condValue) ? 1 : 0;
+                    rCheck = ((PlayerTotalRecord.gachaWeaponCnt + PlayerTotalRecord.gachaArmorCnt + PlayerTotalRecord.gachaAccCnt + PlayerTotalRecord.gachaTreasureCnt) >= achive.condValue) ? 1 : 0;
                 break;
             case eCondition.GachaWeapon:
                 if (achive.contentType == eContentType.RepeatQuest)

@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Profile screen: icon and title lists (by title category), selection, unlock of cleared ones, equip, detail labels and the profile badges.
+/// Profile screen: icon and title lists (by title category), selection, unlock of cleared ones (profile/icon, profile/title), wearing (profile/change/icon, profile/change/title), detail labels, the owned titles' effect and the profile badges.
 /// </summary>
 public class ProfileMgr : MonoBehaviour
 {
@@ -18,6 +18,7 @@ public class ProfileMgr : MonoBehaviour
 	private static int[] iTitleBadges = new int[5];
 
 	private int iTab = 0;
+	private int iLoading = 0;
 	private int iTitleContent = (int)TorbeLor.eContent.Battle;
 	private int iSelectIcon = -1;
 	private int iSelectTitle = -1;
@@ -30,6 +31,7 @@ public class ProfileMgr : MonoBehaviour
 	[SerializeField] private TextMeshProUGUI txtTitle;
 	[SerializeField] private TextMeshProUGUI txtSelName;
 	[SerializeField] private TextMeshProUGUI txtSelInfo;
+	[SerializeField] private TextMeshProUGUI txtOwnEffect;
 	[SerializeField] private EScrController escrIcon;
 	[SerializeField] private EScrController escrTitle;
 
@@ -50,6 +52,27 @@ public class ProfileMgr : MonoBehaviour
 		escrTitle.Localize();
 		if (iTab == 0) SSetIconUi(iSelectIcon);
 		else SSetTitleUi(iSelectTitle);
+		SetOwnEffectUi();
+	}
+
+	/// <summary>
+	/// On the title tabs: the effect of every owned title together (BuffMgr's title effects).
+	/// </summary>
+	private void SetOwnEffectUi()
+	{
+		txtOwnEffect.gameObject.SetActive(iTab != 0);
+		if (iTab == 0) return;
+		System.Text.StringBuilder sb = new System.Text.StringBuilder(LocalizationText.GetText("own_effect_titlec"));
+		bool bnone = true;
+		foreach (var pair in BuffMgr.Instance.GetTitleEfcs())
+		{
+			if (pair.Value == 0) continue;
+			sb.Append(" ");
+			sb.Append(FormatString.TextEffectTitleValue(pair.Key, pair.Value));
+			bnone = false;
+		}
+		if (bnone) sb.Append(" ").Append(LocalizationText.GetText("own_effect_none"));
+		txtOwnEffect.text = sb.ToString();
 	}
 
 	private bool IsOpen()	{ return goPanel != null && goPanel.activeSelf; }
@@ -94,9 +117,8 @@ public class ProfileMgr : MonoBehaviour
 		SmallList<int> rows = new SmallList<int>();
 		if (itab == 0)
 		{
-			var icons = DataHandler.GetAllplayerIcon();
-			int icount = icons != null ? icons.Count : 0;
-			for (int i = 0; i < icount; i += I_IconCols) rows.Add(i + 1);
+			TorbeLor.dIcon[] icons = DataHandler.GetAllPlayerIconArr();
+			for (int i = 0; i < icons.Length; i += I_IconCols) rows.Add(icons[i].id);
 			escrIcon.LoadDatas(rows);
 			if (iSelectIcon < 0) iSelectIcon = DataHandler.PlayData.playerIcon;
 		}
@@ -147,12 +169,11 @@ public class ProfileMgr : MonoBehaviour
 		{
 			if (icon.have)
 			{
-				DataHandler.EquipPlayerIcon(id);
-				GameUIMgr.SOpenToast(LocalizationText.GetText("all_equiping"), 2f, 1);
+				if (DataHandler.PlayData.playerIcon != id) curMgr.RequestProfile(ZenlaVia.UrlApi.ProfileIconChange, id, curMgr.AIconChangeSucc);
 			}
 			else if (DataHandler.isClearAchievements(new TorbeLor.nAchivement(icon), 0) > 0)
 			{
-				SGetIcon(id);
+				curMgr.RequestProfile(ZenlaVia.UrlApi.ProfileIcon, id, curMgr.AUnlockSucc);
 			}
 		}
 		curMgr.iSelectIcon = id;
@@ -203,14 +224,11 @@ public class ProfileMgr : MonoBehaviour
 		{
 			if (title.have)
 			{
-				DataHandler.EquipPlayerTitle(id);
-				DataHandler.PlayData.Save();
-				GameUIMgr.SSetPlayerTitle(id);
-				GameUIMgr.SOpenToast(LocalizationText.GetText("all_equiping"), 2f, 1);
+				if (DataHandler.PlayData.playerTitle != id) curMgr.RequestProfile(ZenlaVia.UrlApi.ProfileTitleChange, id, curMgr.ATitleChangeSucc);
 			}
 			else if (DataHandler.isClearAchievements(new TorbeLor.nAchivement(title), 0) > 0)
 			{
-				SGetTitle(id);
+				curMgr.RequestProfile(ZenlaVia.UrlApi.ProfileTitle, id, curMgr.AUnlockSucc);
 			}
 		}
 		curMgr.iSelectTitle = id;
@@ -245,6 +263,62 @@ public class ProfileMgr : MonoBehaviour
 		iTitleBadges[index] = icount;
 		if (curMgr != null && index < curMgr.goTitleBadges.Length) curMgr.goTitleBadges[index].SetActive(icount > 0);
 		ShowMainBadge();
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Requests: unlock answers with the icon or title as goods (type 800/801), which AddGoods grants
+
+	private void RequestProfile(string path, int id, System.Action<object, object> succ)
+	{
+		if (iLoading > 0) return;
+		++iLoading;
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(path), typeof(TorbeLor.nGoodsGet), succ, AProfileFail, new TorbeLor.nIdCnt(id), true, true, -1);
+	}
+
+	private void AUnlockSucc(object result, object request)
+	{
+		CoverCamera.Release();
+		--iLoading;
+		TorbeLor.nGoodsGet ret = result as TorbeLor.nGoodsGet;
+		if (ret == null) { AProfileFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY), request); return; }
+
+		DataHandler.AddGoods(ret.result, ret.playCurrency, true);
+		GameUIMgr.SOpenPopupGoods(ret.result, null, LocalizationText.GetText("all_rewardget"));
+		Localize();
+	}
+
+	private void AIconChangeSucc(object result, object request)
+	{
+		CoverCamera.Release();
+		--iLoading;
+		TorbeLor.nIdCnt req = request as TorbeLor.nIdCnt;
+		DataHandler.EquipPlayerIcon(req.sid);
+		GameUIMgr.SOpenToast(LocalizationText.GetText("all_equiping"), 2f, 1);
+		escrIcon.scroller.RefreshActiveCellViews();
+		SSetIconUi(req.sid);
+	}
+
+	private void ATitleChangeSucc(object result, object request)
+	{
+		CoverCamera.Release();
+		--iLoading;
+		TorbeLor.nIdCnt req = request as TorbeLor.nIdCnt;
+		DataHandler.EquipPlayerTitle(req.sid);
+		DataHandler.PlayData.Save();
+		GameUIMgr.SSetPlayerTitle(req.sid);
+		GameUIMgr.SOpenToast(LocalizationText.GetText("all_equiping"), 2f, 1);
+		escrTitle.scroller.RefreshActiveCellViews();
+	}
+
+	private void AProfileFail(ZenlaVia.SvError error, object request)
+	{
+		if (iLoading > 0)
+		{
+			CoverCamera.Release();
+			--iLoading;
+		}
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
 	}
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////

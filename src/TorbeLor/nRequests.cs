@@ -125,4 +125,27 @@ namespace TorbeLor
         public int relicType;
         public bool isUpgrade;
     }
+
+    /// <summary>
+    /// Colour posts of the customize screen: the part (0 hair, 1 top, 2 eye), a palette slot and a
+    /// colour id.
+    /// </summary>
+    [Serializable]
+    public class nColorPost
+    {
+        public int colorType;
+        public int slot;
+        public int colorId;
+
+        public nColorPost()
+        {
+        }
+
+        public nColorPost(int colortype, int islot, int colorid)
+        {
+            colorType = colortype;
+            slot = islot;
+            colorId = colorid;
+        }
+    }
 }

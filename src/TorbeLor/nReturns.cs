@@ -128,4 +128,24 @@ namespace TorbeLor
     {
         public cRewardEvent playEventReward;
     }
+
+    /// <summary>
+    /// Response of the costume and colour posts: the worn costume and the palette after the post.
+    /// </summary>
+    [Serializable]
+    public class nCostumeReturn : nGoodsGet
+    {
+        public cPlayCostume playCostumeInfo;
+    }
+
+    /// <summary>
+    /// Response of a summon: the goods, and the summon level and exp of its kind after it (0 for
+    /// treasure, which has no level).
+    /// </summary>
+    [Serializable]
+    public class nGachaReturn : nGoodsGet
+    {
+        public int gachaLv;
+        public int gachaExp;
+    }
 }

@@ -478,6 +478,8 @@ namespace GameServer
             p.playUser.server = server;
             p.playUser.curStage = Seed.curStage;
             if (Seed.skillPreset.Length > 0) p.playUser.skillPresets[0] = Seed.skillPreset;
+            // Level 1 is where summons start: no level reward waits for it.
+            p.playUser.gachaWeaponReward = p.playUser.gachaArmorReward = p.playUser.gachaAccReward = 1;
             p.playUser.lastTime = Now();
             p.playCurrency = Currency(Seed.currency);
             p.playCostumeInfo = new cPlayCostume();

@@ -87,10 +87,11 @@ namespace GameServer
                 cPlayData u = p.playUser;
                 data.playUser.server = u.server;
                 data.playUser.adRemove |= u.adRemove;
-                // Summon levels are rolled here (gacha/*) and never sent to the client.
+                // Summon levels are rolled here (gacha/*) and their rewards claimed here (gacha/reward/*).
                 data.playUser.gachaWeaponLv = u.gachaWeaponLv; data.playUser.gachaWeaponExp = u.gachaWeaponExp;
                 data.playUser.gachaArmorLv = u.gachaArmorLv; data.playUser.gachaArmorExp = u.gachaArmorExp;
                 data.playUser.gachaAccLv = u.gachaAccLv; data.playUser.gachaAccExp = u.gachaAccExp;
+                data.playUser.gachaWeaponReward = u.gachaWeaponReward; data.playUser.gachaArmorReward = u.gachaArmorReward; data.playUser.gachaAccReward = u.gachaAccReward;
                 if (data.playUser.skillPresets == null) data.playUser.skillPresets = u.skillPresets;
                 if (data.playUser.petPresets == null) data.playUser.petPresets = u.petPresets;
                 p.playUser = data.playUser;

@@ -173,9 +173,10 @@ namespace GameServer
         /// <summary>
         /// gacha/{weapon|armor|acc|treasure}/{n}: pays the table's dia price per summon, rolls the
         /// rarity from the gacha level's rates and the grade from the grade weights, raises the
-        /// gacha exp and level, and grants one gacha point per summon.
+        /// gacha exp and level, counts the summons in the records, and grants one gacha point per
+        /// summon; the answer carries the kind's level and exp.
         /// </summary>
-        private static nGoodsGet Gacha(AccountState state, Slot slot, string kind, int count)
+        private static nGachaReturn Gacha(AccountState state, Slot slot, string kind, int count)
         {
             nSystemData s = state.System;
             nPlayData p = slot.Play;
@@ -190,6 +191,8 @@ namespace GameServer
                         rolls.Add(RollGear(rng, s, new[] { eRewardType.PRO_TYPE_WEAPON }, s.sysGachaWeaponCount, u.gachaWeaponLv, s.sysGachaWeaponGrade));
                     GachaExp(s.sysGachaWeaponCount, count, ref u.gachaWeaponLv, ref u.gachaWeaponExp);
                     p.playCurrency.gachaWeapon += count;
+                    p.playRecordTotal.gachaWeaponCnt += count;
+                    p.playRecordDaily.gachaWeaponCnt += count;
                     break;
                 case "armor":
                     PayDia(p.playCurrency, s.constData.gachaArmorPrice * count);
@@ -197,6 +200,8 @@ namespace GameServer
                         rolls.Add(RollGear(rng, s, new[] { eRewardType.PRO_TYPE_CAPE, eRewardType.PRO_TYPE_HAT, eRewardType.PRO_TYPE_SHOES }, s.sysGachaArmorCount, u.gachaArmorLv, s.sysGachaArmorGrade));
                     GachaExp(s.sysGachaArmorCount, count, ref u.gachaArmorLv, ref u.gachaArmorExp);
                     p.playCurrency.gachaArmor += count;
+                    p.playRecordTotal.gachaArmorCnt += count;
+                    p.playRecordDaily.gachaArmorCnt += count;
                     break;
                 case "acc":
                     PayDia(p.playCurrency, s.constData.gachaAccPrice * count);
@@ -204,20 +209,26 @@ namespace GameServer
                         rolls.Add(RollGear(rng, s, new[] { eRewardType.PRO_TYPE_EARRING, eRewardType.PRO_TYPE_NECKLACE, eRewardType.PRO_TYPE_RING }, s.sysGachaAccCount, u.gachaAccLv, s.sysGachaAccGrade));
                     GachaExp(s.sysGachaAccCount, count, ref u.gachaAccLv, ref u.gachaAccExp);
                     p.playCurrency.gachaAcc += count;
+                    p.playRecordTotal.gachaAccCnt += count;
+                    p.playRecordDaily.gachaAccCnt += count;
                     break;
                 case "treasure":
                     PayDia(p.playCurrency, s.constData.gachaTreasurePrice * count);
                     for (int i = 0; i < count; i++)
                         rolls.Add(AccountState.Reward(eRewardType.PRO_TYPE_TREASURE, s.sysGearTreasure[rng.Next(s.sysGearTreasure.Length)].id, 1));
                     p.playCurrency.gachaTreasure += count;
+                    p.playRecordTotal.gachaTreasureCnt += count;
+                    p.playRecordDaily.gachaTreasureCnt += count;
                     break;
                 default:
                     throw Refuse("no such gacha: " + kind);
             }
 
-            nGoodsGet ret = new nGoodsGet();
+            nGachaReturn ret = new nGachaReturn();
             ret.result = Grant(slot, Merge(rolls));
             ret.playCurrency = p.playCurrency;
+            ret.gachaLv = kind == "weapon" ? u.gachaWeaponLv : kind == "armor" ? u.gachaArmorLv : kind == "acc" ? u.gachaAccLv : 0;
+            ret.gachaExp = kind == "weapon" ? u.gachaWeaponExp : kind == "armor" ? u.gachaArmorExp : kind == "acc" ? u.gachaAccExp : 0;
             return ret;
         }
 

@@ -35,7 +35,11 @@ namespace GameServer
             string[] parts = path.Split('/');
             if (path.StartsWith("event/roulette/") && method == "GET") return RouletteSpin(state, slot, Count(parts[2]));
             if (path.StartsWith("event/raise/") && method == "GET") return RaiseDraw(state, slot, Count(parts[2]));
+            if (path.StartsWith("gacha/reward/")) return GachaReward(state, slot, parts[2]);
             if (path.StartsWith("gacha/") && parts.Length == 3) return Gacha(state, slot, parts[1], Count(parts[2]));
+            if (path.StartsWith("costume/slot/")) return ColorSlotOpen(state, slot, parts[2]);
+            if (path.StartsWith("costume/palette/")) return ColorPalette(slot, parts[2], Read<nColorPost>(body));
+            if (path.StartsWith("costume/compose/")) return ColorCompose(state, slot, parts[2], Read<nColorPost>(body));
 
             switch (path)
             {
@@ -87,6 +91,15 @@ namespace GameServer
                 case "gear/enhance/treasure": return TreasureEnhance(state, slot, Read<nIdEnhance>(body));
                 case "gear/treasure/sell": return TreasureSell(state, slot, Read<nIdCnt>(body));
                 case "relic/enhance": return RelicEnhance(state, slot, Read<nMaskEnhancePost>(body));
+
+                // costumes, colours, profile
+                case "costume/outfit": return CostumeWear(slot, Read<nIdCnt>(body), false);
+                case "costume/weapon": return CostumeWear(slot, Read<nIdCnt>(body), true);
+                case "costume/color": return ColorSet(slot, Read<nColorPost>(body));
+                case "profile/icon": return ProfileUnlock(state, slot, Read<nIdCnt>(body), false);
+                case "profile/title": return ProfileUnlock(state, slot, Read<nIdCnt>(body), true);
+                case "profile/change/icon": return ProfileChange(slot, Read<nIdCnt>(body), false);
+                case "profile/change/title": return ProfileChange(slot, Read<nIdCnt>(body), true);
             }
             throw new ApiError(ResCode.NO_FILE, "no such api: " + method + " " + path);
         }
@@ -234,9 +247,10 @@ namespace GameServer
                 case eRewardType.PRO_TYPE_PVP_TICKET: p.playPvp.ticket += icount; break;
                 case eRewardType.PRO_TYPE_COSTUME: p.playCostumeOutfit = AddId(p.playCostumeOutfit, iid); break;
                 case eRewardType.PRO_TYPE_WEAPON_SKIN: p.playCostumeWeapon = AddId(p.playCostumeWeapon, iid); break;
-                case eRewardType.PRO_TYPE_COLOR_HAIR: p.playColorHair = AddCnt(p.playColorHair, iid, icount); break;
+                // Colours go where the client's AddGoods files them (DataHandler.cs:702-704): 411 eye, 412 hair, 413 top.
+                case eRewardType.PRO_TYPE_COLOR_HAIR: p.playColorEye = AddCnt(p.playColorEye, iid, icount); break;
                 case eRewardType.PRO_TYPE_COLOR_SKIN: p.playColorTop = AddCnt(p.playColorTop, iid, icount); break;
-                case eRewardType.PRO_TYPE_COLOR_EYE: p.playColorEye = AddCnt(p.playColorEye, iid, icount); break;
+                case eRewardType.PRO_TYPE_COLOR_EYE: p.playColorHair = AddCnt(p.playColorHair, iid, icount); break;
                 case eRewardType.PRO_TYPE_EQUIP_BOX: p.playBox = AddCnt(p.playBox, iid, icount); break;
                 case eRewardType.PRO_TYPE_ICON: p.playProfileIcon = AddId(p.playProfileIcon, iid); break;
                 case eRewardType.PRO_TYPE_TITLE: p.playProfileTitle = AddId(p.playProfileTitle, iid); break;
