@@ -131,8 +131,8 @@ public class Jobs14ScreensTests : GameTest
         Assert.True(RunUntil(() => DataHandler.GetTotalRecord().monsterKill >= 10, 300), "10 monsters not killed");
         Tap("SingleMgr.MoveContent ProfileTitleBattle");
         Cell<EScrTitle>(0).btnSelectTitle(0);
-        Cell<EScrTitle>(0).btnSelectTitle(0);           // unlocks it
-        Assert.True(DataHandler.GetPlayerTitle(1).have);
+        Cell<EScrTitle>(0).btnSelectTitle(0);           // unlocks it (profile/title)
+        Assert.True(RunUntil(() => DataHandler.GetPlayerTitle(1).have, 5), "title 1 not unlocked");
         Cell<EScrTitle>(0).btnSelectTitle(0);           // wears it
         Boot.Run(0.5f);
         Assert.Equal(1, DataHandler.PlayData.playerTitle);
