@@ -91,6 +91,7 @@ namespace GameHost
             (typeof(MaskMgr), "canvasUI/Arrows", typeof(Image), 5),                   // one between parts (MaskMgr.cs:347-354)
             (typeof(TreasureMgr), "canvasUI/tabWrapTop", typeof(ButtonIV), 2),        // TreasureMgr.cs:243-247
             (typeof(PetMgr), "ppRarityCheck/tgls", typeof(Toggle), 7),               // Normal..Myth (IVPpRarityCheck.cs:42,64-70)
+            (typeof(CustomizeMgr), "ppItemsUseTo/uses", typeof(GoodsItem), 1),        // the colour compose popup's one use slot (IVPpItemsUseTo.cs:38)
         };
 
         // The screens whose manager was missing show and hide by a panel (goPanel and its sub-panels): their parts sit under it.
@@ -100,15 +101,15 @@ namespace GameHost
                 "txtEnhanceCost", "txtAwakenCost", "ppItemUseTo" }),
             (typeof(PetMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEfcAddCost", "txtEnhanceCost", "txtAwakenCost", "efcItems", "escrPet", "escrOption", "ppRarityCheck" }),
             (typeof(SkillMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtPreset", "txtEnhanceCost", "txtAwakenCost", "escrSkill" }),
-            (typeof(CustomizeMgr), "goPanel", new[] { "txtTitle", "txtSelName", "escrCostume", "escrColor" }),
-            (typeof(ProfileMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "escrIcon", "escrTitle" }),
+            (typeof(CustomizeMgr), "goPanel", new[] { "txtTitle", "txtSelName", "escrCostume", "escrColor", "txtPalette", "ppItemsUseTo" }),
+            (typeof(ProfileMgr), "goPanel", new[] { "txtTitle", "txtSelName", "txtSelInfo", "txtOwnEffect", "escrIcon", "escrTitle" }),
             (typeof(GuardianMgr), "goAwakenPanel", new[] { "txtEfcAddCost", "efcItems", "escrOption" }),
             (typeof(GuardianMgr), "goPanel", new[] { "goAwakenPanel", "txtTitle", "txtLevel", "txtExp", "txtAddExp", "slotItems", "escrGear", "escrDungeon" }),
             (typeof(DungeonMgr), "goPanel", new[] { "txtTitle", "txtTicket", "txtReward", "goodsRewards", "escrDungeon" }),
             (typeof(ChatMgr), "goUserMenu", new[] { "txtUserName" }),
             (typeof(ChatMgr), "goBlockPanel", new[] { "escrBlock" }),
             (typeof(ChatMgr), "goPanel", new[] { "goUserMenu", "goBlockPanel", "txtTitle", "txtMyName", "inputChat", "escrChat" }),
-            (typeof(GachaMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtLevel" }),
+            (typeof(GachaMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtLevel", "txtExp", "txtLvReward" }),
             (typeof(PvpMgr), "goPanel", new[] { "txtTitle", "txtTier", "txtPoint", "txtTicket", "escrRank", "escrTier", "escrReward", "rewItems" }),
             (typeof(PvpMgr), "goResult", new[] { "txtResult", "txtResultInfo" }),
             (typeof(PassMgr), "canvasUI", new[] { "escrPass" }),
