@@ -199,6 +199,9 @@ namespace GameHost
             // The hero's hit box (colObj's first child, placed on the target at each swing, IVCharacter.cs:323-331): a few units across, to reach the pack around the target.
             foreach (string f in new[] { "ivChar", "ivCharEnemy" })
                 ((Transform)Get(Get(battle, f), "colObj")).GetChild(0).GetComponent<BoxCollider>().size = new Vector3(4f, 4f, 10f);
+            // Each guardian follows its hero (IVGuardian.trfTarget, set in the inspector).
+            Set(Get(battle, "ivGuardian"), "trfTarget", ((Component)Get(battle, "ivChar")).transform);
+            Set(Get(battle, "ivGuardianEnemy"), "trfTarget", ((Component)Get(battle, "ivCharEnemy")).transform);
             // The fail panel's texts in (kind, go) pairs (BattleMgr.2.cs:375-379).
             Transform fail = ((Canvas)Get(battle, "canvasStageFail")).transform;
             for (int i = 0; i < 10; i++) Child(fail.Find("GroupButtonFailed"), "txt" + i).AddComponent<TextMeshProUGUI>();

@@ -7,7 +7,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Character enhance screen: gold stats, level-point stats (synced with char/enhance/point), awaken slots with their presets, reroll and auto-reroll, and the enhance badge.
+/// Character enhance screen: gold stats, level-point stats (synced with char/enhance/point) and their reset, awaken slots with their presets (opened through "awaken"), reroll and auto-reroll (kept through "awaken/change"), and the enhance badge.
 /// </summary>
 public class EnhanceMgr : MonoBehaviour
 {
@@ -23,6 +23,11 @@ public class EnhanceMgr : MonoBehaviour
 	private bool bBadge = false;
 
 	private TorbeLor.nIdEnhance pointPending = null;
+	private bool bResetPending = false;
+
+	// The awaken reroll waiting for its answer (one at a time): the lines it replaced and the stones it took, given back if refused.
+	private int[] rerollBefore = null;
+	private int iRerollCost = 0;
 
 	private ExtraOptionReroll reroll = new ExtraOptionReroll();
 
@@ -266,6 +271,7 @@ public class EnhanceMgr : MonoBehaviour
 	public static void SAPointEnhance()	{ if (curMgr != null) curMgr.APointEnhance(); }
 	private void APointEnhance()
 	{
+		if (bResetPending) { APointReset(); return; }
 		if (pointPending == null) { MinusILoading(); return; }
 		CoverCamera.Hold();
 		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl("char/enhance/point"), typeof(TorbeLor.nCharEnhanceGoldReturn), APointEnhanceSucc, APointEnhanceFail, pointPending, true, true, -1);
@@ -298,6 +304,65 @@ public class EnhanceMgr : MonoBehaviour
 		levelUpScrolRefresh();
 	}
 
+	/// <summary>
+	/// Level-point reset: every point stat back to level 1 and the points it took given back, for
+	/// lvPointResetPrice dia, once confirmed.
+	/// </summary>
+	public void OnBtnPointReset()
+	{
+		if (iLoading > 0) return;
+		if (DataHandler.Dia < DataHandler.Const.lvPointResetPrice) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_nogood"), 2f, 1); return; }
+		GameUIMgr.SOpenPopup2Button(FormatString.StringFormat(LocalizationText.GetText("msg_point_reset"), DataHandler.Const.lvPointResetPrice), PointReset);
+	}
+
+	/// <summary>
+	/// As a point enhance, the play data (the points earned by levels) is saved first; the reset goes
+	/// out once it is (SAPointEnhance).
+	/// </summary>
+	private void PointReset()
+	{
+		if (IsILoadingSetOne()) return;
+		bResetPending = true;
+		SingleMgr.SaveDataPointEnhanceConsume();
+	}
+
+	private void APointReset()
+	{
+		bResetPending = false;
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.PointReset), typeof(TorbeLor.nPointResetReturn), APointResetSucc, APointResetFail, new TorbeLor.nIdCnt());
+	}
+
+	private void APointResetSucc(object result, object request)
+	{
+		TorbeLor.nPointResetReturn ret = result as TorbeLor.nPointResetReturn;
+		if (ret == null || ret.playCurrency == null) { APointResetFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY), request); return; }
+		CoverCamera.Release();
+		MinusILoading();
+
+		DataHandler.AllResetLvPoint();
+		DataHandler.SetDia(ret.playCurrency.diaPaid, ret.playCurrency.diaFree);
+		DataHandler.SetLvPoint(ret.playCurrency.point);
+		// The stats follow the levels, as on load (DataHandler.LoadCharLvPointsPlay): the open ones only.
+		foreach (var pair in DataHandler.GetCharLvPoints())
+		{
+			if (DataHandler.PlayData.playerLv >= pair.Value.condValue)
+				BuffMgr.Instance.ChangeCharLvPoint(pair.Value.abilityType, pair.Value.abilityValue + pair.Value.abilityValueInc * pair.Value.level, true);
+		}
+		BattleMgr.StatRecalc();
+		SCalcMyInfoStat();
+		CheckBedge();
+		levelUpScrolRefresh();
+		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
+	}
+
+	private void APointResetFail(ZenlaVia.SvError error, object request)
+	{
+		CoverCamera.Release();
+		MinusILoading();
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
+	}
+
 	////////////////////////////////////////////////////////////////////////////////////////////////////
 	// Awaken slots
 
@@ -311,20 +376,61 @@ public class EnhanceMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens awaken slots up to key (slot count of cAwakenData.awaken) and saves it.
+	/// Opens awaken slots up to key (slot count of cAwakenData.awaken) through "awaken": the server
+	/// opens as many as the awaken dungeon levels cleared, and its slots are kept. The preset in use
+	/// and the line locks go with the request.
 	/// </summary>
 	public static void UnlockSlot(int key)
 	{
 		cAwakenData slot = DataHandler.AwakenSlot;
-		if (slot == null || slot.awaken >= key) return;
-		slot.awaken = Mathf.Min(key, 6);
-		slot.Save();
-		if (curMgr == null) return;
-		for (int i = 0; i < curMgr.awakenItems.Length && i < slot.awaken; ++i) curMgr.awakenItems[i].UnlockSlot();
-		RecalculateRerollCost();
+		if (slot == null || slot.awaken >= key || curMgr == null) return;
+		cAwakenData req = new cAwakenData();
+		req.awaken = Mathf.Min(key, cAwakenData.SlotCount);
+		req.usePreset = slot.usePreset;
+		req.extras = slot.extras;
+		req.awakenUnlock = slot.awakenUnlock;
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.AwakenUp), typeof(TorbeLor.nAwakenReturn), curMgr.AUnlockSlotSucc, curMgr.AUnlockSlotFail, req);
 	}
 
-	public static void TestSettingAwakenBtnTrue()	{ UnlockSlot(6); }
+	private void AUnlockSlotSucc(object result, object request)
+	{
+		if (!ApplyAwaken(result)) { AUnlockSlotFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY), request); return; }
+		CoverCamera.Release();
+		cAwakenData slot = DataHandler.AwakenSlot;
+		for (int i = 0; i < awakenItems.Length && i < slot.awaken; ++i)
+		{
+			if (awakenItems[i].GetIsUnlock()) continue;
+			awakenItems[i].UnlockAbilitySlot();
+			awakenItems[i].RefreshUnlock();
+		}
+		SResetAwakenPreset();
+	}
+
+	private void AUnlockSlotFail(ZenlaVia.SvError error, object request)
+	{
+		CoverCamera.Release();
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
+	}
+
+	/// <summary>
+	/// The server's awaken slots become the ones kept and saved; the preset in use stays the one
+	/// chosen here.
+	/// </summary>
+	private static bool ApplyAwaken(object result)
+	{
+		TorbeLor.nAwakenReturn ret = result as TorbeLor.nAwakenReturn;
+		if (ret == null || ret.playAwaken == null) return false;
+		DataHandler.SetServerAwakenSlot(ret.playAwaken, DataHandler.AwakenSlot.usePreset);
+		DataHandler.SaveAwakenPreset();
+		if (ret.playCurrency != null) DataHandler.SetChangeStone(ret.playCurrency.changeStone);
+		return true;
+	}
+
+	/// <summary>
+	/// The test panel's change-stone grant: the reroll cost is shown again for the stones it brings.
+	/// </summary>
+	public static void TestSettingAwakenBtnTrue()	{ RecalculateRerollCost(); }
 
 	/// <summary>
 	/// Applies the awaken options of the preset in use to the character's stats (data load).
@@ -394,14 +500,21 @@ public class EnhanceMgr : MonoBehaviour
 		return ilocked;
 	}
 
+	/// <summary>
+	/// Change stones for one reroll: awakenChangeStonePrice, and awakenChangeStoneInc more for every
+	/// locked line.
+	/// </summary>
+	private static int RerollCost(int ilocked)	{ return DataHandler.Const.awakenChangeStonePrice + DataHandler.Const.awakenChangeStoneInc * ilocked; }
+
 	public static void RecalculateRerollCost()
 	{
 		if (curMgr == null || DataHandler.AwakenSlot == null) return;
-		curMgr.txtRerollCost.text = ExtraOptionReroll.GetCost(GetLockedCount(true)).ToString();
+		curMgr.txtRerollCost.text = RerollCost(GetLockedCount(true)).ToString();
 	}
 
 	/// <summary>
-	/// One reroll of every unlocked, unlocked-line awaken slot of the preset in use.
+	/// One reroll of every unlocked, unlocked-line awaken slot of the preset in use, rolled here and
+	/// kept through "awaken/change" (which takes the stones on the server too).
 	/// </summary>
 	public void OnBtnAwakenReroll()
 	{
@@ -413,15 +526,47 @@ public class EnhanceMgr : MonoBehaviour
 	{
 		cAwakenData slot = DataHandler.AwakenSlot;
 		if (slot == null || slot.awaken <= 0) return false;
-		int ilocked = GetLockedCount(false);
-		if (!ExtraOptionReroll.CanPay(ilocked)) return false;
-		ExtraOptionReroll.Pay(ilocked);
-		bool[] changable = GetChangable();
-		slot.extras[slot.usePreset] = ExtraOptionReroll.Reroll(slot.extras[slot.usePreset], changable);
-		slot.Save();
+		// The last reroll is not answered yet: an auto reroll waits for it.
+		if (rerollBefore != null) return true;
+		int icost = RerollCost(GetLockedCount(false));
+		if (DataHandler.Goods.changeStone < icost) return false;
+		DataHandler.SubChangeStone(icost);
+		rerollBefore = slot.extras[slot.usePreset];
+		iRerollCost = icost;
+		slot.extras[slot.usePreset] = ExtraOptionReroll.Reroll(rerollBefore, GetChangable());
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.AwakenEnhance), typeof(TorbeLor.nAwakenReturn), ARerollSucc, ARerollFail, slot);
 		SResetAwakenPreset();
 		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
 		return true;
+	}
+
+	private void ARerollSucc(object result, object request)
+	{
+		if (!ApplyAwaken(result)) { ARerollFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY), request); return; }
+		CoverCamera.Release();
+		rerollBefore = null;
+		SResetAwakenPreset();
+		// Every open line holds an option now: its lock shows.
+		for (int i = 0; i < awakenItems.Length && i < DataHandler.AwakenSlot.awaken; ++i) awakenItems[i].UnlockLockButton();
+	}
+
+	/// <summary>
+	/// A refused reroll gives back its stones and the lines it replaced, and stops an auto reroll.
+	/// </summary>
+	private void ARerollFail(ZenlaVia.SvError error, object request)
+	{
+		CoverCamera.Release();
+		reroll.StopAuto(this);
+		cAwakenData slot = request as cAwakenData;
+		if (slot != null && rerollBefore != null)
+		{
+			slot.extras[slot.usePreset] = rerollBefore;
+			DataHandler.AddChangeStone(iRerollCost);
+		}
+		rerollBefore = null;
+		SResetAwakenPreset();
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
 	}
 
 	public static bool GetAutoReroll()	{ return curMgr != null && curMgr.reroll.bAuto; }

@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Guardian screen and guardian-dungeon context: the chosen guardian, growth with gear materials (exp), the awaken panel with its extra options (reroll and auto-reroll), and the guardian model in battle.
+/// Guardian screen and guardian-dungeon context: the chosen guardian, growth with gear materials (exp, kept through "guardian/growth"), its dungeon levels, the awaken panel with its extra options (reroll and auto-reroll), and the guardian beside the hero with its stats.
 /// </summary>
 public class GuardianMgr : MonoBehaviour
 {
@@ -18,6 +18,7 @@ public class GuardianMgr : MonoBehaviour
 
 	private bool bOpenAwaken = false;
 	private int iPendingType = 201;
+	private int iLoading = 0;
 
 	// Materials chosen for growth: gear type and id, one entry per piece.
 	private List<int> listMatTypes = new List<int>();
@@ -74,7 +75,7 @@ public class GuardianMgr : MonoBehaviour
 
 	public void OpenGuardian(int id)
 	{
-		if (DataHandler.GetPlayGuardian(id) == null) return;
+		if (!DataHandler.GetSysGuardians().ContainsKey(id) || DataHandler.GetPlayGuardian(id) == null) return;
 		iGuardianId = id;
 		goPanel.SetActive(true);
 		SoundMgr.PlaySfx(SoundName.BtnPress);
@@ -84,7 +85,9 @@ public class GuardianMgr : MonoBehaviour
 		escrGear.LoadDatas(rows);
 
 		if (BattleMgr.GetBattleType() == BattleMgr.BattleType.Stage) DungeonMgr.SetDungeonKind(DungeonMgr.DungeonKind.GuardianDG);
-		TorbeLor.dDungeonInfo info = DataHandler.GetDungeonTypeInfo(DungeonMgr.DungeonKind.GuardianDG);
+		// This guardian's dungeon (by guardian id, from 1), one level per guardian level; a level is entered through DungeonMgr.
+		TorbeLor.dDungeonInfo[] dungeons = DataHandler.GetSysDungeonGuardians();
+		TorbeLor.dDungeonInfo info = dungeons != null && id <= dungeons.Length ? dungeons[id - 1] : null;
 		SmallList<int> levels = new SmallList<int>();
 		int icount = info != null && info.diffs != null ? info.diffs.Length : 0;
 		for (int i = 1; i <= icount; ++i) levels.Add(i);
@@ -126,6 +129,28 @@ public class GuardianMgr : MonoBehaviour
 		TorbeLor.dSysGuardian sys = DataHandler.GetSysGuardian(iGuardianId);
 		if (sys == null || sys.levels == null || sys.levels.Length == 0) return 1;
 		return sys.levels[Mathf.Clamp(play.lv - 1, 0, sys.levels.Length - 1)].maxExp;
+	}
+
+	/// <summary>
+	/// The guardian beside the hero: placed by it with the model of the level it reached, and every
+	/// guardian's stats for its level on the hero (BuffMgr.SetGuardianStat).
+	/// </summary>
+	public static void SSetOnField()
+	{
+		BattleMgr.SinitIVGuardian();
+		BattleMgr.SSetGuardian();
+		if (BuffMgr.Instance == null) return;
+		BuffMgr.Instance.GuardianGrowReset();
+		foreach (var pair in DataHandler.GetSysGuardians())
+		{
+			TorbeLor.cPlayGuardian play = DataHandler.GetPlayGuardian(pair.Key);
+			if (play == null || pair.Value.levels == null || pair.Value.levels.Length == 0) continue;
+			TorbeLor.dSysGuardian.Level level = pair.Value.levels[Mathf.Clamp(play.lv - 1, 0, pair.Value.levels.Length - 1)];
+			for (int i = 0; level.abilityTypes != null && i < level.abilityTypes.Length; ++i)
+				BuffMgr.Instance.SetGuardianStat(level.abilityTypes[i], level.abilityValues[i]);
+		}
+		BuffMgr.Instance.CalcAllStat();
+		BattleMgr.StatRecalc();
 	}
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -188,17 +213,34 @@ public class GuardianMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Growth: the chosen materials are used up and their exp goes to the guardian. Exp stops at the
-	/// level's max; the guardian dungeon of the next level then opens (DungeonMgr).
+	/// Growth through "guardian/growth": the chosen materials are used up and their exp goes to the
+	/// guardian. Exp stops at the level's max; the guardian dungeon of the next level then opens
+	/// (DungeonMgr).
 	/// </summary>
 	public void OnBtnGrowth()
 	{
 		TorbeLor.cPlayGuardian play = DataHandler.GetPlayGuardian(iGuardianId);
-		if (play == null || listMatIds.Count == 0) return;
-		play.exp = Mathf.Min(play.exp + GetMaterialExp(), GetMaxExp(play));
+		if (play == null || iLoading > 0) return;
+		if (listMatIds.Count == 0) { GameUIMgr.SOpenToast(LocalizationText.GetText("msg_select_material"), 2f, 1); return; }
+		++iLoading;
+		CoverCamera.Hold();
+		TorbeLor.nGuardianGrowPost req = new TorbeLor.nGuardianGrowPost();
+		req.guardianType = iGuardianId;
+		req.gearTypes = listMatTypes.ToArray();
+		req.gearIds = listMatIds.ToArray();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.GuardianGrow), typeof(TorbeLor.nGuardianGrowReturn), AGrowthSucc, AGrowthFail, req);
+	}
+
+	private void AGrowthSucc(object result, object request)
+	{
+		TorbeLor.nGuardianGrowReturn ret = result as TorbeLor.nGuardianGrowReturn;
+		if (ret == null || ret.playGuardian == null) { AGrowthFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY), request); return; }
+		CoverCamera.Release();
+		--iLoading;
+		// The pieces left the gear counts when chosen: now they are spent.
 		listMatTypes.Clear();
 		listMatIds.Clear();
-		DataHandler.SetPlayGuardian(iGuardianId, play);
+		DataHandler.SetPlayGuardian(ret.playGuardian.guardianType, ret.playGuardian);
 		SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
 		escrGear.scroller.RefreshActiveCellViews();
 		escrDungeon.scroller.RefreshActiveCellViews();
@@ -206,7 +248,18 @@ public class GuardianMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A guardian dungeon of the current guardian level was cleared: the guardian levels up.
+	/// A refused growth keeps the materials chosen (a tap on a slot gives one back).
+	/// </summary>
+	private void AGrowthFail(ZenlaVia.SvError error, object request)
+	{
+		CoverCamera.Release();
+		--iLoading;
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
+	}
+
+	/// <summary>
+	/// A guardian dungeon of the current guardian level was cleared: the guardian levels up, and so do
+	/// its model and stats beside the hero.
 	/// </summary>
 	public static void SClearDungeon(int ilevel)
 	{
@@ -217,6 +270,7 @@ public class GuardianMgr : MonoBehaviour
 		play.exp -= imax;
 		play.lv += 1;
 		DataHandler.SetPlayGuardian(iGuardianId, play);
+		SSetOnField();
 		if (curMgr.IsOpen()) curMgr.ShowGuardian();
 	}
 

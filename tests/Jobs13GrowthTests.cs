@@ -83,15 +83,15 @@ public class Jobs13GrowthTests : GameTest
     public void J35_HoldToEnhanceAStatWithLevelPoints()
     {
         HoldPoint(50);
-        int lv = DataHandler.GetCharLvPoint(1).level;
+        int lv = DataHandler.GetCharLvPoint(1).level;      // from level 1, a point a level
         Assert.True(lv >= 5, "level " + lv);
-        Assert.Equal(50 - lv, DataHandler.Goods.point);
-        Assert.Equal(50 - lv, Account.Play.playCurrency.point);
+        Assert.Equal(51 - lv, DataHandler.Goods.point);
+        Assert.Equal(51 - lv, Account.Play.playCurrency.point);
         Assert.Equal(lv, Account.Play.playCharEnhancePoint.First(x => x.sid == 1).lv);
         int save = Boot.Server.Received.FindLastIndex(r => r.Path.EndsWith("user/save"));
         Assert.True(save >= 0 && save < Boot.Server.Received.FindIndex(r => r.Path.EndsWith("char/enhance/point")), "not saved first");
         Assert.Contains("escrPoint/scroller/Container/Cell0000/Unlock/txtLevel: Lv." + lv, Screen());
-        Assert.Contains("GameUIMgr/txtLvPoint: " + (50 - lv), Screen());
+        Assert.Contains("GameUIMgr/txtLvPoint: " + (51 - lv), Screen());
     }
 
     [Fact]
@@ -142,11 +142,11 @@ public class Jobs13GrowthTests : GameTest
         Assert.Equal(2, EnhanceMgr.GetSelected());
         Assert.True(Cell<EscrAwakenItem>("escrAwaken", 1).transform.Find("Unlock").Find("imgCurrent").gameObject.activeSelf);
 
-        LockToggle(items[0]).isOn = true;      // tap the first line's lock: saved, and the reroll costs one more
+        LockToggle(items[0]).isOn = true;      // tap the first line's lock: saved, and the reroll costs 10 more
         Assert.False(TorbeLor.cAwakenData.Load(null).awakenUnlock[0][0]);
-        Assert.Contains("EnhanceMgr/goPanel/txtRerollCost: 2", Screen());
+        Assert.Contains("EnhanceMgr/goPanel/txtRerollCost: 20", Screen());
         UnityEngine.Object.FindObjectOfType<EnhanceMgr>().OnBtnAwakenReroll();
-        Assert.Equal(998, DataHandler.Goods.changeStone);
+        Assert.Equal(980, DataHandler.Goods.changeStone);
         Assert.Equal(1, DataHandler.AwakenSlot.extras[0][0]);
 
         // Auto reroll: want Atk Base at Hero or higher; it stops on a hit or when the stones run out, the locked line kept.
@@ -158,7 +158,7 @@ public class Jobs13GrowthTests : GameTest
         Assert.True(RunUntil(() => !EnhanceMgr.GetAutoReroll(), 200), "auto reroll did not stop");
         int[] extras = DataHandler.AwakenSlot.extras[0];
         bool hit = extras.Skip(1).Take(2).Any(id => DataHandler.GetExtraAbility(id).rarity >= 6 && DataHandler.GetExtraAbility(id).abilityType == TorbeLor.eEffectType.AtkBase);
-        Assert.True(hit || DataHandler.Goods.changeStone < 2, "stopped without a hit");
+        Assert.True(hit || DataHandler.Goods.changeStone < 20, "stopped without a hit");
         Assert.Equal(1, extras[0]);
         Assert.False(extras[1] == 8 && extras[2] == 15, "the open lines never changed");
         Assert.Equal(extras, TorbeLor.cAwakenData.Load(null).extras[0]);       // saved as shown

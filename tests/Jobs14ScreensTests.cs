@@ -141,8 +141,9 @@ public class Jobs14ScreensTests : GameTest
     [Fact]
     public void J44_GuardianGrowsOnSpareGearUpToTheLevelCap()
     {
+        TorbeLor.nIdLvInfo gear = Boot.Server.State.GetSlot(1).Play.playGearWeapon.First(x => x.sid == 28);
+        gear.have = true; gear.cnt = 3;                 // the account holds 3 spare weapons 28 (a growth material)
         LogIn();
-        DataHandler.AddGearEquip(201, 28, 4);           // the account holds 3 spare weapons 28 (a growth material)
         Tap("GuardianMgr.OpenGuardian 1");
         Assert.Contains("GuardianMgr/goPanel/txtExp: 0/10", Screen());
         for (int i = 0; i < 4; i++) Cell<EScrGuardienAwakenGear>(0).OnBtnSelect(3);   // the 4th tap finds none left

@@ -44,15 +44,17 @@ namespace TorbeLor
         /// <summary>
         /// Level-point enhance: attack and health from player level 1, crit damage from 10, gold
         /// drop from 20, each up to level 100 at 1 point a level. Attack and health are flat
-        /// points added to the gold enhance base.
+        /// points added to the gold enhance base. A stat starts at level 1, the level a reset
+        /// (DataHandler.AllResetLvPoint) puts it back to, so its base is one step below zero:
+        /// level 1 adds nothing.
         /// </summary>
         public static dCharStat[] LocalLvPoints()
         {
             dCharStat[] ret = new dCharStat[4];
-            ret[0] = Row(1, eEffectType.AtkBase, 0, 5, 100, 1, 0, 1);
-            ret[1] = Row(2, eEffectType.HpBase, 0, 50, 100, 1, 0, 1);
-            ret[2] = Row(3, eEffectType.CrtDam, 0, 10000, 100, 1, 0, 10);
-            ret[3] = Row(4, eEffectType.GoldDropRate, 0, 10000, 100, 1, 0, 20);
+            ret[0] = Row(1, eEffectType.AtkBase, -5, 5, 100, 1, 0, 1);
+            ret[1] = Row(2, eEffectType.HpBase, -50, 50, 100, 1, 0, 1);
+            ret[2] = Row(3, eEffectType.CrtDam, -10000, 10000, 100, 1, 0, 10);
+            ret[3] = Row(4, eEffectType.GoldDropRate, -10000, 10000, 100, 1, 0, 20);
             return ret;
         }
 

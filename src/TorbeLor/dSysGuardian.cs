@@ -9,12 +9,15 @@ namespace TorbeLor
     public class dSysGuardian
     {
         /// <summary>
-        /// One guardian level: the exp that fills it.
+        /// One guardian level: the exp that fills it, and the abilities the guardian gives the hero
+        /// at it (abilityValues[i] of abilityTypes[i]).
         /// </summary>
         [Serializable]
         public class Level
         {
             public int maxExp;
+            public eEffectType[] abilityTypes;
+            public int[] abilityValues;
         }
 
         public int guardianType;
@@ -25,7 +28,7 @@ namespace TorbeLor
 
         /// <summary>
         /// One guardian (type 1, matching the one guardian dungeon of dDungeonInfo.LocalDatas)
-        /// with ten levels of 10, 20 ... 100 exp.
+        /// with ten levels of 10, 20 ... 100 exp, giving 5% more attack and health a level.
         /// </summary>
         public static dSysGuardian[] LocalDatas()
         {
@@ -36,6 +39,8 @@ namespace TorbeLor
             {
                 ret.levels[i] = new Level();
                 ret.levels[i].maxExp = 10 * (i + 1);
+                ret.levels[i].abilityTypes = new eEffectType[] { eEffectType.AtkBase, eEffectType.HpBase };
+                ret.levels[i].abilityValues = new int[] { 50000 * (i + 1), 50000 * (i + 1) };
             }
             return new dSysGuardian[] { ret };
         }

@@ -29,20 +29,20 @@ namespace TorbeLor
         }
 
         /// <summary>
-        /// Level-point levels for the stats of dCharStat.LocalLvPoints, all at level 0.
+        /// Level-point levels for the stats of dCharStat.LocalLvPoints, all at their first level, 1.
         /// </summary>
         public static nIdLv[] LocalCharLvPoints()
         {
-            return LocalLevels(dCharStat.LocalLvPoints().Length);
+            return LocalLevels(dCharStat.LocalLvPoints().Length, 1);
         }
 
-        private static nIdLv[] LocalLevels(int count)
+        private static nIdLv[] LocalLevels(int count, int ilv = 0)
         {
             nIdLv[] ret = new nIdLv[count];
             for (int i = 0; i < ret.Length; i++)
             {
                 ret[i] = new nIdLv(i + 1);
-                ret[i].lv = 0;
+                ret[i].lv = ilv;
             }
             return ret;
         }

@@ -101,6 +101,17 @@ namespace TorbeLor
         }
     }
 
+    /// <summary>
+    /// Guardian growth: the guardian, and one gear type and id per piece fed to it.
+    /// </summary>
+    [Serializable]
+    public class nGuardianGrowPost
+    {
+        public int guardianType;
+        public int[] gearTypes;
+        public int[] gearIds;
+    }
+
     [Serializable]
     public class nCoupon
     {

@@ -27,6 +27,34 @@ namespace TorbeLor
         public nIdLv playCharEnhanceGold;
     }
 
+    /// <summary>
+    /// Response of awaken and awaken/change: the awaken slots as the server keeps them.
+    /// </summary>
+    [Serializable]
+    public class nAwakenReturn : nGoodsGet
+    {
+        public cAwakenData playAwaken;
+    }
+
+    /// <summary>
+    /// Response of char/enhance/point/reset: the point stats back at level 1, with the dia paid and
+    /// the points given back in playCurrency.
+    /// </summary>
+    [Serializable]
+    public class nPointResetReturn : nGoodsGet
+    {
+        public nIdLv[] playCharEnhancePoint;
+    }
+
+    /// <summary>
+    /// Response of guardian/growth: the guardian after its growth.
+    /// </summary>
+    [Serializable]
+    public class nGuardianGrowReturn
+    {
+        public cPlayGuardian playGuardian;
+    }
+
     [Serializable]
     public class nNameChangeReturn : nGoodsGet
     {

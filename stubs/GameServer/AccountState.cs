@@ -129,6 +129,11 @@ namespace GameServer
         /// PvP tickets held at the start.
         /// </summary>
         public int pvpTickets;
+        /// <summary>
+        /// The awaken dungeon level to clear next at the start (1: none cleared), e.g. 3: levels 1
+        /// and 2 cleared, so two awaken slots may open.
+        /// </summary>
+        public int awakenDungeon = 1;
     }
 
     /// <summary>
@@ -512,6 +517,7 @@ namespace GameServer
             p.playDgPet = cPlayerDungeonInfo.LocalData();
             p.playDgAwakenStone = cPlayerDungeonInfo.LocalData();
             p.playDgAwaken = cPlayerDungeonInfo.LocalData();
+            p.playDgAwaken.lv = Seed.awakenDungeon;
             p.playDgGuardian = cPlayerDungeonInfo.LocalDatas();
             p.playDgRelic = cPlayerDungeonInfo.LocalData();
             p.playGuardian = cPlayGuardian.LocalDatas();

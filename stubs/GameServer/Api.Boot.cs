@@ -85,6 +85,7 @@ namespace GameServer
             if (data.playUser != null)
             {
                 cPlayData u = p.playUser;
+                p.playCurrency.point += Math.Max(0, data.playUser.playerLv - u.playerLv);     // a level point for each level gained (DataHandler.AddLvPoint)
                 data.playUser.server = u.server;
                 data.playUser.adRemove |= u.adRemove;
                 // Summon levels are rolled here (gacha/*) and never sent to the client.

@@ -87,6 +87,12 @@ namespace GameServer
                 case "gear/enhance/treasure": return TreasureEnhance(state, slot, Read<nIdEnhance>(body));
                 case "gear/treasure/sell": return TreasureSell(state, slot, Read<nIdCnt>(body));
                 case "relic/enhance": return RelicEnhance(state, slot, Read<nMaskEnhancePost>(body));
+
+                // awakening, level-point reset, guardian growth
+                case "awaken": return AwakenOpen(slot, Read<cAwakenData>(body));
+                case "awaken/change": return AwakenChange(state, slot, Read<cAwakenData>(body));
+                case "char/enhance/point/reset": return PointReset(state, slot);
+                case "guardian/growth": return GuardianGrowth(state, slot, Read<nGuardianGrowPost>(body));
             }
             throw new ApiError(ResCode.NO_FILE, "no such api: " + method + " " + path);
         }
