@@ -112,6 +112,12 @@ namespace GameServer
                 case "profile/title": return ProfileUnlock(state, slot, Read<nIdCnt>(body), true);
                 case "profile/change/icon": return ProfileChange(slot, Read<nIdCnt>(body), false);
                 case "profile/change/title": return ProfileChange(slot, Read<nIdCnt>(body), true);
+
+                // awakening, level-point reset, guardian growth
+                case "awaken": return AwakenOpen(slot, Read<cAwakenData>(body));
+                case "awaken/change": return AwakenChange(state, slot, Read<cAwakenData>(body));
+                case "char/enhance/point/reset": return PointReset(state, slot);
+                case "guardian/growth": return GuardianGrowth(state, slot, Read<nGuardianGrowPost>(body));
             }
             throw new ApiError(ResCode.NO_FILE, "no such api: " + method + " " + path);
         }
