@@ -92,6 +92,7 @@ namespace GameHost
             typeof(BattleMgr).GetProperty("doNotInterupt").SetValue(null, false);     // a stage sequence cut short leaves the battle locked
             CreatureBase.SetBattlePause(false);
             BuffMgr.Instance = null;        // BuffMgr.Init keeps an instance it finds, with the last run's costume and hot-time values
+            typeof(DataHandler).GetProperty("PvpRankRefreshTime").SetValue(null, default(DateTime));     // the PvP ranking is asked again on a new start
         }
 
         public static void Stop()

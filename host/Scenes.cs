@@ -107,7 +107,7 @@ namespace GameHost
             (typeof(ChatMgr), "goBlockPanel", new[] { "escrBlock" }),
             (typeof(ChatMgr), "goPanel", new[] { "goUserMenu", "goBlockPanel", "txtTitle", "txtMyName", "inputChat", "escrChat" }),
             (typeof(GachaMgr), "goPanel", new[] { "goTabs", "txtTitle", "txtLevel" }),
-            (typeof(PvpMgr), "goPanel", new[] { "txtTitle", "txtTier", "txtPoint", "txtTicket", "escrRank", "escrTier", "escrReward", "rewItems" }),
+            (typeof(PvpMgr), "goPanel", new[] { "txtTitle", "txtTier", "txtPoint", "txtTicket", "escrRank", "escrTier", "escrReward", "myRank", "rewItems" }),
             (typeof(PvpMgr), "goResult", new[] { "txtResult", "txtResultInfo" }),
             (typeof(PassMgr), "canvasUI", new[] { "escrPass" }),
         };

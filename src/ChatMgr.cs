@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Chat window: message ring buffer (own messages filtered for ban words), user menu of a row with block, the block list and unblock, own nickname.
+/// Chat window: message ring buffer (own messages filtered for ban words, the chat notices of game/noticechat, the newest line on the main screen), user menu of a row with block, the block list (saved under Global.ES3_ChatBlock) and unblock, own nickname.
 /// </summary>
 public class ChatMgr : MonoBehaviour
 {
@@ -29,6 +29,9 @@ public class ChatMgr : MonoBehaviour
 	private List<int> listRows = new List<int>();
 	private List<string> listBlockIds = new List<string>();
 	private List<string> listBlockNames = new List<string>();
+	// Chat notices already added to the buffer.
+	private List<string> listNotices = new List<string>();
+	private int iLoading = 0;
 	private int iSelectRow = -1;
 
 	[SerializeField] private GameObject goPanel;
@@ -37,6 +40,7 @@ public class ChatMgr : MonoBehaviour
 	[SerializeField] private TextMeshProUGUI txtTitle;
 	[SerializeField] private TextMeshProUGUI txtMyName;
 	[SerializeField] private TextMeshProUGUI txtUserName;
+	[SerializeField] private TextMeshProUGUI txtChatMain;
 	[SerializeField] private TMP_InputField inputChat;
 	[SerializeField] private EScrController escrChat;
 	[SerializeField] private EScrController escrBlock;
@@ -50,6 +54,13 @@ public class ChatMgr : MonoBehaviour
 		if (goPanel != null) goPanel.SetActive(false);
 		if (goUserMenu != null) goUserMenu.SetActive(false);
 		if (goBlockPanel != null) goBlockPanel.SetActive(false);
+		Dictionary<string, string> blocks = ES3.Load(Global.ES3_ChatBlock, new Dictionary<string, string>());
+		foreach (KeyValuePair<string, string> kv in blocks)
+		{
+			listBlockIds.Add(kv.Key);
+			listBlockNames.Add(kv.Value);
+		}
+		AddNotices();
 	}
 
 	public static void SReLocalize()	{ if (curMgr != null && curMgr.IsOpen()) curMgr.Localize(); }
@@ -71,6 +82,37 @@ public class ChatMgr : MonoBehaviour
 		SoundMgr.PlaySfx(SoundName.BtnPress);
 		ReloadChat();
 		Localize();
+		if (iLoading > 0) return;
+		++iLoading;
+		SvConnectManager.Instance.RequestSvGet(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.ChatNotice), typeof(TorbeLor.dChatNoticeDatas), ANoticeSucc, ANoticeFail);
+	}
+
+	private void ANoticeFail(ZenlaVia.SvError error)	{ --iLoading; }
+
+	private void ANoticeSucc(object result)
+	{
+		TorbeLor.dChatNoticeDatas ret = result as TorbeLor.dChatNoticeDatas;
+		if (ret == null || ret.sysNoticeChat == null)
+		{
+			ANoticeFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY));
+			return;
+		}
+		DataHandler.LoadChatNotice(ret.sysNoticeChat);
+		AddNotices();
+		--iLoading;
+	}
+
+	/// <summary>
+	/// Adds the chat notices not in the buffer yet as lines of no player (empty id, no title).
+	/// </summary>
+	private void AddNotices()
+	{
+		foreach (TorbeLor.dChatNotice notice in DataHandler.GetChatNotices())
+		{
+			if (listNotices.Contains(notice.msg)) continue;
+			listNotices.Add(notice.msg);
+			AddChat("", LocalizationText.GetText("chat_notice"), notice.msg, 0, -1, 0);
+		}
 	}
 
 	public void CloseChat()
@@ -112,7 +154,9 @@ public class ChatMgr : MonoBehaviour
 	// Messages
 
 	/// <summary>
-	/// Adds a line to the ring buffer; the oldest line goes when it is full.
+	/// Adds a line to the ring buffer; the oldest line goes when it is full. The main screen shows
+	/// the newest line of a player not blocked. This is also the entry through which a chat service
+	/// hands over other players' lines.
 	/// </summary>
 	public void AddChat(string strid, string strname, string strmsg, int iicon, int ititle, int irank)
 	{
@@ -127,6 +171,7 @@ public class ChatMgr : MonoBehaviour
 			chats[iHead] = line;
 			iHead = (iHead + 1) % I_MaxChat;
 		}
+		if (!listBlockIds.Contains(strid)) txtChatMain.text = FormatString.GetChatMessageSmall(ititle, strname, strmsg);
 		if (IsOpen()) ReloadChat();
 	}
 
@@ -176,7 +221,7 @@ public class ChatMgr : MonoBehaviour
 	{
 		if (curMgr == null) return;
 		ChatLine line = GetLine(SGetChatIndex(row));
-		if (line == null || line.id == DataHandler.PlayData.userCode) return;
+		if (line == null || string.IsNullOrEmpty(line.id) || line.id == DataHandler.PlayData.userCode) return;
 		curMgr.iSelectRow = row;
 		curMgr.txtUserName.text = line.name;
 		curMgr.goUserMenu.SetActive(true);
@@ -189,6 +234,7 @@ public class ChatMgr : MonoBehaviour
 		if (line == null || listBlockIds.Contains(line.id)) return;
 		listBlockIds.Add(line.id);
 		listBlockNames.Add(line.name);
+		SaveBlock();
 		iSelectRow = -1;
 		ReloadChat();
 		GameUIMgr.SOpenToast(FormatString.StringFormat(LocalizationText.GetText("chat_blocked"), line.name), 2f, 1);
@@ -203,6 +249,13 @@ public class ChatMgr : MonoBehaviour
 	}
 
 	public void CloseBlockList()	{ goBlockPanel.SetActive(false); }
+
+	private void SaveBlock()
+	{
+		Dictionary<string, string> blocks = new Dictionary<string, string>();
+		for (int i = 0; i < listBlockIds.Count; ++i) blocks[listBlockIds[i]] = listBlockNames[i];
+		ES3.Save(Global.ES3_ChatBlock, blocks);
+	}
 
 	private void ReloadBlock()
 	{
@@ -222,6 +275,7 @@ public class ChatMgr : MonoBehaviour
 		if (curMgr == null || row < 0 || row >= curMgr.listBlockIds.Count) return;
 		curMgr.listBlockIds.RemoveAt(row);
 		curMgr.listBlockNames.RemoveAt(row);
+		curMgr.SaveBlock();
 		curMgr.ReloadBlock();
 		curMgr.ReloadChat();
 	}

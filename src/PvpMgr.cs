@@ -6,16 +6,16 @@ using UnityEngine;
 using UnityEngine.U2D;
 
 /// <summary>
-/// PvP lobby: tier, points and ticket; a match against an opponent built from the player's own spec through BattleMgr's PvP battle; the result (points, tier, weekly tries), weekly-try and tier rewards, tier and rank sprites.
+/// PvP lobby: the server's ranking (refreshed no sooner than PvpRankRefreshTime), tier, points and ticket; a match against the opponent the server picks (pvp/spec, pvp/join) through BattleMgr's PvP battle; the result the server scores (pvp/result: points, tier, weekly tries), weekly-try and tier rewards, tier and rank sprites.
 /// </summary>
 public class PvpMgr : MonoBehaviour
 {
 	private static PvpMgr curMgr;
 
-	private const int I_WinPoint = 20;
-	private const int I_LosePoint = 10;
-
 	private bool bPlaying = false;
+	private int iLoading = 0;
+	private int iMyRank = 0;
+	private TorbeLor.nPvpSpecReturn enemy = null;
 
 	[SerializeField] private GameObject goPanel;
 	[SerializeField] private GameObject goResult;
@@ -29,6 +29,7 @@ public class PvpMgr : MonoBehaviour
 	[SerializeField] private EScrController escrRank;
 	[SerializeField] private EScrController escrTier;
 	[SerializeField] private EScrController escrReward;
+	[SerializeField] private EScrPvpRank myRank;
 	[SerializeField] private PvpRewItem[] rewItems;
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -40,6 +41,7 @@ public class PvpMgr : MonoBehaviour
 		if (goPanel != null) goPanel.SetActive(false);
 		if (goResult != null) goResult.SetActive(false);
 		for (int i = 0; i < rewItems.Length; ++i) rewItems[i].InitCell();
+		myRank.InitCell();
 	}
 
 	public static void SReLocalize()	{ if (curMgr != null && curMgr.IsOpen()) curMgr.Localize(); }
@@ -60,6 +62,9 @@ public class PvpMgr : MonoBehaviour
 		txtTier.text = LocalizationText.GetText(FormatString.CombineAllString("tier", DataHandler.pvpMyRank.tier.ToString()));
 		txtPoint.text = DataHandler.pvpMyRank.point.ToString();
 		txtTicket.text = DataHandler.pvpPlay.ticket.ToString();
+		TorbeLor.dPvpRank my = DataHandler.pvpMyRank;
+		myRank.SetInfo(my.playerIcon, my.playerLv, my.playerName, my.tier, my.point);
+		myRank.SetRank(iMyRank);
 	}
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -71,10 +76,13 @@ public class PvpMgr : MonoBehaviour
 		goPanel.SetActive(true);
 		SoundMgr.PlaySfx(SoundName.BtnPress);
 
-		SmallList<int> ranks = new SmallList<int>();
-		var rankdatas = DataHandler.GetPvpRanks();
-		for (int i = 1; rankdatas != null && i <= rankdatas.Length; ++i) ranks.Add(i);
-		escrRank.LoadDatas(ranks);
+		LoadRanks();
+		if (TimeUtils.Now() >= DataHandler.PvpRankRefreshTime && iLoading == 0)
+		{
+			++iLoading;
+			CoverCamera.Hold();
+			SvConnectManager.Instance.RequestSvGet(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.PvpRank), typeof(TorbeLor.nPvpRankReturn), ARankSucc, ARankFail);
+		}
 
 		SmallList<int> tiers = new SmallList<int>();
 		var tierdatas = DataHandler.GetPvpTiers();
@@ -83,6 +91,40 @@ public class PvpMgr : MonoBehaviour
 		escrReward.LoadDatas(tiers);
 		ShowRewItems();
 		Localize();
+	}
+
+	private void LoadRanks()
+	{
+		SmallList<int> ranks = new SmallList<int>();
+		var rankdatas = DataHandler.GetPvpRanks();
+		for (int i = 1; rankdatas != null && i <= rankdatas.Length; ++i) ranks.Add(i);
+		escrRank.LoadDatas(ranks);
+	}
+
+	private void ARankFail(ZenlaVia.SvError error)
+	{
+		CoverCamera.Release();
+		--iLoading;
+	}
+
+	/// <summary>
+	/// The ranking from the server: the list, the player's place and row (its tier buff).
+	/// </summary>
+	private void ARankSucc(object result)
+	{
+		TorbeLor.nPvpRankReturn ret = result as TorbeLor.nPvpRankReturn;
+		if (ret == null || ret.ranks == null || ret.rankPvp == null)
+		{
+			ARankFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY));
+			return;
+		}
+		DataHandler.UpdatePvpRank(ret.ranks);
+		DataHandler.UpdatePvpMyRank(ret.rankPvp);
+		iMyRank = ret.rank;
+		LoadRanks();
+		ShowMyInfo();
+		CoverCamera.Release();
+		--iLoading;
 	}
 
 	public void ClosePvp()
@@ -106,12 +148,12 @@ public class PvpMgr : MonoBehaviour
 	// Match
 
 	/// <summary>
-	/// Pays a ticket and starts a match in BattleMgr against an opponent of about the player's
-	/// strength.
+	/// Asks the server for an opponent (pvp/spec), then enters the match with a ticket and the
+	/// presets in use (pvp/join), and starts it in BattleMgr.
 	/// </summary>
 	public void OnBtnJoin()
 	{
-		if (bPlaying) return;
+		if (bPlaying || iLoading > 0) return;
 		if (BattleMgr.GetBattleType() != BattleMgr.BattleType.Stage || BattleMgr.doNotInterupt)
 		{
 			GameUIMgr.SOpenToast(LocalizationText.GetText("donot_interupt"), 2f, 1);
@@ -123,17 +165,56 @@ public class PvpMgr : MonoBehaviour
 			return;
 		}
 
-		DataHandler.pvpPlay.ticket -= 1;
+		++iLoading;
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvGet(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.PvpSpec), typeof(TorbeLor.nPvpSpecReturn), ASpecSucc, ARequestFail);
+	}
+
+	private void ARequestFail(ZenlaVia.SvError error)
+	{
+		CoverCamera.Release();
+		--iLoading;
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
+	}
+
+	private void ASpecSucc(object result)
+	{
+		enemy = result as TorbeLor.nPvpSpecReturn;
+		if (enemy == null || enemy.spec == null || enemy.costume == null)
+		{
+			ARequestFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY));
+			return;
+		}
+		TorbeLor.cPvpPlay join = new TorbeLor.cPvpPlay();
+		join.usePreset = DataHandler.PlayData.usePreset;
+		join.usePetPreset = DataHandler.PlayData.usePetPreset;
+		join.useExtraPreset = DataHandler.AwakenSlot.usePreset;
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.PvpJoin), typeof(TorbeLor.cPvpPlay), AJoinSucc,
+			(error, request) => ARequestFail(error), join, true, true);
+	}
+
+	/// <summary>
+	/// The ticket is spent and the presets kept: the match starts against the server's opponent.
+	/// </summary>
+	private void AJoinSucc(object result, object request)
+	{
+		TorbeLor.cPvpPlay ret = result as TorbeLor.cPvpPlay;
+		if (ret == null)
+		{
+			ARequestFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY));
+			return;
+		}
+		DataHandler.UpdatePvpPlay(ret);
+		DataHandler.UpdatePvpPreset(ret.usePreset, ret.usePetPreset, ret.useExtraPreset);
+		CoverCamera.Release();
+		--iLoading;
+
 		bPlaying = true;
 		goPanel.SetActive(false);
 
-		TorbeLor.dPvpSpec specmy = MakeMySpec();
-		TorbeLor.dPvpSpec specenemy = MakeMySpec();
-		float frate = Random.Range(0.8f, 1.2f);
-		specenemy.charAtk = specenemy.charAtk * (int)(frate * 1000) / 1000;
-		specenemy.charHp = specenemy.charHp * (int)(frate * 1000) / 1000;
-
-		BattleMgr.SPreparePvp(specmy, specenemy);
+		BattleMgr.SPreparePvp(MakeMySpec(), enemy.spec);
+		TorbeLor.cPlayCostume cos = enemy.costume;
+		BattleMgr.SSetEnemyCostume(cos.weaponId, cos.outfitId, cos.hairColor, cos.topColor, cos.eyeColor);
 		Invoke("StartPvp", 1.5f);
 	}
 
@@ -168,7 +249,8 @@ public class PvpMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// End of a match (1 win, 2 loss): points, tier and weekly tries move, and the result shows.
+	/// End of a match (1 win, 2 loss): the result shows and goes to the server (pvp/result), whose
+	/// answer moves points, tier and weekly tries.
 	/// </summary>
 	public static void SResultPvp(int ires, int ileftmy, int ileftenemy, BigInteger bidmg, BigInteger bidmgenemy)
 	{
@@ -178,28 +260,35 @@ public class PvpMgr : MonoBehaviour
 	private void ResultPvp(int ires, int ileftmy, int ileftenemy, BigInteger bidmg, BigInteger bidmgenemy)
 	{
 		bool bwin = ires == 1;
-		TorbeLor.cPvpPlay play = DataHandler.pvpPlay;
-		play.weeklyTry += 1;
-		DataHandler.UpdatePvpPlay(play);
-
-		TorbeLor.dPvpRank old = DataHandler.pvpMyRank;
-		TorbeLor.dPvpRank rank = new TorbeLor.dPvpRank();
-		rank.playerIcon = old.playerIcon;
-		rank.playerLv = old.playerLv;
-		rank.playerName = old.playerName;
-		rank.point = Mathf.Max(0, old.point + (bwin ? I_WinPoint : -I_LosePoint));
-		rank.tier = GetTierByPoint(rank.point, old.tier);
-		DataHandler.UpdatePvpMyRank(rank);
-
 		txtResult.text = LocalizationText.GetText(bwin ? "pvp_win" : "pvp_lose");
-		txtResultInfo.text = FormatString.StringFormat("{0}% / {1}%\n{2} / {3}", ileftmy, ileftenemy, FormatString.BigIntString1(bidmg), FormatString.BigIntString1(bidmgenemy));
+		txtResultInfo.text = FormatString.StringFormat("{0} / {1}\n{2}% / {3}%\n{4} / {5}", DataHandler.PlayData.playerName, enemy.rank.playerName,
+			ileftmy, ileftenemy, FormatString.BigIntString1(bidmg), FormatString.BigIntString1(bidmgenemy));
 		goResult.SetActive(true);
 		SoundMgr.PlaySfx(bwin ? SoundName.GetGoods : SoundName.BtnPress);
+
+		++iLoading;
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(ZenlaVia.UrlApi.PvpResult), typeof(TorbeLor.nPvpResultReturn), AResultSucc,
+			(error, request) => ARequestFail(error), new TorbeLor.nIdCnt(ires, 1), true, true);
 	}
 
 	/// <summary>
-	/// Highest tier whose point condition is met; ids of the tier table start at 1.
+	/// The server's score: tries and ticket, points and tier (UpdatePvpMyRank sets the tier buff).
 	/// </summary>
+	private void AResultSucc(object result, object request)
+	{
+		TorbeLor.nPvpResultReturn ret = result as TorbeLor.nPvpResultReturn;
+		if (ret == null || ret.playPvp == null || ret.rankPvp == null)
+		{
+			ARequestFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY));
+			return;
+		}
+		DataHandler.UpdatePvpPlay(ret.playPvp);
+		DataHandler.UpdatePvpMyRank(ret.rankPvp);
+		CoverCamera.Release();
+		--iLoading;
+	}
+
 	/// <summary>
 	/// The weekly try rewards, one row per reward (PvpRewItem), in table order.
 	/// </summary>
@@ -208,20 +297,12 @@ public class PvpMgr : MonoBehaviour
 		for (int i = 0; i < rewItems.Length && i < DataHandler.GetPvpRewards().Length; ++i) rewItems[i].SetData(i);
 	}
 
-	private static int GetTierByPoint(int ipoint, int idefault)
-	{
-		var tiers = DataHandler.GetPvpTiers();
-		if (tiers == null || tiers.Length == 0) return idefault;
-		int itier = tiers[0].id;
-		for (int i = 0; i < tiers.Length; ++i) if (ipoint >= tiers[i].condValue) itier = Mathf.Max(itier, tiers[i].id);
-		return itier;
-	}
-
 	/// <summary>
 	/// Result OK: the battle goes back to the stage and the lobby opens again.
 	/// </summary>
 	public void OnBtnResultOk()
 	{
+		if (iLoading > 0) return;
 		goResult.SetActive(false);
 		bPlaying = false;
 		BattleMgr.SExitPvp();

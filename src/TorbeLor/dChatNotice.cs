@@ -18,4 +18,13 @@ namespace TorbeLor
             return new dChatNotice[0];
         }
     }
+
+    /// <summary>
+    /// The game's response of GET game/noticechat: the current chat notices.
+    /// </summary>
+    [Serializable]
+    public class dChatNoticeDatas
+    {
+        public dChatNotice[] sysNoticeChat;
+    }
 }

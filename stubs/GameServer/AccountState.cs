@@ -129,6 +129,16 @@ namespace GameServer
         /// PvP tickets held at the start.
         /// </summary>
         public int pvpTickets;
+        /// <summary>
+        /// The other players of the PvP ranking, and the points a fight wins or loses.
+        /// </summary>
+        public List<SeedPvpPlayer> pvpPlayers = new List<SeedPvpPlayer>();
+        public int pvpWinPoint = 50;
+        public int pvpLosePoint = 20;
+        /// <summary>
+        /// The chat notices (sysNoticeChat, game/noticechat).
+        /// </summary>
+        public List<string> chatNotices = new List<string>();
     }
 
     /// <summary>
@@ -154,6 +164,12 @@ namespace GameServer
         /// The day (UTC) the daily quests were last started over.
         /// </summary>
         public DateTime Day;
+        /// <summary>
+        /// The PvP opponent pvp/spec picked (an index of pvpPlayers, -1: none), and whether
+        /// pvp/join entered the fight against it.
+        /// </summary>
+        public int PvpOpponent = -1;
+        public bool PvpJoined;
     }
 
     public class AccountState
@@ -382,7 +398,7 @@ namespace GameServer
             s.sysQuestEvent = EventQuests();
             s.sysQuestMission = dMission.LocalDatas();
             s.sysNotice = Notices();
-            s.sysNoticeChat = dChatNotice.LocalDatas();
+            s.sysNoticeChat = Seed.chatNotices.ConvertAll(m => new dChatNotice { msg = m }).ToArray();
 
             s.sysEvent = dEvent.LocalDatas();
             s.sysEventTrade = dEventInfo.LocalDatas();

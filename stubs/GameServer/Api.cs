@@ -23,6 +23,7 @@ namespace GameServer
                 case "game/login": return Login(state, Read<nToken>(body));
                 case "game/system": return state.System;
                 case "game/notice": return Notice(state);
+                case "game/noticechat": return new dChatNoticeDatas { sysNoticeChat = state.System.sysNoticeChat };
                 case "game/removedata": return RemoveData(state, Read<nToken>(body));
                 case "game/removeaccount": return RemoveAccount(state, Read<nToken>(body));
             }
@@ -66,6 +67,10 @@ namespace GameServer
                 case "box/open": return BoxOpen(state, slot, Read<nIdCnt>(body));
                 case "pvp/reward/mission": return PvpReward(state, slot, Read<nIdCnt>(body), false);
                 case "pvp/reward/tier": return PvpReward(state, slot, Read<nIdCnt>(body), true);
+                case "pvp/rank": return PvpRank(state, slot);
+                case "pvp/spec": return PvpSpec(state, slot);
+                case "pvp/join": return PvpJoin(slot, Read<cPvpPlay>(body));
+                case "pvp/result": return PvpResult(state, slot, Read<nIdCnt>(body));
 
                 // attendance, quests, missions, events
                 case "attend/info": return AttendInfo(state, slot, Read<AttendTypeRequest>(body), false);
