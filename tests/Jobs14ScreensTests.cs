@@ -162,9 +162,9 @@ public class Jobs14ScreensTests : GameTest
     {
         LogIn();
         Tap("ChatMgr.OpenChat");
-        Tap("ChatMgr.AddChat u2 Bob hello 1 1 0");      // another player's line arrives
-        Assert.Contains("escrChat/scroller/Container/Cell0000/txtMsg: <color=#B0A0FFFF>[Title 1] Bob</color>\\nhello", Screen());
-        Cell<EScrChat>(0).BtnSelf();
+        Tap("ChatMgr.AddChat u2 Bob hello 1 1 0");      // another player's line arrives, below the chat notice
+        Assert.Contains("escrChat/scroller/Container/Cell0001/txtMsg: <color=#B0A0FFFF>[Title 1] Bob</color>\\nhello", Screen());
+        Cell<EScrChat>(1).BtnSelf();
         Boot.Run(0.2f);
         Assert.Contains("ChatMgr/goPanel/goUserMenu/txtUserName: Bob", Screen());
         Tap("ChatMgr.OnBtnBlock");
@@ -280,7 +280,7 @@ public class Jobs14ScreensTests : GameTest
         Assert.Contains("PvpMgr/goPanel/txtTicket: 5", Screen());     // account.json pvpTickets
         bool win = FightPvp();
         Assert.Contains("PvpMgr/goPanel/txtTicket: 4", Screen());
-        Assert.Contains("PvpMgr/goPanel/txtPoint: " + (win ? 20 : 0), Screen());
+        Assert.Contains("PvpMgr/goPanel/txtPoint: " + (win ? 50 : 0), Screen());     // account.json pvpWinPoint
         Assert.Contains("PvpMgr/goPanel/txtTier: Tier 1", Screen());
         Assert.Equal(1, DataHandler.pvpPlay.weeklyTry);
 
