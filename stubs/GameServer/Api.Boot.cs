@@ -66,11 +66,6 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The client is authoritative for its player row (level, exp, stage, presets; not the summon
-        /// levels), gold, boxes, records and the event items it collected; the rest of the currency
-        /// stays the server's.
-        /// </summary>
-        /// <summary>
         /// The event items the client collected; a save sent before the client saw a spend (the
         /// roulette and raise send one beside their request) does not bring the spent items back.
         /// </summary>
@@ -79,6 +74,11 @@ namespace GameServer
             if (data != null && data.itemUsed == play.itemUsed) play.item = data.item;
         }
 
+        /// <summary>
+        /// The client is authoritative for its player row (level, exp, stage, presets; not the summon
+        /// levels), gold, boxes, records and the event items it collected; the rest of the currency
+        /// stays the server's.
+        /// </summary>
         private static nSaveReturn Save(Slot slot, nSaveData data)
         {
             nPlayData p = slot.Play;

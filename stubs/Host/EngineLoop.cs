@@ -20,7 +20,6 @@ namespace UnityStandIn
         public static string ActiveScene { get; private set; }
         public static event Action AfterReset;         // stand-ins with their own queues (tweens, loads) clear them here
 
-        internal static float s_LevelLoadTime;
         internal static int s_Suspend;                  // > 0 while Instantiate builds a copy: no filling, no messages
 
         static readonly List<GameObject> s_Objects = new List<GameObject>();
@@ -31,7 +30,6 @@ namespace UnityStandIn
         static readonly List<Action<float, float>> s_Tickers = new List<Action<float, float>>();
         static readonly List<KeyValuePair<Action, int>> s_NextFrame = new List<KeyValuePair<Action, int>>();
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
-        static readonly Dictionary<string, Func<Object>> s_ResourceFactories = new Dictionary<string, Func<Object>>();
         static readonly Dictionary<string, Object> s_Resources = new Dictionary<string, Object>();
         static AsyncOperation s_PendingScene;
         static bool s_Dirty;
@@ -54,8 +52,6 @@ namespace UnityStandIn
 
         public static void AddTicker(Action<float, float> tick) { s_Tickers.Add(tick); }
 
-        public static void RemoveTicker(Action<float, float> tick) { s_Tickers.Remove(tick); }
-
         // Runs the callback during the next frame (safe to call from another thread).
         public static void NextFrame(Action callback)
         {
@@ -63,9 +59,6 @@ namespace UnityStandIn
         }
 
         public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
-
-        // What Resources.Load(path) returns; the factory runs once per Reset.
-        public static void RegisterResource(string path, Func<Object> create) { s_ResourceFactories[path] = create; }
 
         // A GameObject outside the scene (a prefab to Instantiate): it gets no messages and FindObjectOfType skips it.
         public static GameObject CreatePrefab(string name) { return new GameObject(name, true); }
@@ -141,7 +134,6 @@ namespace UnityStandIn
             Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 1f / 30f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
-            s_LevelLoadTime = 0f;
             AfterReset?.Invoke();
         }
 
@@ -579,7 +571,6 @@ namespace UnityStandIn
             foreach (GameObject go in s_Objects.ToArray())
                 if (!go.m_Destroyed && go.m_Transform.m_Parent is null && !go.m_IsAsset && !go.m_DontDestroy) DestroyNow(go);
             ActiveScene = name;
-            s_LevelLoadTime = Time.time;
             if (s_Scenes.TryGetValue(name, out Action build))
             {
                 try { build(); }
@@ -596,8 +587,7 @@ namespace UnityStandIn
             if (s_Resources.TryGetValue(key, out Object cached) && cached) return cached;
             Object o;
             string shortName = path.Substring(path.LastIndexOf('/') + 1);
-            if (s_ResourceFactories.TryGetValue(path, out Func<Object> create)) o = create();
-            else if (type == typeof(GameObject) || type == typeof(Object)) o = CreatePrefab(shortName);
+            if (type == typeof(GameObject) || type == typeof(Object)) o = CreatePrefab(shortName);
             else if (typeof(Component).IsAssignableFrom(type)) o = CreatePrefab(shortName).GetComponent(type);
             else if (!type.IsAbstract && typeof(Object).IsAssignableFrom(type))
             {

@@ -119,11 +119,6 @@ namespace Spine
             tracks.Clear();
         }
 
-        public void ClearTrack(int trackIndex)
-        {
-            if (trackIndex >= 0 && trackIndex < tracks.Count) tracks[trackIndex] = null;
-        }
-
         public void Update(float delta)
         {
             delta *= TimeScale;

@@ -31,11 +31,6 @@ namespace UnityEngine.Audio
             return parameters.TryGetValue(name, out value);
         }
 
-        public bool ClearFloat(string name)
-        {
-            return parameters.Remove(name);
-        }
-
         // Groups whose name starts with the last element of the path ("Master/Bgm" or "Bgm").
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {

@@ -31,9 +31,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
@@ -59,7 +57,6 @@ namespace UnityEngine.UI
         // Backing fields are not serialized, so a component added without a scene keeps them as set here.
         private Transition m_Transition = Transition.ColorTint;
         private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-        private SpriteState m_SpriteState;
         private Graphic m_TargetGraphic;
         private bool m_Interactable = true;
 
@@ -73,12 +70,6 @@ namespace UnityEngine.UI
         {
             get { return m_Colors; }
             set { m_Colors = value; }
-        }
-
-        public SpriteState spriteState
-        {
-            get { return m_SpriteState; }
-            set { m_SpriteState = value; }
         }
 
         // As in a scene, the target graphic defaults to the Image on the same object.

@@ -18,8 +18,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID() { return m_InstanceId; }
-
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -56,8 +54,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { EngineLoop.QueueDestroy(obj, 0f); }
 
         public static void Destroy(Object obj, float t) { EngineLoop.QueueDestroy(obj, t); }
-
-        public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -14,9 +14,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; } = 1f / 30f;
         public static float smoothDeltaTime { get; internal set; } = 1f / 30f;
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - EngineLoop.s_LevelLoadTime; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
     }
 
@@ -31,13 +29,10 @@ namespace UnityEngine
 
         public static void Log(object message) { if (!EngineLoop.Quiet) Write("", message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         public static void LogException(Exception exception)
         {
@@ -115,7 +110,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -142,9 +136,7 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
         public static Vector3 mousePosition { get { return s_Mouse; } }
         public static Touch GetTouch(int index) { return new Touch(); }
-        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
         public static bool GetKeyDown(KeyCode key) { return s_KeyFrames.TryGetValue(key, out int f) && f == Time.frameCount; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return button == 0 && s_DownFrame >= 0 && Time.frameCount >= s_DownFrame && (s_UpFrame < s_DownFrame || Time.frameCount < s_UpFrame); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_DownFrame; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_UpFrame; }

@@ -100,30 +100,12 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
-        public int GetSiblingIndex() { return m_Parent is not null ? m_Parent.m_Children.FindIndex(c => ReferenceEquals(c, this)) : 0; }
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent is null) return;
             List<Transform> list = m_Parent.m_Children;
             EngineLoop.RemoveRef(list, this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t is not null; t = t.m_Parent)
-                if (ReferenceEquals(t, p)) return true;
-            return false;
         }
 
         // ---- placement (a parent's rotation turns its children's offsets; rotations themselves are not composed) ----
@@ -241,8 +223,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
         // The position relative to the anchors, kept as the local position's x and y.
@@ -254,17 +234,11 @@ namespace UnityEngine
 
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         internal void CopyRectFrom(RectTransform src)
         {
             m_SizeDelta = src.m_SizeDelta;
-            m_AnchorMin = src.m_AnchorMin;
-            m_AnchorMax = src.m_AnchorMax;
             m_Pivot = src.m_Pivot;
         }
     }

@@ -6,8 +6,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; set; }
-        public int samples { get; set; }
-        public int frequency { get; set; } = 44100;
         public int channels { get; set; } = 2;
     }
 
@@ -17,10 +15,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
@@ -40,11 +35,6 @@ namespace UnityEngine
         public void Pause()
         {
             m_Playing = false;
-        }
-
-        public void UnPause()
-        {
-            m_Playing = true;
         }
 
         public void PlayOneShot(AudioClip clip)

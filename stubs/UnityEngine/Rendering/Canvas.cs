@@ -4,11 +4,7 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public int sortingLayerID { get; set; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool overrideSorting { get; set; }
         public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public class CanvasGroup : Behaviour

@@ -31,9 +31,6 @@ namespace UnityEngine
             get { return m_Playing && !m_Paused && (m_Loop || Time.time - m_StartTime < m_Duration); }
         }
 
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { return !isPlaying && !m_Paused; } }
-
         public void Play()
         {
             if (!m_Paused || !m_Playing) m_StartTime = Time.time;

@@ -8,10 +8,7 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
-
-        public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 
         public Material[] sharedMaterials
         {
@@ -62,22 +59,12 @@ namespace UnityEngine
     {
     }
 
-    public enum SpriteDrawMode
-    {
-        Simple = 0,
-        Sliced = 1,
-        Tiled = 2,
-    }
-
     public class SpriteRenderer : Renderer
     {
         Vector2 m_Size = Vector2.one;
 
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
 
         public Vector2 size { get { return m_Size; } set { m_Size = value; } }
 

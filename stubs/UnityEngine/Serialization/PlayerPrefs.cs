@@ -52,14 +52,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
         public static void SetFloat(string key, float value) { Set(key, value); }
 
-        public static bool HasKey(string key)
-        {
-            lock (gate)
-            {
-                return Read()[key] != null;
-            }
-        }
-
         public static void DeleteKey(string key)
         {
             lock (gate)
