@@ -154,6 +154,10 @@ namespace GameServer
         /// The day (UTC) the daily quests were last started over.
         /// </summary>
         public DateTime Day;
+        /// <summary>
+        /// The dungeon level entered and not yet ended, by request path and guardian (Api.Dungeon).
+        /// </summary>
+        public Dictionary<string, int> DungeonRuns = new Dictionary<string, int>();
     }
 
     public class AccountState
@@ -341,14 +345,7 @@ namespace GameServer
             s.sysCharSkillAwaken = dAwaken.LocalDatas();
             s.sysCharSkillEnhance = dTotalLvValue.LocalDatas();
 
-            s.sysDgGold = dDungeonInfo.LocalData();
-            s.sysDgReinStone = dDungeonInfo.LocalData();
-            s.sysDgPet = dDungeonInfo.LocalData();
-            s.sysDgAwakenStone = dDungeonInfo.LocalData();
-            s.sysDgAwaken = dDungeonInfo.LocalData();
-            s.sysDgRelic = dDungeonInfo.LocalData();
             s.sysAwaken = dAwakenReward.LocalDatas();
-            s.sysDgGuardian = dDungeonInfo.LocalDatas();
             s.sysGuardian = dSysGuardian.LocalDatas();
             s.sysRelic = dSysRelic.LocalDatas();
             s.sysRelicEnhance = dSysRelicEnhanceProp.LocalData();
@@ -389,6 +386,7 @@ namespace GameServer
             s.sysEventRaise = dEventInfo.LocalDatas();
             s.sysEventRoulette = dEventInfo.LocalDatas();
             s.sysEventReward = dRewardEvent.LocalData();
+            Api.SetDungeons(s);
             return s;
         }
 

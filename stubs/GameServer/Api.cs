@@ -87,6 +87,10 @@ namespace GameServer
                 case "gear/enhance/treasure": return TreasureEnhance(state, slot, Read<nIdEnhance>(body));
                 case "gear/treasure/sell": return TreasureSell(state, slot, Read<nIdCnt>(body));
                 case "relic/enhance": return RelicEnhance(state, slot, Read<nMaskEnhancePost>(body));
+
+                // dungeons
+                case "dg/gold": case "dg/reinstone": case "dg/pet": case "dg/awakenstone": case "dg/awaken": case "dg/relic":
+                case "guardian/dg": return Dungeon(state, slot, path, Read<nDungeonRequest>(body));
             }
             throw new ApiError(ResCode.NO_FILE, "no such api: " + method + " " + path);
         }
