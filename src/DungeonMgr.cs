@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Dungeon lobby and the dungeon being played: kind and level, ticket check, preset popup, entry into BattleMgr's dungeon battle, clear rewards and the way back to the stage.
+/// Dungeon lobby and the dungeon being played: kind and level, ticket check, preset popup, entry into BattleMgr's dungeon battle, clear rewards, the skip of a cleared level and the way back to the stage; entry, clear and skip go through the server ("dg/{kind}", "guardian/dg"), which keeps tickets and levels.
 /// </summary>
 public class DungeonMgr : MonoBehaviour
 {
@@ -28,6 +28,11 @@ public class DungeonMgr : MonoBehaviour
 	private static int iSelectPetArea = 0;
 	private static bool bAutoProgress = false;
 	private static bool bContinue = false;
+
+	// The request of each kind, by DungeonKind.
+	private static readonly string[] S_Paths = { ZenlaVia.UrlApi.DungeonGold, ZenlaVia.UrlApi.DungeonReinStone, ZenlaVia.UrlApi.DungeonPet,
+		ZenlaVia.UrlApi.DungeonAwakenStone, ZenlaVia.UrlApi.DungeonAwaken, ZenlaVia.UrlApi.DungeonGuardian, ZenlaVia.UrlApi.DungeonRelic };
+	private int iLoading = 0;
 
 
 	[SerializeField] private GameObject goPanel;
@@ -239,20 +244,82 @@ public class DungeonMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Yes of the preset popup: applies the chosen presets, pays a ticket and starts the battle.
+	/// Yes of the preset popup: applies the chosen presets and asks the server for the entry
+	/// (it takes the ticket); the battle starts on its answer.
 	/// </summary>
 	private void EnterDungeon()
 	{
 		ApplyPresets(ppPreset.GetSkillPreset(), ppPreset.GetPetPreset(), ppPreset.GetAwakenPreset());
 
-		PayTicket();
 		if (IsOpen()) goPanel.SetActive(false);
 		if (EnhanceMgr.SIsOpen()) EnhanceMgr.SCloseEnhance();
 		bContinue = false;
+		RequestDungeon(new TorbeLor.nDungeonRequest(GetGuardianSid(), iDungeonLevel), AEnterSucc);
+	}
 
-		GameUIMgr.SOnOffDungeonButton(false);
-		BattleMgr.SetBattleTypeDungeon((int)eKind);
+	/// <summary>
+	/// The entry was taken: the first run of the dungeon starts, or, during auto progress, the
+	/// next run of the one being played.
+	/// </summary>
+	private void AEnterSucc(object result, object request)
+	{
+		if (!ReleaseLoading(result, request)) return;
+		LoadPlayInfo(((TorbeLor.nDungeonReturn)result).playDg);
+
+		if (BattleMgr.GetBattleType() == BattleMgr.BattleType.Stage)
+		{
+			GameUIMgr.SOnOffDungeonButton(false);
+			BattleMgr.SetBattleTypeDungeon((int)eKind);
+		}
+		else BattleMgr.NoRewardRepeatDungeon();
 		BattleMgr.DungeonStart(iDungeonLevel);
+	}
+
+	private void RequestDungeon(TorbeLor.nDungeonRequest req, System.Action<object, object> succ)
+	{
+		++iLoading;
+		CoverCamera.Hold();
+		SvConnectManager.Instance.RequestSvPost(true, 0, ZenlaVia.UrlApi.GetUrl(S_Paths[(int)eKind]), typeof(TorbeLor.nDungeonReturn), succ, ADungeonFail, req, true, true, -1);
+	}
+
+	/// <summary>
+	/// Ends the wait of a dungeon request; false (and the fail path) when the answer is empty.
+	/// </summary>
+	private bool ReleaseLoading(object result, object request)
+	{
+		if (!(result is TorbeLor.nDungeonReturn))
+		{
+			ADungeonFail(new ZenlaVia.SvError(ZenlaVia.eErrorCode.NULL_OR_EMPTY), request);
+			return false;
+		}
+		CoverCamera.Release();
+		--iLoading;
+		return true;
+	}
+
+	/// <summary>
+	/// A refused request pays nothing. A refused entry leaves the player on the stage with the
+	/// presets held before; during auto progress the game goes back to the stage.
+	/// </summary>
+	private void ADungeonFail(ZenlaVia.SvError error, object request)
+	{
+		if (iLoading > 0)
+		{
+			CoverCamera.Release();
+			--iLoading;
+		}
+		GameUIMgr.SOpenToast(LocalizationText.GetText("msg_fail"), 2f, 1);
+		TorbeLor.nDungeonRequest req = request as TorbeLor.nDungeonRequest;
+		if (req == null || req.skipCnt > 0) return;
+		if (BattleMgr.GetBattleType() != BattleMgr.BattleType.Stage)
+		{
+			BattleMgr.SGoToStage(DataHandler.PlayData.curStage / 100, DataHandler.PlayData.curStage % 100);
+			BattleMgr.ChangeBattleTypeNormal();
+			GameUIMgr.SOnOffDungeonButton(true);
+			OnOffBtnDungeonOut(false);
+		}
+		else if (req.isClear) return;
+		ppPreset.ReturnToPreservePreset();
 	}
 
 	private static void ApplyPresets(int iskill, int ipet, int iawaken)
@@ -277,82 +344,74 @@ public class DungeonMgr : MonoBehaviour
 		}
 	}
 
-	private static TorbeLor.cPlayerDungeonInfo GetPlayInfo()
-	{
-		if (eKind == DungeonKind.GuardianDG)
-		{
-			var dic = DataHandler.GetPlayDungeonGuardians();
-			int id = GuardianMgr.GetGuardianId();
-			if (dic == null || !dic.ContainsKey(id)) return null;
-			return dic[id];
-		}
-		return DataHandler.GetPlayerDungeonInfoKind(eKind, 0);
-	}
+	private static int GetGuardianSid()	{ return eKind == DungeonKind.GuardianDG ? GuardianMgr.GetGuardianId() : 0; }
 
 	/// <summary>
 	/// The awaken and guardian dungeons take no ticket.
 	/// </summary>
 	private static bool UseTicket()	{ return eKind != DungeonKind.AwakenDG && eKind != DungeonKind.GuardianDG; }
 
-	private static void PayTicket()
+	/// <summary>
+	/// The server's play row of the current dungeon (tickets, level) replaces the local one.
+	/// </summary>
+	private static void LoadPlayInfo(TorbeLor.cPlayerDungeonInfo data)
 	{
-		TorbeLor.cPlayerDungeonInfo info = GetPlayInfo();
-		if (info == null) return;
-		if (UseTicket()) info.ticket -= 1;
-		info.totalTry += 1;
+		switch (eKind)
+		{
+			case DungeonKind.GoldDG:			DataHandler.LoadPlayerDungeonInfoGold(data); break;
+			case DungeonKind.EnhanceStoneDG:	DataHandler.LoadPlayerDungeonInfoReinStone(data); break;
+			case DungeonKind.PetDG:				DataHandler.LoadPlayerDungeonInfoPet(data); break;
+			case DungeonKind.AwakenStoneDG:		DataHandler.LoadPlayerDungeonInfoAwakenStone(data); break;
+			case DungeonKind.AwakenDG:			DataHandler.LoadPlayerDungeonInfoAwaken(data); break;
+			case DungeonKind.GuardianDG:		DataHandler.LoadPlayerDungeonInfoGuardian(new TorbeLor.cPlayerDungeonInfo[] { data }); break;
+			case DungeonKind.relicDG:			DataHandler.LoadPlayerDungeonInfoRelic(data); break;
+		}
 	}
+
+	/// <summary>
+	/// The player's bonus on this dungeon's rewards above x1 (0.1 is +10%), as
+	/// BattleMgr.GetClearDungeonSkipReward takes it; the other kinds have none.
+	/// </summary>
+	private static float GetBonus()
+	{
+		float fbonus = TorbeLor.dConst.RateMaxFloat;
+		switch (eKind)
+		{
+			case DungeonKind.GoldDG:			fbonus = BuffMgr.Instance.GetDgGoldBonus(); break;
+			case DungeonKind.EnhanceStoneDG:	fbonus = BuffMgr.Instance.GetDgReinStoneBonus(); break;
+			case DungeonKind.PetDG:				fbonus = BuffMgr.Instance.GetDgPetBonus(); break;
+			case DungeonKind.AwakenStoneDG:		fbonus = BuffMgr.Instance.GetDgAwakenStoneBonus(); break;
+		}
+		return (fbonus - TorbeLor.dConst.RateMaxFloat) / TorbeLor.dConst.RateMaxFloat;
+	}
+
+	/// <summary>
+	/// The rate the server pays at, summed as GetClearDungeonSkipReward sums it.
+	/// </summary>
+	private static int GetBonusRate()	{ return (int)((GetBonus() + 1) * 1000000); }
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////
 	// Result
 
 	/// <summary>
-	/// Called by the battle when a dungeon run ends. A clear pays the level's rewards and raises the
-	/// clear level; then either the next run starts (auto progress) or the game goes back to the
-	/// stage with the presets held before the dungeon.
+	/// Called by the battle when a dungeon run ends. A clear is sent to the server, which raises the
+	/// clear level and pays the level's rewards (AClearSucc); then either the next run starts (auto
+	/// progress, once the server has taken its ticket) or the game goes back to the stage with the
+	/// presets held before the dungeon.
 	/// </summary>
 	public static void GetSuccessOrFail(bool bsuccess)
 	{
-		TorbeLor.cPlayerDungeonInfo info = GetPlayInfo();
-
 		if (bsuccess)
 		{
-			if (info != null) info.totalClear += 1;
-			TorbeLor.dDungeonInfo sysinfo = DataHandler.GetDungeonTypeInfo(eKind);
-
-			switch (eKind)
-			{
-				case DungeonKind.AwakenDG:
-					BattleMgr.SetAwakenRewardNumber(iDungeonLevel);
-					BattleMgr.AwakenSuccessWindowEnable();
-					break;
-				case DungeonKind.GuardianDG:
-					GuardianMgr.SClearDungeon(iDungeonLevel);
-					break;
-				default:
-					if (sysinfo != null && iDungeonLevel >= 1 && iDungeonLevel <= sysinfo.diffs.Length)
-						BattleMgr.GetClearDungeonReward(sysinfo.diffs[iDungeonLevel - 1].rewards);
-					break;
-			}
-
-			if (info != null && iDungeonLevel >= info.lv)
-			{
-				info.lv = iDungeonLevel + 1;
-				if (eKind == DungeonKind.AwakenDG)
-				{
-					BuffMgr.Instance.ChangeAwakenDungeonStat(info.lv - 1);
-					// Clearing awaken dungeon n opens awaken slot n (six slots).
-					DataHandler.AwakenSlotUnlock(iDungeonLevel);
-				}
-			}
-
 			bool bnext = bAutoProgress && bContinue && eKind != DungeonKind.AwakenDG && eKind != DungeonKind.GuardianDG;
 			bContinue = false;
-			if (bnext)
+			if (curMgr != null)
 			{
-				PayTicket();
-				BattleMgr.NoRewardRepeatDungeon();
-				BattleMgr.DungeonStart(iDungeonLevel);
-				return;
+				TorbeLor.nDungeonRequest req = new TorbeLor.nDungeonRequest(GetGuardianSid(), iDungeonLevel);
+				req.isClear = true;
+				req.bonus = GetBonusRate();
+				curMgr.RequestDungeon(req, bnext ? (System.Action<object, object>)curMgr.AClearNextSucc : curMgr.AClearSucc);
+				if (bnext) return;
 			}
 			BattleMgr.ChangeBattleTypeNormal();
 			GameUIMgr.SOnOffDungeonButton(true);
@@ -367,5 +426,92 @@ public class DungeonMgr : MonoBehaviour
 		if (curMgr != null && curMgr.ppPreset != null) curMgr.ppPreset.ReturnToPreservePreset();
 		if (eKind == DungeonKind.GuardianDG) GuardianMgr.setActiveRobot(false);
 		if (curMgr != null && curMgr.IsOpen()) curMgr.TabPetArea(iSelectPetArea);
+	}
+
+	/// <summary>
+	/// The clear was taken: the level and tickets come from the server; the awaken dungeon opens
+	/// its awaken slot, the guardian dungeon levels the guardian up, the others pay the rewards
+	/// the server paid (with the dungeon bonus) and show them in the success window.
+	/// </summary>
+	private void AClearSucc(object result, object request)
+	{
+		if (!ReleaseLoading(result, request)) return;
+		TorbeLor.nDungeonReturn ret = (TorbeLor.nDungeonReturn)result;
+		TorbeLor.nDungeonRequest req = (TorbeLor.nDungeonRequest)request;
+		int iclear = DataHandler.GetDungeonClearLevel(eKind);
+		LoadPlayInfo(ret.playDg);
+
+		switch (eKind)
+		{
+			case DungeonKind.AwakenDG:
+				BattleMgr.SetAwakenRewardNumber(req.lv);
+				BattleMgr.AwakenSuccessWindowEnable();
+				// Clearing awaken dungeon n opens awaken slot n (six slots).
+				if (DataHandler.GetDungeonClearLevel(eKind) > iclear) DataHandler.AwakenSlotUnlock(req.lv);
+				break;
+			case DungeonKind.GuardianDG:
+				GuardianMgr.SClearDungeon(req.lv);
+				break;
+			default:
+				DataHandler.SetGoods(ret.playCurrency, true);
+				TorbeLor.nReward[] rewards = new TorbeLor.nReward[ret.result.Length];
+				for (int i = 0; i < rewards.Length; ++i)
+				{
+					rewards[i] = new TorbeLor.nReward();
+					rewards[i].rewardType = ret.result[i].propertyType;
+					rewards[i].rewardId = ret.result[i].propertyId;
+					rewards[i].rewardCount = ret.result[i].propertyCount;
+				}
+				BattleMgr.SettingDungeonClearReward(rewards);
+				BattleMgr.GetClearDungeonReward(rewards);
+				break;
+		}
+		DataHandler.SaveData();
+		if (IsOpen()) TabPetArea(iSelectPetArea);
+	}
+
+	private void AClearNextSucc(object result, object request)
+	{
+		AClearSucc(result, request);
+		if (result is TorbeLor.nDungeonReturn) RequestDungeon(new TorbeLor.nDungeonRequest(GetGuardianSid(), iDungeonLevel), AEnterSucc);
+	}
+
+	////////////////////////////////////////////////////////////////////////////////////////////////////
+	// Skip
+
+	/// <summary>
+	/// Skips the selected level once it is cleared: a ticket pays its rewards at the dungeon bonus
+	/// without the fight.
+	/// </summary>
+	public void OnBtnSkip()
+	{
+		if (iLoading > 0) return;
+		if (!UseTicket() || iSelectDgLv < 1 || iSelectDgLv > DataHandler.GetDungeonClearLevel(eKind))
+		{
+			GameUIMgr.SOpenToast(LocalizationText.GetText("dungeon_noskip"), 2f, 1);
+			return;
+		}
+		if (DataHandler.GetDungeonTicketCount(eKind) <= 0)
+		{
+			GameUIMgr.SOpenToast(LocalizationText.GetText("dungeon_noticket"), 2f, 1);
+			return;
+		}
+		TorbeLor.nDungeonRequest req = new TorbeLor.nDungeonRequest(0, iSelectDgLv);
+		req.skipCnt = 1;
+		req.bonus = GetBonusRate();
+		RequestDungeon(req, ASkipSucc);
+	}
+
+	private void ASkipSucc(object result, object request)
+	{
+		if (!ReleaseLoading(result, request)) return;
+		TorbeLor.nDungeonReturn ret = (TorbeLor.nDungeonReturn)result;
+		TorbeLor.nDungeonRequest req = (TorbeLor.nDungeonRequest)request;
+		LoadPlayInfo(ret.playDg);
+		DataHandler.SetGoods(ret.playCurrency, true);
+		BattleMgr.GetClearDungeonSkipReward(DataHandler.GetDungeonTypeInfo(eKind).diffs[req.lv - 1].rewards, req.skipCnt, GetBonus());
+		DataHandler.SaveData();
+		GameUIMgr.SOpenPopupGoods(ret.result, null, LocalizationText.GetText(FormatString.CombineAllString("dungeon_title", ((int)eKind).ToString())));
+		TabPetArea(iSelectPetArea);
 	}
 }
