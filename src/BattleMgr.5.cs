@@ -290,6 +290,7 @@ public partial class BattleMgr : SerializedMonoBehaviour
             doNotUnlockCheck = true;
             return;
         }
+        else return;
 
         // The tween is rewound before the canvas is activated and played, so each popup animates
         // from its start.
