@@ -145,34 +145,42 @@ public class Jobs09BattleTests : GameTest
 
     static GameObject Unlock(int i) { return ((GameObject[])Get(Battle, "canvasStageUnlock"))[i]; }
 
-    // J11: the gold dungeon opens at 1-1 and the enhance stone dungeon at 1-2 (the account's data): each first clear shows its popup;
-    // Close only hides it, Go hides it and opens that dungeon's screen.
+    // J11: the dungeons open at the stages of their data (gold at 1-2, then the enhance stone dungeon): the first clear (1-1) opens
+    // nothing and shows no popup; each opening clear shows its content's popup; Close only hides it, Go hides it and opens that dungeon's screen.
     [Fact]
     public void J11_TheUnlockPopupClosesOrGoesToTheContent()
     {
-        Boot.Server.State.System.sysDgGold.openStage = 101;
-        Boot.Server.State.System.sysDgReinStone.openStage = 102;
-        Boot.Server.State.System.sysArea[0].wave = Boot.Server.State.System.sysArea[1].wave = 1;    // short stages, so a fresh hero clears both
+        TorbeLor.nSystemData sys = Boot.Server.State.System;
+        int gold = sys.sysDgGold.openStage, stone = sys.sysDgReinStone.openStage;
+        Assert.True(101 < gold && gold < stone && stone < 150, "the data opens no dungeon early in area 1");
+        for (int k = 0; k < stone - 100; k++) sys.sysArea[k].wave = 1;    // short stages, so a fresh hero clears them
         LogIn();
+        Assert.True(RunUntil(() => DataHandler.PlayData.curStage == 102 && !BattleMgr.doNotInterupt, 400), "stage 1-1 not cleared");
+        Assert.DoesNotContain((GameObject[])Get(Battle, "canvasStageUnlock"), go => go.activeSelf);
         Assert.True(RunUntil(() => Unlock(0).activeSelf, 400), "no gold dungeon popup");
+        Assert.Equal(gold, DataHandler.PlayData.clearStage);
         Assert.Contains("BattleMgr/canvasStageUnlock0/txtTitle: Gold dungeon unlocked", Screen());
         Commands.Run("BattleMgr.ContentUnlockClose 0");
         Assert.False(Unlock(0).activeSelf);
         Assert.DoesNotContain("DungeonMgr/goPanel/txtTitle", Screen());
         Assert.True(RunUntil(() => Unlock(1).activeSelf, 400), "no enhance stone dungeon popup");
+        Assert.Equal(stone, DataHandler.PlayData.clearStage);
         Commands.Run("BattleMgr.ContentUnlockGoto 1");
         Assert.False(Unlock(1).activeSelf);
         Assert.Contains("DungeonMgr/goPanel/txtTitle: Enhance stone dungeon", Screen());
     }
 
-    // J11's limit: a first clear past every content's opening stage shows no popup, and the checks stop for good.
+    // J11's limit: a first clear past every content's opening stage (the dungeons' from their data) shows no popup, and the checks stop for good.
     [Fact]
     public void J11_PastEveryOpeningStageNoPopupShows()
     {
         Boot.Server.State.System.constData.gearAccOpenStage = 50;
         Boot.Server.State.System.constData.gearTreasureOpenStage = 50;
+        Seed.clearStage = Jobs21DungeonTests.LastOpenStage;
+        Seed.curStage = Seed.clearStage + 1;
+        Boot.Server.State.System.sysArea[Seed.curStage - 101].wave = 1;
         LogIn();
-        Assert.True(RunUntil(() => DataHandler.PlayData.curStage == 102, 400), "stage 1-1 not cleared");
+        Assert.True(RunUntil(() => DataHandler.PlayData.curStage == Seed.curStage + 1, 400), "the stage was not cleared");
         Boot.Run(5);
         Assert.DoesNotContain((GameObject[])Get(Battle, "canvasStageUnlock"), go => go.activeSelf);
         Assert.True((bool)Get(Battle, "doNotUnlockCheck"));

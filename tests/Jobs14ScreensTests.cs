@@ -186,7 +186,7 @@ public class Jobs14ScreensTests : GameTest
         {
             ("SummonWeapon", "GachaMgr/goPanel/txtTitle: Weapon"), ("SummonTreasure", "GachaMgr/goPanel/txtTitle: Treasure"),
             ("BagAccNeck", "BagMgr/goPanel/txtTitle: Bag"), ("skillPassive", "SkillMgr/goPanel/txtTitle: Passive skills"),
-            ("petSprit", "PetMgr/goPanel/txtTitle: Pet spirit"), ("DgStone", "DungeonMgr/goPanel/txtTitle: Enhance stone dungeon"),
+            ("petSprit", "PetMgr/goPanel/txtTitle: Pet spirit"), ("DgStone", "Clear stage 1-3 to unlock."),
             ("ProfileTitleEquip", "ProfileMgr/goPanel/txtTitle: Titles"), ("EnhanceAwakne", "EnhanceMgr/goPanel/txtTitle: Awaken"),
             ("BagTreasure", "Clear stage 10-25 to unlock."),     // the treasure screen stays locked until its stage
         })
@@ -211,6 +211,7 @@ public class Jobs14ScreensTests : GameTest
     {
         foreach (TorbeLor.nIdLv stat in Boot.Server.State.GetSlot(1).Play.playCharEnhanceGold.Where(x => x.sid <= 2))
             stat.lv = 20;                               // attack and health enhanced with gold: a fresh hero may lose the fight
+        Boot.Server.State.GetSlot(1).Play.playUser.clearStage = Boot.Server.State.System.sysDgGold.openStage;
         LogIn();
         OpenGoldDungeon(102);
         int tickets = DataHandler.GetDungeonTicketCount(DungeonMgr.DungeonKind.GoldDG);
@@ -236,6 +237,7 @@ public class Jobs14ScreensTests : GameTest
     [Fact]
     public void J45_ADungeonIsRefusedInsideOneOrWithoutTicketsAndALossPaysNothing()
     {
+        Boot.Server.State.GetSlot(1).Play.playUser.clearStage = Boot.Server.State.System.sysDgGold.openStage;
         LogIn();
         OpenGoldDungeon(101);
         var gold = DataHandler.Goods.gold;
