@@ -175,6 +175,10 @@ namespace GameServer
         /// </summary>
         public int PvpOpponent = -1;
         public bool PvpJoined;
+        /// <summary>
+        /// The dungeon level entered and not yet ended, by request path and guardian (Api.Dungeon).
+        /// </summary>
+        public Dictionary<string, int> DungeonRuns = new Dictionary<string, int>();
     }
 
     public class AccountState
@@ -362,14 +366,7 @@ namespace GameServer
             s.sysCharSkillAwaken = dAwaken.LocalDatas();
             s.sysCharSkillEnhance = dTotalLvValue.LocalDatas();
 
-            s.sysDgGold = dDungeonInfo.LocalData();
-            s.sysDgReinStone = dDungeonInfo.LocalData();
-            s.sysDgPet = dDungeonInfo.LocalData();
-            s.sysDgAwakenStone = dDungeonInfo.LocalData();
-            s.sysDgAwaken = dDungeonInfo.LocalData();
-            s.sysDgRelic = dDungeonInfo.LocalData();
             s.sysAwaken = dAwakenReward.LocalDatas();
-            s.sysDgGuardian = dDungeonInfo.LocalDatas();
             s.sysGuardian = dSysGuardian.LocalDatas();
             s.sysRelic = dSysRelic.LocalDatas();
             s.sysRelicEnhance = dSysRelicEnhanceProp.LocalData();
@@ -410,6 +407,7 @@ namespace GameServer
             s.sysEventRaise = dEventInfo.LocalDatas();
             s.sysEventRoulette = dEventInfo.LocalDatas();
             s.sysEventReward = dRewardEvent.LocalData();
+            Api.SetDungeons(s);
             return s;
         }
 

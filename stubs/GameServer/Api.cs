@@ -123,6 +123,10 @@ namespace GameServer
                 case "awaken/change": return AwakenChange(state, slot, Read<cAwakenData>(body));
                 case "char/enhance/point/reset": return PointReset(state, slot);
                 case "guardian/growth": return GuardianGrowth(state, slot, Read<nGuardianGrowPost>(body));
+
+                // dungeons
+                case "dg/gold": case "dg/reinstone": case "dg/pet": case "dg/awakenstone": case "dg/awaken": case "dg/relic":
+                case "guardian/dg": return Dungeon(state, slot, path, Read<nDungeonRequest>(body));
             }
             throw new ApiError(ResCode.NO_FILE, "no such api: " + method + " " + path);
         }
