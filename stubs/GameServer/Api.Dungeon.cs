@@ -68,7 +68,7 @@ namespace GameServer
         /// <summary>
         /// Entry into level lv (at most the next one to clear) takes a ticket (the awaken and guardian
         /// dungeons take none); the clear of the level entered raises the dungeon's level and pays the
-        /// level's rewards at the player's dungeon bonus (the awaken dungeon opens that awaken slot, the
+        /// level's rewards at the player's dungeon bonus (a cleared awaken dungeon level lets "awaken" open that slot, the
         /// guardian dungeon levels up a guardian whose exp is full, GuardianMgr.SClearDungeon); a skip
         /// of a cleared level pays it skipCnt times for as many tickets.
         /// </summary>
@@ -119,7 +119,6 @@ namespace GameServer
                 play.totalClear += 1;
                 play.lv = Math.Max(play.lv, req.lv + 1);
                 rewards = info.diffs[req.lv - 1].rewards;
-                if (path == "dg/awaken") p.playAwaken.awaken = Math.Max(p.playAwaken.awaken, Math.Min(req.lv, cAwakenData.SlotCount));
                 cPlayGuardian guardian = path == "guardian/dg" ? Array.Find(p.playGuardian, x => x.guardianType == req.sid) : null;
                 dSysGuardian sysguardian = Array.Find(s.sysGuardian, x => x.guardianType == req.sid);
                 if (guardian != null && sysguardian != null && req.lv >= guardian.lv)
