@@ -111,7 +111,7 @@ namespace GameServer
             for (int i = 0; i < req.gearIds.Length; i++)
             {
                 int grade = req.gearIds[i] - 25;
-                nIdLvInfo[] gears = GuardianGearRows(slot.Play, req.gearTypes[i]);
+                nIdLvInfo[] gears = GearRows(slot.Play, req.gearTypes[i]);
                 nIdLvInfo row = gears == null ? null : Array.Find(gears, x => x.sid == req.gearIds[i]);
                 if (row == null || grade < 0 || grade > 3) throw Refuse("not a growth material: " + req.gearTypes[i] + "/" + req.gearIds[i]);
                 pieces[row] = pieces.TryGetValue(row, out int n) ? n + 1 : 1;
@@ -127,21 +127,6 @@ namespace GameServer
             nGuardianGrowReturn ret = new nGuardianGrowReturn();
             ret.playGuardian = guardian;
             return ret;
-        }
-
-        private static nIdLvInfo[] GuardianGearRows(nPlayData p, int itype)
-        {
-            switch (itype)
-            {
-                case eRewardType.PRO_TYPE_WEAPON: return p.playGearWeapon;
-                case eRewardType.PRO_TYPE_CAPE: return p.playGearCape;
-                case eRewardType.PRO_TYPE_HAT: return p.playGearHat;
-                case eRewardType.PRO_TYPE_SHOES: return p.playGearShoes;
-                case eRewardType.PRO_TYPE_EARRING: return p.playGearEarring;
-                case eRewardType.PRO_TYPE_NECKLACE: return p.playGearNecklace;
-                case eRewardType.PRO_TYPE_RING: return p.playGearRing;
-            }
-            return null;
         }
     }
 }

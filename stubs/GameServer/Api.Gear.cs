@@ -41,6 +41,7 @@ namespace GameServer
         {
             switch (itype)
             {
+                case eRewardType.PRO_TYPE_WEAPON: return p.playGearWeapon;
                 case eRewardType.PRO_TYPE_CAPE: return p.playGearCape;
                 case eRewardType.PRO_TYPE_HAT: return p.playGearHat;
                 case eRewardType.PRO_TYPE_SHOES: return p.playGearShoes;
@@ -48,7 +49,7 @@ namespace GameServer
                 case eRewardType.PRO_TYPE_NECKLACE: return p.playGearNecklace;
                 case eRewardType.PRO_TYPE_RING: return p.playGearRing;
             }
-            return p.playGearWeapon;
+            return null;
         }
 
         /// <summary>
