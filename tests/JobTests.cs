@@ -1,9 +1,8 @@
-using System.Numerics;
 using GameHost;
 using UnityStandIn;
 using Xunit;
 
-// J03 and J06 played the way the host plays them.
+// J03 played the way the host plays it.
 public class JobTests : GameTest
 {
     [Fact]
@@ -19,20 +18,5 @@ public class JobTests : GameTest
         Assert.Contains("GameUIMgr/txtGold: " + DataHandler.Goods.gold.ToString("#,0"), screen);
         Assert.Contains("BattleMgr/trfStageInfo/txtStage: 1-1", screen);
         Assert.Empty(EngineLoop.LoggedExceptions);
-    }
-
-    [Fact]
-    public void J06_TheIdleBattleClearsAStageAndStartsTheNext()
-    {
-        LogIn();
-        int stage = DataHandler.PlayData.curStage;
-        BigInteger gold = DataHandler.Goods.gold;
-        Assert.True(RunUntil(() => DataHandler.PlayData.curStage > stage, 600), "stage " + stage + " not cleared");
-        Assert.Equal(stage, DataHandler.PlayData.clearStage);
-        Assert.True(DataHandler.Goods.gold > gold, "gold did not rise");
-        Assert.True(RunUntil(() => Count("user/stage") > 0, 10), "user/stage not sent");
-        Boot.Run(5);
-        Assert.Contains("BattleMgr/trfStageInfo/txtStage: 1-" + (DataHandler.PlayData.curStage % 100), Screen());
-        Assert.Contains("GameUIMgr/txtGold: " + DataHandler.Goods.gold.ToString("#,0"), Screen());
     }
 }

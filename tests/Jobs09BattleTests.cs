@@ -43,6 +43,7 @@ public class Jobs09BattleTests : GameTest
         Boot.Run(3);
         Assert.False(covered, "a stage change within the area played the area change");
         Assert.Contains("BattleMgr/trfStageInfo/txtStage: 1-2", Screen());
+        Assert.Contains("GameUIMgr/txtGold: " + DataHandler.Goods.gold.ToString("#,0"), Screen());
     }
 
     // J07: the hero dies at 10-1 → back one stage, across the area (9-50), the fail scroll opens, repeat is set; the scroll then closes.

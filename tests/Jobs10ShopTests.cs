@@ -56,7 +56,7 @@ public class Jobs10ShopTests : GameTest
         Commands.Run("ShopMgr.CloseShop");
         Boot.Run(0.2f);
         Assert.DoesNotContain("ShopMgr/canvasUI", Screen());
-        Assert.DoesNotContain(EngineLoop.LoggedExceptions, e => !(e is DivideByZeroException));
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
     [Fact]

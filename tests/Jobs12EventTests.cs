@@ -42,13 +42,6 @@ public class Jobs12EventTests : GameTest
         Boot.Run(1);
     }
 
-    static void NoEventErrors()
-    {
-        string[] ours = { "EventMgr", "EventTab", "EscrExchangePanel", "ExchangeRow", "EScrEventRaise", "EScrQuest" };
-        lock (EngineLoop.LoggedExceptions)
-            Assert.DoesNotContain(EngineLoop.LoggedExceptions, e => ours.Any(s => e.ToString().Contains(s)));
-    }
-
     // ---- J27 ----
 
     [Fact]
@@ -81,7 +74,7 @@ public class Jobs12EventTests : GameTest
         Commands.Run("PassMgr.ClosePass");
         OpenTab(1);
         Assert.True(Get<Canvas>(EngineLoop.FindAll<ShopMgr>()[0], "canvasUI").enabled, "shop not opened");
-        NoEventErrors();
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
     // ---- J28 ----
@@ -112,7 +105,7 @@ public class Jobs12EventTests : GameTest
         Assert.Equal(2, Account.Play.playQuestEvent[2].cond);
         Assert.Equal(0, Account.Play.playQuestEvent[3].cond);
         Assert.Equal(0, Cover);
-        NoEventErrors();
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
     [Fact]
@@ -150,7 +143,7 @@ public class Jobs12EventTests : GameTest
         Assert.Contains("GameUIMgr/ppGoods/", screen);
         Assert.Contains("txtGoodsIcon: 70", screen);
         Assert.Contains("Cell0000/EscrGoodsExchangePanel/txtChangeCount: Left 2/5", screen);
-        NoEventErrors();
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
     [Fact]
@@ -221,7 +214,7 @@ public class Jobs12EventTests : GameTest
         Assert.True(RunUntil(() => DataHandler.GetPlayEventRoulette().rewards[0].cond > 0, 5), "count reward not taken");
         Assert.True(Get<GameObject[]>(Ev, "goRouletteDones")[0].activeSelf);
         Assert.Equal(1, Account.Play.playEventRoulette.rewards[0].cond);
-        NoEventErrors();
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
     [Fact]
@@ -256,7 +249,7 @@ public class Jobs12EventTests : GameTest
         Assert.Equal("raise2", Get<Image>(Ev, "imgRaiseFront").sprite.name);    // 30 draws / 10 a stage: the last stage
         int left = 180 - 30;
         Assert.Equal(left, DataHandler.GetSysEventRaise().rewards.Sum(r => r.cnt) - DataHandler.GetPlayEventRaise().rewards.Sum(r => r.cnt));
-        NoEventErrors();
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
     [Fact]
@@ -325,6 +318,6 @@ public class Jobs12EventTests : GameTest
         Assert.False(hud.activeSelf);
         Assert.DoesNotContain("txtHotTime:", Screen());
         Assert.Equal(off, BuffMgr.Instance.GetGoldDropRate(), 3);
-        NoEventErrors();
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 }

@@ -153,7 +153,7 @@ public class Jobs13GrowthTests : GameTest
         Cell<EScrAbilityAutoReroll>("escrAutoOption", 0).ToggleSelect(true);
         RareityAutoReroll hero = ((RareityAutoReroll[])Get(UnityEngine.Object.FindObjectOfType<EnhanceMgr>(), "rareityRerolls"))[0];
         hero.transform.Find("CheckBox").GetComponent<Toggle>().isOn = true;
-        Assert.Equal(6, ((ExtraOptionReroll)Get(UnityEngine.Object.FindObjectOfType<EnhanceMgr>(), "reroll")).iStopRarity);
+        Assert.Equal(Global.CLR_TextYellow, hero.transform.Find("txtAbility").GetComponent<TMPro.TextMeshProUGUI>().color);    // its label lights up
         UnityEngine.Object.FindObjectOfType<EnhanceMgr>().OnBtnAutoReroll();
         Assert.True(RunUntil(() => !EnhanceMgr.GetAutoReroll(), 200), "auto reroll did not stop");
         int[] extras = DataHandler.AwakenSlot.extras[0];

@@ -120,7 +120,9 @@ public class Jobs16DemoTests : GameTest
         Assert.NotEqual("repackskin", sk.Skin?.Name);
         Boot.Run(1f);
         Assert.Equal("repackskin", sk.Skin.Name);
-        Assert.NotNull(Get<Skin>(wp, "skinCustom").GetAttachment(sk.Data.FindSlot("gun").Index, "gun"));
+        int gun = sk.Data.FindSlot("gun").Index;     // the skin worn holds the weapon remapped onto sprWeapon, not the base skin's gun
+        Assert.Same(Get<Skin>(wp, "skinCustom").GetAttachment(gun, "gun"), sk.Skin.GetAttachment(gun, "gun"));
+        Assert.NotSame(sk.Data.FindSkin("base").GetAttachment(gun, "gun"), sk.Skin.GetAttachment(gun, "gun"));
 
         Start("WpTest2");
         Boot.Run(4f);
@@ -178,7 +180,9 @@ public class Jobs16DemoTests : GameTest
     {
         Start("AnimHelper");
         AnimHelper helper = Live<AnimHelper>();
-        Assert.Equal(helper.reseed_particles[0].randomSeed, helper.reseed_particles[1].randomSeed);
+        uint seed = helper.reseed_particles[0].randomSeed;
+        Assert.NotEqual(0u, seed);      // seeded on Awake (a new system's seed is 0), both with the same seed
+        Assert.Equal(seed, helper.reseed_particles[1].randomSeed);
         Assert.True(helper.reseed_particles.All(p => p.isPlaying));
         Boot.Run(3.5f);
         Assert.NotNull(Live<AnimHelper>());
