@@ -156,6 +156,7 @@ public class Jobs13GrowthTests : GameTest
         Assert.Equal(Global.CLR_TextYellow, hero.transform.Find("txtAbility").GetComponent<TMPro.TextMeshProUGUI>().color);    // its label lights up
         UnityEngine.Object.FindObjectOfType<EnhanceMgr>().OnBtnAutoReroll();
         Assert.True(RunUntil(() => !EnhanceMgr.GetAutoReroll(), 200), "auto reroll did not stop");
+        Boot.Run(0.5f);                         // the last reroll's answer keeps and saves it
         int[] extras = DataHandler.AwakenSlot.extras[0];
         bool hit = extras.Skip(1).Take(2).Any(id => DataHandler.GetExtraAbility(id).rarity >= 6 && DataHandler.GetExtraAbility(id).abilityType == TorbeLor.eEffectType.AtkBase);
         Assert.True(hit || DataHandler.Goods.changeStone < 20, "stopped without a hit");
