@@ -229,6 +229,7 @@ public class Jobs14ScreensTests : GameTest
 
         var gold = DataHandler.Goods.gold;
         Assert.True(RunUntil(() => BattleMgr.GetBattleType() == BattleMgr.BattleType.Stage, 120), "the dungeon did not end");
+        Boot.Run(0.5f);                                 // the clear's answer pays it
         Assert.True(DataHandler.Goods.gold >= gold + 2000, "no dungeon reward");
         Assert.Equal(1, DataHandler.GetDungeonClearLevel(DungeonMgr.DungeonKind.GoldDG));
         Boot.Run(3);
