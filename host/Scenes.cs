@@ -226,11 +226,12 @@ namespace GameHost
             {
                 for (int i = 0; i < DataHandler.PlayData.skillPresets.Length; i++) Child(rb, "btnPreset" + i);
                 for (int i = 0; i < DataHandler.PlayData.skillPresets[0].Length; i++) Child(rb, "btnSkill" + i);
-                // The skills' objects (an inspector dictionary, BattleMgr.8.cs:37), one per active skill, each with the plainest steps: hit the target once (IVSkill.cs:790).
-                Dictionary<int, IVSkill> skills = (Dictionary<int, IVSkill>)Get(battle, "dicIvSkill");
+                // The skills' objects (inspector dictionaries, BattleMgr.8.cs:37-38: the hero's, then the PvP opponent's), one per active skill, each with the plainest steps: hit the target once (IVSkill.cs:790).
+                foreach (string side in new[] { "", "Enemy" })
                 foreach (int id in DataHandler.GetSkillActives().Keys)
                 {
-                    IVSkill skill = Child(battle.transform, "skill" + id).AddComponent<IVSkill>();
+                    Dictionary<int, IVSkill> skills = (Dictionary<int, IVSkill>)Get(battle, "dicIvSkill" + side);
+                    IVSkill skill = Child(battle.transform, "skill" + side + id).AddComponent<IVSkill>();
                     UnityEngine.Events.UnityEvent hit = new UnityEngine.Events.UnityEvent();
                     hit.AddListener(skill.SendDamageSingle);
                     Set(skill, "skillType", TorbeLor.eSkillType.OneValueAtTarget);

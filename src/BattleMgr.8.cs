@@ -467,7 +467,8 @@ public partial class BattleMgr : SerializedMonoBehaviour
         curMgr.InitDungeonStage(dungeonLevel);
         DungeonMgr.OnOffBtnDungeonOut(false);
 
-        // Area and stage changes are paused so that only the dungeon entry sequence runs.
+        // The stage intro, area and stage changes are paused so that only the dungeon entry sequence runs.
+        curMgr.seqStartStage.Pause();
         curMgr.seqChangeArea.Pause();
         curMgr.seqChangeStage.Pause();
         curMgr.seqDungeonArea.Restart(true);

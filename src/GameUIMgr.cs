@@ -105,7 +105,7 @@ public class GameUIMgr : MonoBehaviour
 
     /// <summary>
     /// Waits one frame so every manager of the scene has run its own Start, then starts play in the
-    /// order the flow needs: play flag, battle objects and the guardian beside the hero, texts,
+    /// order the flow needs: play flag, battle objects, the preset's pets and the guardian beside the hero, texts,
     /// costume, the first stage, the timers and badges that read the loaded data, and last the HUD.
     /// </summary>
     IEnumerator Start()
@@ -116,6 +116,7 @@ public class GameUIMgr : MonoBehaviour
 
         // BattleMgr's texts live in the objects SInit builds, so they are localized after it.
         BattleMgr.SInit(camMain, camUI);
+        BattleMgr.SSetPet(DataHandler.PlayData.usePetPreset);
         GuardianMgr.SSetOnField();
         LocalizeAll();
 

@@ -203,7 +203,7 @@ public class PetMgr : MonoBehaviour
 		}
 		else
 		{
-			int iempty = System.Array.IndexOf(slots, -1);
+			int iempty = System.Array.IndexOf(slots, -1, 0, 3);   // three pet slots count (DataHandler.CalcPetEquipExtra)
 			if (iempty < 0) { GameUIMgr.SOpenToast(LocalizationText.GetText("pet_slot_full"), 2f, 1); return; }
 			DataHandler.EditPetPreset(ipreset, iempty, id);
 		}

@@ -73,6 +73,24 @@ public class Jobs14ScreensTests : GameTest
         Assert.False(pet.IsPetOn());
         Tap("PetMgr.OnBtnPreset 0");
         Assert.True(pet.IsPetOn());
+
+        Tap("SettingMgr.TestPet");                       // pet 4: the three slots the game counts are full
+        Assert.True(RunUntil(() => DataHandler.GetPet(4).have, 5), "pet 4 not granted");
+        foreach (int col in new[] { 0, 2, 3 })
+        {
+            Cell<EScrPet>(0).OnBtnSelect(col);
+            Cell<EScrPet>(0).OnBtnSelect(col);
+        }
+        Boot.Run(0.5f);
+        Assert.Contains("Pet slots are full.", Screen());
+        Assert.Equal(-1, DataHandler.GetEquipedPetIndex(4));
+
+        int saves = Count("user/save");                  // the preset reaches the server with the next save, then a start puts it on the field
+        Assert.True(RunUntil(() => Count("user/save") > saves, 320), "no save");
+        Relaunch();
+        LogIn();
+        IVPet[] pets = (IVPet[])Get(Get(typeof(BattleMgr), "curMgr"), "ivPets");
+        Assert.Equal(new[] { 2, 1, 3, -1 }, pets.Select(p => Get<int>(p, "Key")));
     }
 
     [Fact]
@@ -213,8 +231,8 @@ public class Jobs14ScreensTests : GameTest
         foreach (TorbeLor.nIdLv stat in Boot.Server.State.GetSlot(1).Play.playCharEnhanceGold.Where(x => x.sid <= 2))
             stat.lv = 20;                               // attack and health enhanced with gold: a fresh hero may lose the fight
         Boot.Server.State.GetSlot(1).Play.playUser.clearStage = Boot.Server.State.System.sysDgGold.openStage;
-        LogIn();
-        OpenGoldDungeon(102);
+        LogIn();                                        // entered during the stage intro, 1 s after play starts
+        Tap("SingleMgr.MoveContent DgGold");
         int tickets = DataHandler.GetDungeonTicketCount(DungeonMgr.DungeonKind.GoldDG);
         Cell<EscrDungeonItem>(0).OnBtnSelect();         // level 1: its rewards
         Assert.Contains("DungeonMgr/goPanel/txtReward: Gold x2000", Screen());
@@ -234,6 +252,7 @@ public class Jobs14ScreensTests : GameTest
         Assert.Equal(1, DataHandler.GetDungeonClearLevel(DungeonMgr.DungeonKind.GoldDG));
         Boot.Run(3);
         Assert.Matches(@"BattleMgr/trfStageInfo/txtStage: \d+-\d+", Screen());
+        Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
     [Fact]
@@ -263,13 +282,19 @@ public class Jobs14ScreensTests : GameTest
         Assert.Contains("Not enough tickets.", Screen());
         Assert.False(((Component)Get(Get(typeof(DungeonMgr), "curMgr"), "ppPreset")).gameObject.activeSelf);
     }
+    // Whether the opponent cast a skill in the last fight: a cast starts its cooldown again (BattleMgr.7.cs:567).
+    static bool EnemyCast;
+
     // One PvP fight from the PvP screen to its result, then back to the stage; true when won.
     static bool FightPvp()
     {
         Assert.True(RunUntil(() => !BattleMgr.doNotInterupt, 30), "a stage sequence is running");
         Tap("PvpMgr.OnBtnJoin");
         Assert.Equal(BattleMgr.BattleType.Pvp, BattleMgr.GetBattleType());
-        Assert.True(RunUntil(() => Screen().Contains("PvpMgr/goResult/txtResult: "), 120), "no pvp result");
+        float[] cools = Get<float[]>(Get(typeof(BattleMgr), "curMgr"), "fSkillEnemyTicks");
+        float last = cools[0];
+        EnemyCast = false;
+        Assert.True(RunUntil(() => { EnemyCast |= cools[0] > last; last = cools[0]; return Screen().Contains("PvpMgr/goResult/txtResult: "); }, 120), "no pvp result");
         bool win = Screen().Contains("PvpMgr/goResult/txtResult: Victory");
         Tap("PvpMgr.OnBtnResultOk");                    // SExitPvp, back to the stage; the screen opens again
         Assert.Equal(BattleMgr.BattleType.Stage, BattleMgr.GetBattleType());
@@ -279,10 +304,12 @@ public class Jobs14ScreensTests : GameTest
     [Fact]
     public void J46_APvpFightScoresAndItsTierRewardIsPaid()
     {
+        Boot.Server.State.Seed.pvpPlayers[0].spec.skillPreset = new[] { 1, -1, -1, -1 };     // the first opponent casts skill 1
         LogIn();
         Tap("PvpMgr.OpenPvp");
         Assert.Contains("PvpMgr/goPanel/txtTicket: 5", Screen());     // account.json pvpTickets
         bool win = FightPvp();
+        Assert.True(EnemyCast, "the opponent cast no skill");
         Assert.Contains("PvpMgr/goPanel/txtTicket: 4", Screen());
         Assert.Contains("PvpMgr/goPanel/txtPoint: " + (win ? 50 : 0), Screen());     // account.json pvpWinPoint
         Assert.Contains("PvpMgr/goPanel/txtTier: Tier 1", Screen());
