@@ -467,8 +467,9 @@ public class EnhanceMgr : MonoBehaviour
 		for (int i = 0; i < extras.Length && i < slot.awaken; ++i)
 		{
 			TorbeLor.dExtraAbility ab = extras[i] < 0 ? null : DataHandler.GetExtraAbility(extras[i]);
-			if (ab != null) BuffMgr.Instance.ChangeAwakenStat(ab.abilityType, ab.abilityValue, true);
+			if (ab != null) BuffMgr.Instance.ChangeAwakenStat(ab.abilityType, ab.abilityValue, false);
 		}
+		BuffMgr.Instance.CalcAllStat();
 		// The data also loads on the title scene, where there is no battle yet.
 		if (FindObjectOfType<BattleMgr>() != null) BattleMgr.StatRecalc();
 	}

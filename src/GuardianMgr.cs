@@ -259,7 +259,7 @@ public class GuardianMgr : MonoBehaviour
 
 	/// <summary>
 	/// A guardian dungeon of the current guardian level was cleared: the guardian levels up, and so do
-	/// its model and stats beside the hero.
+	/// its model and stats beside the hero and its dungeon list.
 	/// </summary>
 	public static void SClearDungeon(int ilevel)
 	{
@@ -271,7 +271,9 @@ public class GuardianMgr : MonoBehaviour
 		play.lv += 1;
 		DataHandler.SetPlayGuardian(iGuardianId, play);
 		SSetOnField();
-		if (curMgr.IsOpen()) curMgr.ShowGuardian();
+		if (!curMgr.IsOpen()) return;
+		curMgr.ShowGuardian();
+		curMgr.escrDungeon.scroller.RefreshActiveCellViews();
 	}
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -346,6 +348,7 @@ public class GuardianMgr : MonoBehaviour
 	{
 		DataHandler.SetPlayGuardianExtra(id, extras);
 		BuffMgr.Instance.SetGuardianAwakenStat();
+		BuffMgr.Instance.CalcAllStat();
 		BattleMgr.StatRecalc();
 		ShowExtras();
 	}

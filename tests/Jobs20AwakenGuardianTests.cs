@@ -24,11 +24,27 @@ public class Jobs20AwakenGuardianTests : GameTest
 
     static EnhanceMgr Enhance { get { return Object.FindObjectOfType<EnhanceMgr>(); } }
 
+    static float HeroCrtDam { get { return Get<float>(Get(Object.FindObjectOfType<BattleMgr>(), "ivChar"), "fCrtDam"); } }
+
+    static void Lock(AwakenItem item, bool bon)
+    {
+        item.transform.Find("AwakenUnlock").Find("btnLock").GetComponent<Toggle>().isOn = bon;
+    }
+
+    // An auto reroll that stops when an unlocked line rolls one of the wanted options (0 Atk Base, 1 Hp Base, 2 Crt Dam, 3 Gold Drop Rate).
+    static void RerollUntil(params int[] wanted)
+    {
+        for (int i = 0; i < 4; i++) EnhanceMgr.SToggleSelect(i, wanted.Contains(i));
+        Enhance.OnBtnAutoReroll();
+        Assert.True(RunUntil(() => !EnhanceMgr.GetAutoReroll(), 60), "auto reroll did not stop");
+        Boot.Run(0.5f);
+    }
+
     [Fact]
     public void J67_AwakenSlotsRerollsAndALevelPointResetAreKept()
     {
         Account.Play.playDgAwaken.lv = 3;               // awaken dungeon levels 1 and 2 cleared
-        Account.Play.playCurrency.changeStone = 200;
+        Account.Play.playCurrency.changeStone = 1000;
         Account.Play.playCharEnhancePoint[0].lv = 6;    // 5 points in attack
         LogIn();
 
@@ -45,17 +61,33 @@ public class Jobs20AwakenGuardianTests : GameTest
         int first = DataHandler.AwakenSlot.extras[0][0];
         Assert.True(first >= 0 && DataHandler.AwakenSlot.extras[0][1] >= 0, "lines not filled");
         AwakenItem[] items = (AwakenItem[])Get(Enhance, "awakenItems");
-        items[0].transform.Find("AwakenUnlock").Find("btnLock").GetComponent<Toggle>().isOn = true;
+
+        // Line 1 rerolled (line 2 locked) until it holds no Crt Dam; then line 2 (line 1 locked) onto Crt Dam and off it: its bonus
+        // leaves the hero with it (30,000 without). With both lines locked a reroll is refused and the stones stay.
+        Lock(items[1], true);
+        RerollUntil(0, 1, 3);
+        Lock(items[1], false);
+        Lock(items[0], true);
+        first = DataHandler.AwakenSlot.extras[0][0];
+        RerollUntil(2);
+        RerollUntil(0, 1, 3);
+        Assert.Equal(30000f, HeroCrtDam);
+        Lock(items[1], true);
+        int stones = DataHandler.Goods.changeStone;
+        Tap("EnhanceMgr.OnBtnAwakenReroll");
+        Assert.True(RunUntil(() => DataHandler.Goods.changeStone == stones, 5), "the stones not given back");
+        Assert.Equal(stones, Account.Play.playCurrency.changeStone);
+        Lock(items[1], false);
         Tap("EnhanceMgr.OnBtnAwakenReroll");
         EnhanceMgr.SToggleSelect(0, true);
         Set(Get(Enhance, "reroll"), "iStopRarity", 99);     // no roll is wanted enough to stop it
         Enhance.OnBtnAutoReroll();
-        Assert.True(RunUntil(() => !EnhanceMgr.GetAutoReroll(), 30), "auto reroll did not stop");
+        Assert.True(RunUntil(() => !EnhanceMgr.GetAutoReroll(), 60), "auto reroll did not stop");
         Boot.Run(0.5f);
-        Assert.Equal(10, DataHandler.Goods.changeStone);    // 200 - 10 - 20 * 9
-        Assert.Equal(10, Count("awaken/change"));
+        Assert.Equal(10, DataHandler.Goods.changeStone);    // 1000 - 10 - 20 * 49
+        Assert.Equal(51, Count("awaken/change"));           // and the refused one
         Tap("EnhanceMgr.OnBtnAwakenReroll");                // 10 stones: refused here
-        Assert.Equal(10, Count("awaken/change"));
+        Assert.Equal(51, Count("awaken/change"));
         Assert.Contains("GameUIMgr/ppToast/txtMsg: Not enough goods.", Screen());
         int[] lines = DataHandler.AwakenSlot.extras[0];
         Assert.Equal(first, lines[0]);
@@ -104,6 +136,7 @@ public class Jobs20AwakenGuardianTests : GameTest
         TorbeLor.nIdLvInfo gear = Account.Play.playGearWeapon.First(x => x.sid == 28);
         gear.have = true;
         gear.cnt = 2;                                   // 2 spare weapons 28: growth material of 125 exp
+        Account.Play.playCurrency.changeStone = 100;
         LogIn();
         IVGuardian field = (IVGuardian)Get(Object.FindObjectOfType<BattleMgr>(), "ivGuardian");
         Assert.True(RunUntil(() => field.gameObject.activeSelf, 10), "no guardian beside the hero");
@@ -115,6 +148,15 @@ public class Jobs20AwakenGuardianTests : GameTest
         Tap("GuardianMgr.OnBtnGrowth");                 // nothing chosen: refused here
         Assert.Contains("GameUIMgr/ppToast/txtMsg: Choose gear to feed the guardian.", Screen());
         GuardianMgr mgr = Object.FindObjectOfType<GuardianMgr>();
+
+        // Its extra line auto-rerolled onto Crt Dam: the bonus is on the hero at once.
+        Tap("GuardianMgr.OpenAwaken");
+        GuardianMgr.SToggleSelect(2, true);
+        mgr.OnBtnEfcAddAuto();
+        Assert.True(RunUntil(() => !((ExtraOptionReroll)Get(mgr, "reroll")).bAuto, 60), "auto reroll did not stop");
+        Boot.Run(0.5f);
+        Assert.Equal(30000f + DataHandler.GetExtraAbility(DataHandler.GetPlayGuardian(1).extras[0]).abilityValue, HeroCrtDam);
+        Tap("GuardianMgr.CloseAwaken");
         for (int i = 0; i < 2; i++) Cell<EScrGuardienAwakenGear>(mgr, "escrGear", 0).OnBtnSelect(3);
         Tap("GuardianMgr.OnBtnGrowth");
         Assert.Equal(1, Count("guardian/growth"));
@@ -141,5 +183,6 @@ public class Jobs20AwakenGuardianTests : GameTest
         Assert.True(RunUntil(() => DataHandler.GetPlayGuardian(1).lv == 2, 5), "no level-up");
         Assert.Equal(2, Get<int>(field, "Key"));
         Assert.Equal(100000L, Get<long>(BuffMgr.Instance, "guardianAtkBase"));
+        Assert.True(Get<GameObject>(Cell<EscrAwakenItem>(mgr, "escrDungeon", 0), "clearStamp").activeSelf, "level 1 not shown cleared");
     }
 }

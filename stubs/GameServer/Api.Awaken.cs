@@ -25,7 +25,8 @@ namespace GameServer
         /// <summary>
         /// A reroll of the preset in use, rolled by the client: the lines of open slots whose lock
         /// is off (or that are empty) take new extra abilities, the rest stay. It costs
-        /// awakenChangeStonePrice change stones, and awakenChangeStoneInc more per locked line.
+        /// awakenChangeStonePrice change stones, and awakenChangeStoneInc more per locked line. With
+        /// every open line locked it is refused.
         /// </summary>
         private static nAwakenReturn AwakenChange(AccountState state, Slot slot, cAwakenData req)
         {
@@ -46,6 +47,7 @@ namespace GameServer
                 }
                 else if (!Array.Exists(state.System.sysExtra, x => x.id == want[i])) throw Refuse("no such extra ability: " + want[i]);
             }
+            if (ilocked >= cur.awaken) throw Refuse("no awaken line to change");
             dConst c = state.System.constData;
             int cost = c.awakenChangeStonePrice + c.awakenChangeStoneInc * ilocked;
             if (slot.Play.playCurrency.changeStone < cost) throw Refuse("not enough change stones");
