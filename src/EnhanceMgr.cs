@@ -470,6 +470,7 @@ public class EnhanceMgr : MonoBehaviour
 			if (ab != null) BuffMgr.Instance.ChangeAwakenStat(ab.abilityType, ab.abilityValue, false);
 		}
 		BuffMgr.Instance.CalcAllStat();
+		SCalcMyInfoStat();
 		// The data also loads on the title scene, where there is no battle yet.
 		if (FindObjectOfType<BattleMgr>() != null) BattleMgr.StatRecalc();
 	}

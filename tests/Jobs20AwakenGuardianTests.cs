@@ -70,6 +70,7 @@ public class Jobs20AwakenGuardianTests : GameTest
         Lock(items[0], true);
         first = DataHandler.AwakenSlot.extras[0][0];
         RerollUntil(2);
+        Assert.Contains("EnhanceMgr/goPanel/txtCrtDam: " + HeroCrtDam, Screen());     // the screen's readout follows the hero
         RerollUntil(0, 1, 3);
         Assert.Equal(30000f, HeroCrtDam);
         Lock(items[1], true);
