@@ -228,19 +228,21 @@ namespace GameHost
                 for (int i = 0; i < DataHandler.PlayData.skillPresets[0].Length; i++) Child(rb, "btnSkill" + i);
                 // The skills' objects (inspector dictionaries, BattleMgr.8.cs:37-38: the hero's, then the PvP opponent's), one per active skill, each with the plainest steps: hit the target once (IVSkill.cs:790).
                 foreach (string side in new[] { "", "Enemy" })
-                foreach (int id in DataHandler.GetSkillActives().Keys)
                 {
                     Dictionary<int, IVSkill> skills = (Dictionary<int, IVSkill>)Get(battle, "dicIvSkill" + side);
-                    IVSkill skill = Child(battle.transform, "skill" + side + id).AddComponent<IVSkill>();
-                    UnityEngine.Events.UnityEvent hit = new UnityEngine.Events.UnityEvent();
-                    hit.AddListener(skill.SendDamageSingle);
-                    Set(skill, "skillType", TorbeLor.eSkillType.OneValueAtTarget);
-                    Set(skill, "skillSequences", new[] { new IVSkill.stSkillSequence { time = 0.2f, method = hit } });
-                    skill.idNumber = id;
-                    Object.Destroy(((Component)Get(skill, "summon")).gameObject);     // no summon in these steps
-                    Set(skill, "summon", null);
-                    skill.gameObject.SetActive(false);
-                    skills[id] = skill;
+                    foreach (int id in DataHandler.GetSkillActives().Keys)
+                    {
+                        IVSkill skill = Child(battle.transform, "skill" + side + id).AddComponent<IVSkill>();
+                        UnityEngine.Events.UnityEvent hit = new UnityEngine.Events.UnityEvent();
+                        hit.AddListener(skill.SendDamageSingle);
+                        Set(skill, "skillType", TorbeLor.eSkillType.OneValueAtTarget);
+                        Set(skill, "skillSequences", new[] { new IVSkill.stSkillSequence { time = 0.2f, method = hit } });
+                        skill.idNumber = id;
+                        Object.Destroy(((Component)Get(skill, "summon")).gameObject);     // no summon in these steps
+                        Set(skill, "summon", null);
+                        skill.gameObject.SetActive(false);
+                        skills[id] = skill;
+                    }
                 }
             }
             // Summons show only when summoned (their OnEnable plays the warp-in).
