@@ -203,8 +203,7 @@ public class AdBuffMgr : MonoBehaviour
         canvasUI.enabled = true;
         BattleMgr.CloseFailScroll();
         if (bReLocalize) Localize(false);
-        // Buff strengths are re-read from the level table for the current levels. These values are
-        // used by the next ad-triggered activation.
+        // Buff strengths are re-read from the level table for the current levels.
         atkBuff = DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.atkLv).atkValue;
         goldDrop = DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.goldLv).goldValue;
         expDrop = DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.expLv).expValue;
@@ -338,7 +337,7 @@ public class AdBuffMgr : MonoBehaviour
     /// </summary>
     public static void StartOnAdBuffAttack()
     {
-        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.AtkBuff, curMgr.atkBuff, true);
+        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.AtkBuff, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.atkLv).atkValue, true);
         curMgr.btnAtk.interactable = false;
         curMgr.btnBuffAd[0].interactable = false;
         curMgr.txtBuffOn[0].gameObject.SetActive(false);
@@ -351,7 +350,7 @@ public class AdBuffMgr : MonoBehaviour
     }
     public static void StartOnAdBuffGold()
     {
-        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.GoldDropRate, curMgr.goldDrop, true);
+        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.GoldDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.goldLv).goldValue, true);
         curMgr.btnGold.interactable = false;
         curMgr.btnBuffAd[1].interactable = false;
         curMgr.txtBuffOn[1].gameObject.SetActive(false);
@@ -363,7 +362,7 @@ public class AdBuffMgr : MonoBehaviour
     }
     public static void StartOnAdBuffExp()
     {
-        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.ExpDropRate, curMgr.expDrop, true);
+        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.ExpDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.expLv).expValue, true);
         curMgr.btnExp.interactable = false;
         curMgr.btnBuffAd[2].interactable = false;
         curMgr.txtBuffOn[2].gameObject.SetActive(false);
@@ -391,7 +390,7 @@ public class AdBuffMgr : MonoBehaviour
     /// </summary>
     private void OnAdBuffAttack()
     {
-        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.AtkBuff, atkBuff, true);
+        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.AtkBuff, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.atkLv).atkValue, true);
         btnAtk.interactable = false;
         btnBuffAd[0].interactable = false;
         txtBuffOn[0].gameObject.SetActive(false);
@@ -414,7 +413,7 @@ public class AdBuffMgr : MonoBehaviour
     public static void SOnAdBuffGold() { curMgr.OnAdBuffGold(); }
     private void OnAdBuffGold()
     {
-        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.GoldDropRate, goldDrop, true);
+        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.GoldDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.goldLv).goldValue, true);
         btnGold.interactable = false;
         btnBuffAd[1].interactable = false;
         txtBuffOn[1].gameObject.SetActive(false);
@@ -436,7 +435,7 @@ public class AdBuffMgr : MonoBehaviour
     public static void SOnAdBuffExp() { curMgr.OnAdBuffExp(); }
     private void OnAdBuffExp()
     {
-        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.ExpDropRate, expDrop, true);
+        BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.ExpDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.expLv).expValue, true);
         btnExp.interactable = false;
         btnBuffAd[2].interactable = false;
         txtBuffOn[2].gameObject.SetActive(false);
@@ -786,7 +785,7 @@ public class AdBuffMgr : MonoBehaviour
     /// <summary>
     /// Levels up only below the table length and only with enough experience. Experience is not
     /// spent: it is cumulative against absolute thresholds. The new value is sent to BuffMgr right
-    /// away, then the level is saved to the server.
+    /// away if the buff is running, then the level is saved to the server.
     /// </summary>
     public void BuffAtkLevelUp()
     {
@@ -798,7 +797,7 @@ public class AdBuffMgr : MonoBehaviour
                 DataHandler.PlayBuff.atkLv++;
                 BuffLevelSet(AdNumber.atk);
                 BuffExpSet(AdNumber.atk);
-                BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.AtkBuff, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.atkLv).atkValue, true);
+                if (adTimer[0] > 0) BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.AtkBuff, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.atkLv).atkValue, true);
                 BattleMgr.StatRecalc();
                 EnhanceMgr.SCalcMyInfoStat();
                 SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
@@ -817,7 +816,7 @@ public class AdBuffMgr : MonoBehaviour
                 DataHandler.PlayBuff.goldLv++;
                 BuffLevelSet(AdNumber.gold);
                 BuffExpSet(AdNumber.gold);
-                BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.GoldDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.goldLv).goldValue, true);
+                if (adTimer[1] > 0) BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.GoldDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.goldLv).goldValue, true);
                 BattleMgr.StatRecalc();
                 EnhanceMgr.SCalcMyInfoStat();
                 SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
@@ -835,7 +834,7 @@ public class AdBuffMgr : MonoBehaviour
                 DataHandler.PlayBuff.expLv++;
                 BuffLevelSet(AdNumber.exp);
                 BuffExpSet(AdNumber.exp);
-                BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.ExpDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.expLv).expValue, true);
+                if (adTimer[2] > 0) BuffMgr.Instance.OnAdBuff(TorbeLor.eEffectType.ExpDropRate, DataHandler.GetSysAdBuffLevel(DataHandler.PlayBuff.expLv).expValue, true);
                 BattleMgr.StatRecalc();
                 EnhanceMgr.SCalcMyInfoStat();
                 SoundMgr.PlaySfx(SoundName.ReinforceSuccess);
