@@ -25,7 +25,7 @@ public class AddressableMgr
     /// completes. Every icon getter returns null while it is above zero, so callers must handle
     /// null until loading settles.
     /// </summary>
-    public static int I_LoadingCnt { get; private set; } = 19;
+    public static int I_LoadingCnt { get; private set; } = 24;
 
     private static bool bInit = false;
 

@@ -136,7 +136,7 @@ public class Jobs16DemoTests : GameTest
     public void J59_ZTest_StartLoadsEveryAssetGroup()
     {
         Set(typeof(AddressableMgr), "bInit", false);     // as in a new process
-        typeof(AddressableMgr).GetProperty("I_LoadingCnt").SetValue(null, 19);
+        typeof(AddressableMgr).GetProperty("I_LoadingCnt").SetValue(null, 24);
         AddressableMgr.goodsIcons = null;
         Start("ZTest");
         Boot.Run(1f);
