@@ -521,7 +521,7 @@ public class AttendMgr : MonoBehaviour
 
         // Turns the server type number back into the enum by undoing the plus one from
         // TrySvEventAttendCheck.
-        EventMgr.BadgeEventAttendCheck(i.attend, (AttendType)(Badge.attendType - 1));
+        EventMgr.BadgeEventAttendCheck(i.attend, (AttendType)(((TorbeLor.AttendTypeRequest)request).attendType - 1));
         Badge = null;
         CoverCamera.Release();
     }
