@@ -426,8 +426,13 @@ public partial class BattleMgr : SerializedMonoBehaviour
         int itmpidx = i0;
         for(int i1=1; i1<icount; i1++) {
           if(fdist < ddist[i1] && fdist > ddist[i1-1]) {
+            for(int i2=icount-1; i2>i1; i2--) {
+              indexes[i2] = indexes[i2-1];
+              ddist[i2] = ddist[i2-1];
+            }
             indexes[i1] = itmpidx;
             ddist[i1] = fdist;
+            break;
           }
         }
       }
