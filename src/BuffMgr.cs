@@ -1425,11 +1425,10 @@ public class BuffMgr
 
                     // 각종 버프
                     System.Numerics.BigInteger adbuf = new System.Numerics.BigInteger(adBuffAttack) + TorbeLor.dConst.RateMaxBi;
-                    totalAtk = realbase * adbuf / TorbeLor.dConst.RateMaxBi;
+                    totalAtk = realbase;
 
-                    // totalAtkAd is given the same value as totalAtk, which already includes the
-                    // ad factor.
-                    totalAtkAd = totalAtk;
+                    // totalAtkAd is totalAtk scaled by the ad factor.
+                    totalAtkAd = realbase * adbuf / TorbeLor.dConst.RateMaxBi;
                 }
                 break;
             // 체력
