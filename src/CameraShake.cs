@@ -18,7 +18,7 @@ public class CameraShake : MonoBehaviour
             float x = Random.Range(-0.7f, 0.7f) * magnitude;
             float y = Random.Range(-0.7f, 0.7f) * magnitude;
 
-            transform.localPosition = new Vector3(x, y, originalPos.z);
+            transform.localPosition = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
 
             elapsed += Time.deltaTime;
 
