@@ -602,6 +602,7 @@ public class CreatureBase : MonoBehaviour
 		}
 
 		pos.z = pos.y * 2;
+		trfSelf.position = pos;
 
 		return fTargetDistance;
 	}
@@ -765,7 +766,10 @@ public class CreatureBase : MonoBehaviour
 		if (bFrontRight)
 			twcSummon.Restart();
 		else
+		{
+			twcSummonRev.ChangeEndValue(bFriendly ? Global.V3_1XRev : Global.V3_1, -1);
 			twcSummonRev.Restart();
+		}
 
 		// The animation event handler is attached only once, either here or in Start, guarded by
 		// bInitNeed, so events never fire twice.

@@ -413,6 +413,14 @@ namespace DG.Tweening.Core
             return this;
         }
 
+        public TweenerCore<T1, T2, TPlugOptions> ChangeEndValue(T2 newEndValue, float newDuration = -1)
+        {
+            rawEnd = newEndValue;
+            endValue = hasStart && fixEnd != null ? fixEnd(startValue, rawEnd) : newEndValue;
+            if (newDuration > 0f) duration = newDuration;
+            return this;
+        }
+
         public TweenerCore<T1, T2, TPlugOptions> ChangeValues(T2 newStartValue, T2 newEndValue, float newDuration = -1)
         {
             rawEnd = newEndValue;
