@@ -515,7 +515,7 @@ public static partial class DataHandler
 
         //set
         TorbeLor.dCostumeSet getset = GetCosClothSetByItem(key);
-        if (IsHaveClothSet(getset.id))
+        if (getset.set.Contains(key) && IsHaveClothSet(getset.id))
         {
             BuffMgr.Instance.AddCostumeEfc(getset.abilityType, getset.abilityValue, false);
         }
@@ -537,7 +537,7 @@ public static partial class DataHandler
 
         //set
         TorbeLor.dCostumeSet getset = GetCosWeaponSetByItem(key);
-        if (IsHaveWeaponSet(getset.id))
+        if (getset.set.Contains(key) && IsHaveWeaponSet(getset.id))
         {
 	        BuffMgr.Instance.AddCostumeEfc(getset.abilityType, getset.abilityValue, false);
         }
@@ -761,10 +761,11 @@ public static partial class DataHandler
             return Areas[0];
 
         int iarea = iareastage / 100 - 1;
-        if (iareastage >= Areas.Length)
+        int iindex = iarea * 50 + iareastage % 100 - 1;
+        if (iindex >= Areas.Length)
             return Areas[Areas.Length - 1];
 
-        return Areas[iarea * 50 + iareastage % 100 - 1];
+        return Areas[iindex];
     }
     public static string GetMonsterPath(int idx)
     {
@@ -996,7 +997,7 @@ public static partial class DataHandler
         // 0 for the next level.
         int iuplv = 0;
         BigInteger bicur = PlayData.playerExp;
-        for (int i = curlevel - 1; i <= maxlevel; i++)
+        for (int i = curlevel; i <= maxlevel; i++)
         {
             var neednext = needexp - bicur - iaddexp;
             if (neednext > 0)
