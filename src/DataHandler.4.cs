@@ -700,8 +700,8 @@ public static partial class DataHandler
             }
         }
 
-        // newidx stays -1 if the total is below the first tier, which would index out of range.
-        BuffMgr.Instance.SetSkillLv(skillLvEffects[newidx].value);
+        // newidx stays -1 if the total is below the first tier, so no tier value applies.
+        BuffMgr.Instance.SetSkillLv(newidx >= 0 ? skillLvEffects[newidx].value : 0);
 
         if (newidx != orgidx && newidx >= 0) return true;
         else return false;
