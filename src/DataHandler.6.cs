@@ -187,10 +187,10 @@ public static partial class DataHandler
                 break;
             case eCondition.EnhancePointAll: // 만족감 배치
                 Dictionary<int, TorbeLor.dCharStat> dtmp = GetCharLvPoints();
-                // This loop starts at key 1 and stops before Count, so the entry at key Count is
-                // left out when keys run from 1 to Count. Each level is counted above its base of
+                // This loop runs over keys 1 to Count, so every entry is summed when keys run
+                // from 1 to Count. Each level is counted above its base of
                 // 1.
-                for (int i = 1; i < dtmp.Count; i++)
+                for (int i = 1; i < dtmp.Count + 1; i++)
                 {
                     // Subtracting 1 makes a stat still at level 1 add nothing.
                     tmpCnt += (dtmp[i].level-1);
