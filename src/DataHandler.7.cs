@@ -152,10 +152,10 @@ public static partial class DataHandler
             //강화 포인트
             case TorbeLor.eCondition.EnhancePointAll:
                 Dictionary<int, TorbeLor.dCharStat> charLvPointDic = GetCharLvPoints();
-                // The loop starts at key 1 and stops before Count, so it reads keys 1 through
-                // Count - 1. Each term is level - 1, so a stat still at level 1 adds nothing. This
+                // The loop starts at key 1 and reads keys 1 through Count.
+                // Each term is level - 1, so a stat still at level 1 adds nothing. This
                 // case returns directly instead of breaking.
-                for (int i = 1; i < charLvPointDic.Count; i++)
+                for (int i = 1; i < charLvPointDic.Count + 1; i++)
                 {
                     cnt_sum = cnt_sum + (charLvPointDic[i].level - 1);
                 }
