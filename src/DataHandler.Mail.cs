@@ -63,7 +63,7 @@ public static partial class DataHandler
 		{
 			// Any itype other than 0 reads the read-mail list. Indexes below 0 are not checked and
 			// will throw.
-			if (index >= MailReads.Length)
+			if (MailReads == null || index >= MailReads.Length)
 				return null;
 			return MailReads[index];
 		}
