@@ -185,7 +185,7 @@ public static partial class DataHandler
 				{
 					passEvent = null;
 				}
-				else if (passEventNext != null && passEventNext.startAt >= TimeUtils.Now())
+				else if (passEventNext != null && passEventNext.startAt <= TimeUtils.Now())
 				{
 					passEvent = passEventNext;
 					passEventNext = null;
@@ -196,7 +196,7 @@ public static partial class DataHandler
 				}
 			}
 		}
-		else if (passEventNext != null && passEventNext.startAt >= TimeUtils.Now())
+		else if (passEventNext != null && passEventNext.startAt <= TimeUtils.Now())
 		{
 			bChange = true;
 			passEvent = passEventNext;
