@@ -103,9 +103,9 @@ public static partial class DataHandler
     /// </summary>
     public static dDungeonInfo GetDungeonTypeInfo(DungeonMgr.DungeonKind type)
     {
-        // Guardian dungeon ids are 1-based and index sysDgGuardian at id-1. The id comes from the
-        // current dungeon kind, not from the type argument.
-        int igdType = DungeonMgr.GetDungeonKind() == DungeonMgr.DungeonKind.GuardianDG ?
+        // Guardian dungeon ids are 1-based and index sysDgGuardian at id-1. The id is read when the
+        // type argument is the guardian dungeon.
+        int igdType = type == DungeonMgr.DungeonKind.GuardianDG ?
             GuardianMgr.GetGuardianId() :
             0;
 
