@@ -23,6 +23,7 @@ public class DropItemObject : MonoBehaviour
 
         // X drifts linearly for 0.5s while Y rises 2 units in the first 0.25s and falls to a
         // random offset in the last 0.25s, giving an arc.
+        dropItem?.Kill();
         dropItem = DOTween.Sequence().SetAutoKill(false)
             .Append(transform.DOMoveX(enemyTrf.x + randomX, 0.5f)).SetEase(Ease.Linear)
             .Join(transform.DOMoveY(enemyTrf.y + 2f, 0.25f)).SetEase(Ease.OutQuart)
@@ -42,6 +43,7 @@ public class DropItemObject : MonoBehaviour
         float time = 0.3f;
         float speed = distance / time;
 
+        getItem?.Kill();
         getItem = DOTween.Sequence().SetAutoKill(false)
             .Append(transform.DOMove(new Vector3(playerTrf.x, playerTrf.y, 0f), distance/30)).SetEase(Ease.Linear);
 
