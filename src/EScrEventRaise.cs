@@ -65,7 +65,7 @@ public class EScrEventRaise : EScrCell {
 				int nTotal = 0;
 				// Scans player records backwards, so if several share an id the last one wins; no
 				// match leaves zero taken.
-				for (int j = DataHandler.GetSysEventRaise().rewards.Length; j > 0; j--) {
+				for (int j = DataHandler.GetPlayEventRaise().rewards.Length; j > 0; j--) {
 					if (DataHandler.GetPlayEventRaise().rewards[j-1].sid == DataHandler.GetSysEventRaise().rewards[nIndex].id) {
 						nTotal = DataHandler.GetPlayEventRaise().rewards[j-1].cnt;
 						break;
