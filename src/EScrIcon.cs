@@ -159,9 +159,10 @@ public class EScrIcon : EScrCell
             // old animations.
             if (i < 4 && imgBadges[i].gameObject.activeSelf)
             {
+                imgShadow[i].DOKill();
                 imgShadow[i].color = colShadow;
-                // Restart makes a repeated refresh start the loop over instead of piling up
-                // tweens.
+                // Killing the old tween first makes a repeated refresh start the loop over instead
+                // of piling up tweens.
                 imgShadow[i].DOFade(0.0f, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo).Restart();
             }
             else
