@@ -69,8 +69,8 @@ public class EScrQuest : EScrCell
             // A condValue of 0 gives infinity or NaN in float division rather than an exception.
             sldClearRate.value = DataHandler.GetAchievementValue(achive) / (float)achive.condValue;
             imgGoodsIcon.sprite = AddressableMgr.GetGoodsIcon(DataHandler.GetDailyQuest(itemID).rewards[0].rewardId);
-            // This shows the reward type, not the reward count as the other quest types do.
-            txtGoodsCnt.text = DataHandler.GetDailyQuest(itemID).rewards[0].rewardType.ToString();
+            // This shows the reward count, as the other quest types do.
+            txtGoodsCnt.text = DataHandler.GetDailyQuest(itemID).rewards[0].rewardCount.ToString();
             badge.gameObject.SetActive(btnGet.interactable);
         }
         else if (iType == 1)
