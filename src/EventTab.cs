@@ -144,6 +144,9 @@ public class EventTab : MonoBehaviour
         else
         {
             objLockTimer.SetActive(false);
+            bool isDouble = eventTable.moveType == TorbeLor.eEventMoveType.Exchange || eventTable.moveType == TorbeLor.eEventMoveType.Roulette || eventTable.moveType == TorbeLor.eEventMoveType.Raise;
+            objSingleTimer.SetActive(!isDouble);
+            objDoubleTimer.SetActive(isDouble);
             switch (eventTable.moveType)
             {
                 case TorbeLor.eEventMoveType.Attend10:
