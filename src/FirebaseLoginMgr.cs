@@ -15,6 +15,7 @@ public class FirebaseLoginMgr : MonoBehaviour
 {
     private static FirebaseLoginMgr curMgr;
     private FirebaseAuth auth;          // As a Firebase Auth instance
+    private Task dependencyCheck;
     private GoogleSignInConfiguration configuration;
 
     [SerializeField]
@@ -49,7 +50,7 @@ public class FirebaseLoginMgr : MonoBehaviour
     {
         // The continuation may run off the main thread; auth stays null until dependencies report
         // Available.
-        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+        dependencyCheck = FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
         {
             if (task.IsCompleted)
             {
@@ -102,6 +103,11 @@ public class FirebaseLoginMgr : MonoBehaviour
     {
         // Every entry point reassigns the shared configuration and overrides its flags, so the
         // last call's settings win.
+        if (isTry == 0)
+        {
+            this.FireReset();
+            isTry = 1;
+        }
         GoogleSignIn.Configuration = configuration;
         GoogleSignIn.Configuration.UseGameSignIn = false;
         GoogleSignIn.Configuration.RequestIdToken = true;
@@ -190,6 +196,14 @@ public class FirebaseLoginMgr : MonoBehaviour
 
     private void SignInWithGoogleOnFirebase(string idToken)
     {
+        if (auth == null)
+        {
+            if (dependencyCheck != null && !dependencyCheck.IsCompleted)
+                dependencyCheck.ContinueWith(t => SignInWithGoogleOnFirebase(idToken));
+            else
+                AddToInformation("Firebase Auth is not available.");
+            return;
+        }
         // Only the Google ID token is passed; the access token is null.
         Credential credential = GoogleAuthProvider.GetCredential(idToken, null);
 
@@ -212,6 +226,11 @@ public class FirebaseLoginMgr : MonoBehaviour
 
     public void OnSignInSilently()
     {
+        if (isTry == 0)
+        {
+            this.FireReset();
+            isTry = 1;
+        }
         GoogleSignIn.Configuration = configuration;
         GoogleSignIn.Configuration.UseGameSignIn = false;
         GoogleSignIn.Configuration.RequestIdToken = true;
@@ -227,6 +246,11 @@ public class FirebaseLoginMgr : MonoBehaviour
     /// </summary>
     public void OnGamesSignIn()
     {
+        if (isTry == 0)
+        {
+            this.FireReset();
+            isTry = 1;
+        }
         GoogleSignIn.Configuration = configuration;
         GoogleSignIn.Configuration.UseGameSignIn = true;
         GoogleSignIn.Configuration.RequestIdToken = false;
