@@ -965,7 +965,7 @@ public static class FormatString
             return "-";
         }
 
-        System.TimeSpan ts = utctime - System.DateTime.Now;
+        System.TimeSpan ts = utctime - TimeUtils.Now();
         if (ts.TotalMinutes <= 1)
             return StringFormat(LocalizationText.GetText(DtLeftMNoLeft), "1");
         else if (ts.TotalHours < 1)
