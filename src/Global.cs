@@ -1,6 +1,7 @@
 using System.Numerics;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Vector3 = UnityEngine.Vector3;
 
 /// <summary>
 /// Shared constants and helpers; everything here is compile-time or static read-only, so changing a
