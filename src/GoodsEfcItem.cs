@@ -2,6 +2,7 @@ using System.Numerics;
 
 using UnityEngine;
 using UnityEngine.UI;
+using Vector3 = UnityEngine.Vector3;
 using TMPro;
 
 using TorbeLor;
@@ -101,6 +102,7 @@ public class GoodsEfcItem : GoodsItem
                 }
             case 241:
                 {
+                    imgIcon.enabled = true;
                     int rarity2 = DataHandler.GetPetRarity(icode);
                     imgBg.color = Global.CLR_RarityBack[rarity2];
                     imgRarity.color = Global.CLR_RarityFront[rarity2];
