@@ -89,6 +89,7 @@ public class GoodsItem : MonoBehaviour
         // icon.
         imgIcon.transform.localScale = new Vector2(1, 1);
         txtCount.gameObject.SetActive(true);
+        imgBg.enabled = true;
         switch (itype)
         {
             case Global.ITEM_TYPE_SYS:
@@ -97,6 +98,7 @@ public class GoodsItem : MonoBehaviour
                 imgBg.color = Global.CLR_RarityBack[0];
                 // System items hide the count entirely, not just its text.
                 txtCount.gameObject.SetActive(false);
+                imgSpirit.enabled = false;
                 imgRarity.enabled = false;
 
                 for (int ii = 0; ii < imgStars.Length; ii++) imgStars[ii].enabled = false;
@@ -122,6 +124,7 @@ public class GoodsItem : MonoBehaviour
 
             case Global.ITEM_TYPE_GEAR_CRE:
                 imgIcon.enabled = true;
+                imgBg.sprite = AddressableMgr.GetGradeIcon(Global.GRADE_NORMAL);
                 imgBg.color = Global.CLR_RarityBack[0];
                 imgSpirit.enabled = false;
                 imgRarity.enabled = false;
@@ -176,9 +179,11 @@ public class GoodsItem : MonoBehaviour
                 imgIcon.enabled = true;
                 int petrar = DataHandler.GetPetRarity(icode);
                 imgBg.sprite = AddressableMgr.GetGradeIcon(petrar);
+                imgBg.color = new Color(1, 1, 1);
                
                 if (imgRarityLatter != null)
                 {
+                    imgRarityLatter.enabled = true;
                     imgRarityLatter.sprite = AddressableMgr.GetGradeLatterIcon(petrar);
 
                 }
@@ -205,9 +210,8 @@ public class GoodsItem : MonoBehaviour
                     imgRarity.enabled = false;
                     for (int ii = 0; ii < imgStars.Length; ii++) imgStars[ii].enabled = false;
                     txtRarity.enabled = false;
-                    // Used without the null check the other branches apply, so this path needs the
-                    // optional "imgRarity" child.
-                    imgRarityLatter.enabled = false;
+                    // Hidden only when the optional "imgRarity" child is present.
+                    if (imgRarityLatter != null) imgRarityLatter.enabled = false;
                     imgBg.enabled = false;
                 }
                 else
@@ -241,9 +245,8 @@ public class GoodsItem : MonoBehaviour
 
                 int skilrar = DataHandler.GetSkillRarity(itype, icode);
 
-                // Also unchecked, so this needs the optional "imgRarity" child. The frame sprite
-                // is looked up at rarity + 100, a range separate from item frames.
-                imgRarityLatter.sprite = AddressableMgr.GetGradeLatterIcon(skilrar);
+                // The frame sprite is looked up at rarity + 100, a range separate from item frames.
+                if (imgRarityLatter != null) imgRarityLatter.sprite = AddressableMgr.GetGradeLatterIcon(skilrar);
                 imgBg.sprite = AddressableMgr.GetGradeIcon(skilrar + 100);
                 imgSpirit.enabled = false;
                 imgRarity.enabled = true;
@@ -288,6 +291,7 @@ public class GoodsItem : MonoBehaviour
                 imgBg.color = new Color(1, 1, 1);
 
                 imgSpirit.enabled = false;
+                txtRarity.enabled = false;
                 // Box icons are drawn at 90%; this is undone at the start of every SetGoods call.
                 imgIcon.transform.localScale = new Vector2(0.9f, 0.9f);
 
@@ -376,7 +380,7 @@ public class GoodsItem : MonoBehaviour
 
     /// <summary>
     /// Toggles whole elements after SetGoods has run, for example to hide the count.
-    /// imgRarityLatter is used without a check, so it needs the optional "imgRarity" child.
+    /// imgRarityLatter is only toggled when the optional "imgRarity" child is present.
     /// </summary>
     public void SetActiveContent(bool bg = true, bool icon = true, bool star = true, bool rarity = true, bool count = true)
     {
@@ -386,7 +390,7 @@ public class GoodsItem : MonoBehaviour
         {
             imgStars[ii].enabled = star;
         }
-        imgRarityLatter.enabled = rarity;
+        if (imgRarityLatter != null) imgRarityLatter.enabled = rarity;
         txtCount.enabled = count;
 
     }
