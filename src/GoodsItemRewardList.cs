@@ -89,9 +89,9 @@ public class GoodsItemRewardList : GoodsItem
                 txtRarity.enabled = true;
                 break;
 
-            // The icon is not re-enabled for pets, so it keeps whatever state the previous item
-            // left.
+            // The icon is enabled for pets, as for the other item types that show one.
             case Global.ITEM_TYPE_PET:
+                imgIcon.enabled = true;
                 int petrar = DataHandler.GetPetRarity(icode);
                 // Pet rarity indexes both colour tables and STR_Rarity, so it must be in range for
                 // all three.
