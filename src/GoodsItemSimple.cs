@@ -9,6 +9,7 @@ using System.Numerics;
 /// </summary>
 public class GoodsItemSimple : GoodsItem
 {
+    private Sprite sprRarityDefault;
     /// <summary>
     /// Child names are looked up by string, so the prefab must have children "icon", "spirit",
     /// "rarity", "stars" and "txtRarity", or this throws.
@@ -19,6 +20,7 @@ public class GoodsItemSimple : GoodsItem
         imgIcon = transform.Find("icon").GetComponent<Image>();
         imgSpirit = transform.Find("spirit").GetComponent<Image>();
         imgRarity = transform.Find("rarity").GetComponent<Image>();
+        sprRarityDefault = imgRarity.sprite;
         // Every Image under "stars" counts as a star, including the "stars" object itself if it
         // has an Image.
         imgStars = transform.Find("stars").GetComponentsInChildren<Image>();
@@ -99,8 +101,10 @@ public class GoodsItemSimple : GoodsItem
                 int erarity = DataHandler.GetPetRarity(icode);
                 // The egg's rarity indexes the colour and label tables directly, so it must be a
                 // valid index into each.
+                imgBg.sprite = AddressableMgr.GetGradeIcon((int)TorbeLor.eRarity.Max);
                 imgBg.color = Global.CLR_RarityBack[erarity];
                 imgSpirit.enabled = false;
+                imgRarity.sprite = sprRarityDefault;
                 imgRarity.color = Global.CLR_RarityFront[erarity];
                 imgRarity.enabled = true;
                 for (int i = 0; i < imgStars.Length; i++)
@@ -138,8 +142,10 @@ public class GoodsItemSimple : GoodsItem
             case (int)TorbeLor.eGoods.PASSIVESKILL:
                 imgIcon.enabled = true;
                 int rarity = DataHandler.GetSkillRarity(itype, icode);
+                imgBg.sprite = AddressableMgr.GetGradeIcon((int)TorbeLor.eRarity.Max);
                 imgBg.color = Global.CLR_RarityBack[rarity];
                 imgSpirit.enabled = false;
+                imgRarity.sprite = sprRarityDefault;
                 imgRarity.color = Global.CLR_RarityFront[rarity];
                 imgRarity.enabled = true;
                 for (int i = 0; i < imgStars.Length; i++)
