@@ -3,6 +3,8 @@ using DG.Tweening;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 
 public class IVCharacter : CreatureBase
 {
