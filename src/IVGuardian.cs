@@ -260,9 +260,17 @@ public class IVGuardian : MonoBehaviour
         // scale tweens.
         if (bInitNeed || bSummoning) return;
 
-        // Starts walking only past 2.5 units and stops under 0.6, so the pet does not jitter
-        // between idle and move near the hero.
-        if (BattleMgr.SCalcDistance(trfTarget.position, trfSelf.position) > 2.5f && !bMoveFlag)
+        if (ivchar.GetisFront()) bFrontRightCahr = 1.5f;
+        else bFrontRightCahr = -1.5f;
+        
+        // The goal point is 1.5 units to the side the hero faces and 2 units up, with z = y *
+        // 0.1 for sorting.
+        v3posto = new Vector3(trfTarget.position.x + bFrontRightCahr, trfTarget.position.y + 2f, (trfTarget.position.y + 2f) * 0.1f);
+
+        // Starts walking only past 2.5 units from the hero while not within 0.6 of the goal, and
+        // stops under 0.6, so the pet does not jitter between idle and move near the hero.
+        if (BattleMgr.SCalcDistance(trfTarget.position, trfSelf.position) > 2.5f
+            && BattleMgr.SCalcDistance(trfSelf.position, v3posto) > 0.6f && !bMoveFlag)
         {
             bMoveFlag = true;
             anState.SetAnimation(0, "move", true);
@@ -270,13 +278,6 @@ public class IVGuardian : MonoBehaviour
 
         if (bMoveFlag)
         {
-            if (ivchar.GetisFront()) bFrontRightCahr = 1.5f;
-            else bFrontRightCahr = -1.5f;
-            
-            // The goal point is 1.5 units to the side the hero faces and 2 units up, with z = y *
-            // 0.1 for sorting.
-            v3posto = new Vector3(trfTarget.position.x + bFrontRightCahr, trfTarget.position.y + 2f, (trfTarget.position.y + 2f) * 0.1f);
-
             v3dir = (v3posto - trfSelf.position).normalized;
 
             // Steps a fixed 0.1 * fMoveSpeed per frame, not scaled by deltaTime, so speed depends
