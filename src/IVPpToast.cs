@@ -52,6 +52,6 @@ public class IVPpToast : MonoBehaviour
             twcFade.SetDelay(ftime);
         }
 
-        twcFade.Restart();   
+        twcFade.Restart(true, ftime);   
     }
 }
