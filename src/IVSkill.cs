@@ -917,7 +917,7 @@ public class IVSkill : MonoBehaviour
         DebuffBounds(debuff, 0);
         if (bFriendlySkill)
         {
-            battleMgr.DamageToEnemy(colliders[boundindex].bounds, biDmg, fCrtDam, iCrtRate, iDamCnt, idNumber, ShakeStrength, iVibrato);
+            battleMgr.DamageToEnemy(colliders[boundindex].bounds, biDmg, fCrtDam, iCrtRate, idNumber, iDamCnt, ShakeStrength, iVibrato);
         }
         else
         {
