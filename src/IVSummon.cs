@@ -120,16 +120,18 @@ public class IVSummon : MonoBehaviour
 
         this.biAtk = biatk;
         this.fCrtDam = fcrtdam;
-        // Crit rate goes into the Calc field that AttackDamage reads; the crit damage goes into
-        // fCrtDam, while AttackDamage reads fCrtDamCalc.
+        this.fCrtDamCalc = fcrtdam;
+        // Crit rate and crit damage go into the Calc fields that AttackDamage reads; the crit
+        // damage is also kept in fCrtDam.
         this.iCrtRateCalc = crtrate;
 
         this.summonTime = smtime;
 
         trfSelf.gameObject.SetActive(true);
 
-        // Adds the handler again on every call, on top of the SetInit subscription, so each
-        // additional summon makes every animation event fire HandleAnimEvent one more time.
+        // Removes any existing subscription before adding the handler, so each animation event
+        // fires HandleAnimEvent once however many times the unit is summoned.
+        anState.Event -= HandleAnimEvent;
         anState.Event += HandleAnimEvent;
 
         this.idnumber = idnum;
