@@ -486,14 +486,15 @@ public class MainMgr : MonoBehaviour {
 	}
 	
     /// <summary>
-    /// Reopens the server list from the hamburger button. The count is not raised here, but the
-    /// success handler decrements it.
+    /// Reopens the server list from the hamburger button. The count is raised here, and the
+    /// success or failure handler decrements it.
     /// </summary>
     public void OpenSelectServerWindow() {
         objGuestLogin.SetActive( false );
 		objGoogleLogin.SetActive( false );
 		txtMainServerConfirm.text = LocalizationText.GetText( "all_confirm" );
 		SoundMgr.PlaySfx( SoundName.BtnPress );
+		iLoading ++;
 		SvConnectManager.Instance.RequestSvPost( true, 1, UrlApi.GetUrl( "game/master/login" ), typeof( TorbeLor.nMasterData ), curMgr.AMasterLoginSucc_2, curMgr.AMasterLoginFail, new TorbeLor.nToken( SingleMgr.UserToken ), false, true, 0 );
 	}
 	
