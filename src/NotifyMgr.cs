@@ -57,9 +57,9 @@ public class NotifyMgr : MonoBehaviour
     {
         if (!isNotiflyOn) return;
 
-        // Either bound matching counts as night, and then the send is skipped when night
+        // A time between both bounds counts as night, and then the send is skipped when night
         // notifications are off.
-        if (datetimeutc >= korNightStartTime || datetimeutc <= korMorningEndTime)
+        if (datetimeutc >= korNightStartTime && datetimeutc <= korMorningEndTime)
         {
             if (!isNightNotiflyOn) { return; }
         }
