@@ -46,6 +46,8 @@ public class PointMoveCtr : MonoBehaviour
         // Each leg gets an equal share. For example, loopTime 4 with 4 points gives 1 second per
         // leg.
         float time = loopTime / cornerPointList.Count;
+        if (time <= 0)
+            yield break;
         float runTime = time;
         while (runTime > 0)
         {
