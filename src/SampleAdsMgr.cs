@@ -34,6 +34,7 @@ public class SampleAdsMgr : MonoBehaviour
             curMgr = this;
         }
 
+        MobileAds.RaiseAdEventsOnUnityMainThread = true;
         MobileAds.Initialize((InitializationStatus initStatus) =>
         {
         });
@@ -82,6 +83,13 @@ public class SampleAdsMgr : MonoBehaviour
                 // Only a successful load fills the slot; after a failure nothing retries until the
                 // next explicit load.
                 curMgr._rewardedAd = ad;
+                ad.OnAdFullScreenContentClosed += () =>
+                {
+                    if (curMgr._rewardedAd == ad)
+                    {
+                        LoadRewardedAd();
+                    }
+                };
             });
     }
     //################################################################################

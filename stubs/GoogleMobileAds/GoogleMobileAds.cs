@@ -44,6 +44,8 @@ namespace GoogleMobileAds.Api
         private bool m_Destroyed;
         private bool m_Shown;
 
+        public event Action OnAdFullScreenContentClosed;
+
         public static void Load(string adUnitId, AdRequest request, Action<RewardedAd, LoadAdError> adLoadCallback)
         {
             adLoadCallback(new RewardedAd(), null);
@@ -59,6 +61,7 @@ namespace GoogleMobileAds.Api
         {
             m_Shown = true;
             userRewardEarnedCallback?.Invoke(new Reward { Type = "Reward", Amount = 1 });
+            OnAdFullScreenContentClosed?.Invoke();
         }
 
         public ResponseInfo GetResponseInfo()
