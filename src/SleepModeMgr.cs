@@ -97,6 +97,7 @@ public class SleepModeMgr : MonoBehaviour
     private string stage;
     private bool isTouch;
     private Color colCover;
+    private bool bEfcSaved = true, bBgmSaved = true, bVoiceSaved = true, bSoundMuted = false;
     public static void SOnSleep()
     {
         curMgr.OnSleep();
@@ -207,7 +208,7 @@ public class SleepModeMgr : MonoBehaviour
     }
     /// <summary>
     /// true turns off popups, the battle camera, the battle interface, damage text and all sound;
-    /// false turns them back on.
+    /// false turns them back on, with sound returning to the settings it had before.
     /// </summary>
     public void setOptimization(bool bvalue)
     {
@@ -224,10 +225,17 @@ public class SleepModeMgr : MonoBehaviour
         BattleMgr.SSetBattleUiOn(!bvalue);
         BattleMgr.SSetClearFailUiOn(!bvalue);
         BattleMgr.SSetOnDamageText(!bvalue);
-        SoundMgr.EfcOn =!bvalue;
+        if (bvalue && !bSoundMuted)
+        {
+            bEfcSaved = SoundMgr.EfcOn;
+            bBgmSaved = SoundMgr.BgmOn;
+            bVoiceSaved = SoundMgr.VoiceOn;
+        }
+        bSoundMuted = bvalue;
+        SoundMgr.EfcOn = !bvalue && bEfcSaved;
         // This goes through the SoundMgr setter, which stops or reloads the music on a change.
-        SoundMgr.BgmOn = !bvalue;
-        SoundMgr.VoiceOn = !bvalue;
+        SoundMgr.BgmOn = !bvalue && bBgmSaved;
+        SoundMgr.VoiceOn = !bvalue && bVoiceSaved;
     }
     public void setText()
     {
