@@ -43,9 +43,9 @@ namespace TorbeLor
         public void OnBeforeSerialize()
         {
             // Fills the string twins from the DateTime values just before Unity writes the object.
-            _updateStartAt = updateStartAt.ToString("yyyy-MM-dd HH:mm:ss");
-            _updateEndAt = updateEndAt.ToString("yyyy-MM-dd HH:mm:ss");
-            _serverTime = serverTime.ToString("yyyy-MM-dd HH:mm:ss");
+            _updateStartAt = updateStartAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            _updateEndAt = updateEndAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            _serverTime = serverTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
