@@ -74,7 +74,7 @@ namespace TorbeLor
             _goldUsed = goldUsed.ToString();
             // A fixed, second-only format. ParseExact in OnAfterDeserialize must use the same
             // pattern, or reading the value back will throw.
-            _lastTime = lastTime.ToString("yyyy-MM-dd HH:mm:ss");
+            _lastTime = lastTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
