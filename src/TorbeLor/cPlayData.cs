@@ -156,7 +156,7 @@ namespace TorbeLor
                 petPreset6 = petPresets[5];
             }
 
-            _lastTime = lastTime.ToString("yyyy-MM-dd HH:mm:ss");
+            _lastTime = lastTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         // 역직렬화 후에 호출
