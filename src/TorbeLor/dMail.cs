@@ -33,8 +33,8 @@ namespace TorbeLor
 
         public void OnBeforeSerialize()
         {
-            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss");
-            _readAt = readAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            _readAt = readAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
