@@ -5,10 +5,11 @@ namespace TorbeLor
     /// <summary>
     /// Carries a monster kill count and a play time for a record request.
     /// </summary>
+    [System.Serializable]
     public class RequestRecrod
     {
-        int monsterKill;
-        int playTime;
+        [SerializeField] int monsterKill;
+        [SerializeField] int playTime;
         public RequestRecrod(int imonkill, int itime)
         {
             monsterKill = imonkill;
@@ -21,7 +22,7 @@ namespace TorbeLor
     [System.Serializable]
     public class RecordReturn
     {
-        cDailyRecord playRecordDaily;
-        cTotalRecord playRecordTotal;
+        [SerializeField] cDailyRecord playRecordDaily;
+        [SerializeField] cTotalRecord playRecordTotal;
     }
 }
