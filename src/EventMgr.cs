@@ -1881,7 +1881,7 @@ public class EventMgr : MonoBehaviour
 		// never above 30.
 		for (int i = 0; i < DataHandler.GetSysEventRaise().rewards.Length; i++)
 		{
-			for (int j = DataHandler.GetSysEventRaise().rewards.Length; j > 0; j--)
+			for (int j = DataHandler.GetPlayEventRaise().rewards.Length; j > 0; j--)
 			{
 				if (DataHandler.GetPlayEventRaise().rewards[j - 1].sid == DataHandler.GetSysEventRaise().rewards[i].id)
 				{
