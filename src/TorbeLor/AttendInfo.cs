@@ -75,7 +75,7 @@ namespace TorbeLor
 
         public void OnBeforeSerialize()
         {
-            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace TorbeLor
         public bool attend;
         public void OnBeforeSerialize()
         {
-            _attendAt = attendAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _attendAt = attendAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()

@@ -38,7 +38,7 @@ namespace TorbeLor
 
         public void OnBeforeSerialize()
         {
-            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()

@@ -75,9 +75,9 @@ namespace TorbeLor
 
         public void OnBeforeSerialize()
         {
-            _startAt = startAt.ToString("yyyy-MM-dd HH:mm:ss");
-            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss");
-            _refreshAt = refreshAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _startAt = startAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            _refreshAt = refreshAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()

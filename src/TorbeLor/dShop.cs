@@ -86,8 +86,8 @@ namespace TorbeLor
 
         public void OnBeforeSerialize()
         {
-            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss");
-            _refreshAt = refreshAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _endAt = endAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            _refreshAt = refreshAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()

@@ -34,7 +34,7 @@ namespace TorbeLor
 
         public void OnBeforeSerialize()
         {
-            _refreshAt = refreshAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _refreshAt = refreshAt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
