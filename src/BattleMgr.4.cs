@@ -6,6 +6,7 @@ using UnityEngine;
 using Sirenix.OdinInspector;
 using Spine;
 using Spine.Unity;
+using Vector3 = UnityEngine.Vector3;
 
 public partial class BattleMgr : SerializedMonoBehaviour
 {

@@ -13,6 +13,7 @@ using UnityEngine.Rendering.Universal;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.Serialization;
 using UnityEngine.EventSystems;
+using Vector3 = UnityEngine.Vector3;
 
 public partial class BattleMgr : SerializedMonoBehaviour
 {
