@@ -258,6 +258,7 @@ public class Jobs09BattleTests : GameTest
     [Fact]
     public void J14_SleepModeAfterIdleAndTheWakeSlider()
     {
+        ES3.Save("bgmvol", 0f);     // the player's music is off
         LogIn();
         Assert.True(RunUntil(SleepModeMgr.GetIsSleep, 320), "no sleep after 300 s idle");
         Assert.Contains("SleepModeMgr/canvasUI/SortingCanvas/txtSlide: Slide to wake", Screen());
@@ -274,6 +275,7 @@ public class Jobs09BattleTests : GameTest
         Assert.True(RunUntil(() => !SleepModeMgr.curMgr.canvasUI.enabled, 3), "did not wake");
         Assert.False(SleepModeMgr.GetIsSleep());
         Assert.True(SoundMgr.EfcOn);
+        Assert.False(SoundMgr.BgmOn);
         SleepModeMgr.SSetAutoSleep(false);
         Boot.Run(320);
         Assert.False(SleepModeMgr.GetIsSleep());

@@ -194,6 +194,15 @@ public class Jobs10ShopTests : GameTest
         Assert.Equal(1, Count("buff/up"));
         Assert.Equal(2, Boot.Server.State.Current.Play.playBuff.atkLv);
         Assert.Contains("AdBuffMgr/canvasUI/bg/BuffTabSetAtk/txtBuffLv: Lv. 2", Screen());
+
+        DataHandler.PlayBuff.goldExp = DataHandler.GetSysAdBuffLevel(2).exp;     // a level-up for a buff that is not running
+        Commands.Run("AdBuffMgr.BuffGoldLevelUp");
+        Assert.True(RunUntil(() => Count("buff/up") == 2, 5));
+        Assert.Equal(0L, Get<long>(BuffMgr.Instance, "adBuffStageGold"));
+
+        Relaunch();     // the running buff resumes at its saved level's strength
+        LogIn();
+        Assert.Equal(DataHandler.GetSysAdBuffLevel(2).atkValue, Get<long>(BuffMgr.Instance, "adBuffAttack"));
     }
 
     [Fact]
