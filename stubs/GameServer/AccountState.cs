@@ -312,7 +312,7 @@ namespace GameServer
         ////////////////////////////////////////////////////////////////////////////////////////////
         // game/system: the game's own local tables (DataHandler.InitLocalData's factories)
 
-        // GetArea reads row (area-1)*50 + stage-1 and gives any stage number >= the row count the last row (DataHandler.2.cs:758-767):
+        // GetArea reads row (area-1)*50 + stage-1, and the last row for a stage past the table (DataHandler.2.cs:758-768):
         // 10 areas of 50 rows, each like the local row it repeats, with gentle stats (atk >= 1: a monster with atk 0 walks onto the hero, IVCharacter.cs:96-101)
         // and fixed waves, 3 to 5 in turn (the local rows draw theirs at random).
         private static dArea[] PlayableAreas(dArea[] local)
