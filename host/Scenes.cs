@@ -79,7 +79,7 @@ namespace GameHost
         // Rows of buttons and parts a screen collects with GetComponentsInChildren and then indexes: manager, path (its field, then children), component, count.
         static readonly (Type Mgr, string Path, Type Comp, int Count)[] Rows =
         {
-            (typeof(ShopMgr), "canvasUI/tabWrapLeft", typeof(ButtonIV), 8),           // one tab per listed eShopType 0..7 (ShopMgr.cs:384-396, DataHandler.8.cs:229)
+            (typeof(ShopMgr), "canvasUI/tabWrapLeft", typeof(ButtonIV), 8),           // one tab per listed eShopType 0..7 (ShopMgr.cs:384-396, DataHandler.Fields.cs:229)
             (typeof(PassMgr), "canvasUI/tabWrapLeft", typeof(ButtonIV), 4),           // TabEvent/Monster/Level/Stage (PassMgr.cs:399-402)
             (typeof(PassMgr), "canvasUI/pages", typeof(ButtonIV), 10),
             (typeof(SettingMgr), "canvasUI/tabWrapTop/Child0", typeof(ButtonIV), 2),  // game, account (SettingMgr.cs:71-73)
@@ -192,12 +192,12 @@ namespace GameHost
             SetArray(battle, "ivsummons", 4);
             SetArray(battle, "ivsummonsEnemy", 4);
             SetArray(battle, "ptcGoldDrops", 5);
-            SetArray(battle, "txtTestDps", 18);             // one per TestDps slot (BattleMgr.8.cs:18)
+            SetArray(battle, "txtTestDps", 18);             // one per TestDps slot (BattleMgr.State.cs:18)
             SetArray(battle, "txtTestDpsDam", 18);
-            // The DPS texts sit on their own panel, which BattleMgr.8.cs:361-368 shows and hides by their parent.
+            // The DPS texts sit on their own panel, which BattleMgr.State.cs:361-368 shows and hides by their parent.
             Transform dps = Child(battle.transform, "DpsPanel").transform;
             ((Component)Get(battle, "txtNormalAttackDpsDam")).transform.SetParent(dps, false);
-            SetArray(battle, "canvasStageUnlock", 7);       // goToContent 0..6 (BattleMgr.5.cs:253-277)
+            SetArray(battle, "canvasStageUnlock", 7);       // goToContent 0..6 (BattleMgr.Damage.cs:253-277)
             SetArray(battle, "sprUnlockContent", 7);
 
             // The hero's hit box (colObj's first child, placed on the target at each swing, IVCharacter.cs:323-331): a few units across, to reach the pack around the target.
@@ -206,13 +206,13 @@ namespace GameHost
             // Each guardian follows its hero (IVGuardian.trfTarget, set in the inspector).
             Set(Get(battle, "ivGuardian"), "trfTarget", ((Component)Get(battle, "ivChar")).transform);
             Set(Get(battle, "ivGuardianEnemy"), "trfTarget", ((Component)Get(battle, "ivCharEnemy")).transform);
-            // The fail panel's texts in (kind, go) pairs (BattleMgr.2.cs:375-379).
+            // The fail panel's texts in (kind, go) pairs (BattleMgr.InitObject.cs:375-379).
             Transform fail = ((Canvas)Get(battle, "canvasStageFail")).transform;
             for (int i = 0; i < 10; i++) Child(fail.Find("GroupButtonFailed"), "txt" + i).AddComponent<TextMeshProUGUI>();
-            // The wave bar's capsules, one per wave (BattleMgr.2.cs:349-357).
+            // The wave bar's capsules, one per wave (BattleMgr.InitObject.cs:349-357).
             Transform capsules = ((Transform)Get(battle, "trfStageInfo")).Find("WaveBar").Find("Content");
             for (int i = 0; i < 10; i++) Child(capsules, "WaveCapsule" + i).AddComponent<Image>();
-            // The stage reward window's 9 goods slots (BattleMgr.2.cs:359, BattleMgr.6.cs:557-).
+            // The stage reward window's 9 goods slots (BattleMgr.InitObject.cs:359, BattleMgr.Targets.cs:557-).
             Transform goods = ((GameObject)Get(battle, "stageSuccessWindow")).transform.Find("bg").Find("GetGoodsScroll").GetChild(0);
             for (int i = 0; i < 9; i++) Child(goods, "GoodsItem" + i).AddComponent<GoodsItem>();
             // Windows and effects that show only when called.
@@ -220,13 +220,13 @@ namespace GameHost
             foreach (string f in new[] { "stageSuccessWindow", "awakenSuccessWindow" }) ((GameObject)Get(battle, f)).SetActive(false);
             foreach (GameObject go in (GameObject[])Get(battle, "canvasStageUnlock")) go.SetActive(false);
             ((Component)Get(battle, "levelUpEffect")).gameObject.SetActive(false);
-            // trfRB's children by index: the skill preset buttons, then the skill buttons (BattleMgr.2.cs:274-305).
+            // trfRB's children by index: the skill preset buttons, then the skill buttons (BattleMgr.InitObject.cs:274-305).
             Transform rb = (Transform)Get(battle, "trfRB");
             if (DataHandler.PlayData != null)
             {
                 for (int i = 0; i < DataHandler.PlayData.skillPresets.Length; i++) Child(rb, "btnPreset" + i);
                 for (int i = 0; i < DataHandler.PlayData.skillPresets[0].Length; i++) Child(rb, "btnSkill" + i);
-                // The skills' objects (inspector dictionaries, BattleMgr.8.cs:37-38: the hero's, then the PvP opponent's), one per active skill, each with the plainest steps: hit the target once (IVSkill.cs:790).
+                // The skills' objects (inspector dictionaries, BattleMgr.State.cs:37-38: the hero's, then the PvP opponent's), one per active skill, each with the plainest steps: hit the target once (IVSkill.cs:790).
                 foreach (string side in new[] { "", "Enemy" })
                 {
                     Dictionary<int, IVSkill> skills = (Dictionary<int, IVSkill>)Get(battle, "dicIvSkill" + side);

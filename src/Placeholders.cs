@@ -16,7 +16,7 @@ namespace Refactor.Enum { public enum EventType { } }
 // BuffMgr reads DefineData.TorbeLor.dConst.RateMax: the same constants as TorbeLor.dConst.
 namespace DefineData.TorbeLor { public class dConst : global::TorbeLor.dConst { } }
 
-// Targets of `using static` (BattleMgr.5.cs).
+// Targets of `using static` (BattleMgr.Damage.cs).
 public static class BattleFixed { }
 public static class AnimeDefine { }
 public static class UI_BattleLobby { }

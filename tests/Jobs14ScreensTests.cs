@@ -282,7 +282,7 @@ public class Jobs14ScreensTests : GameTest
         Assert.Contains("Not enough tickets.", Screen());
         Assert.False(((Component)Get(Get(typeof(DungeonMgr), "curMgr"), "ppPreset")).gameObject.activeSelf);
     }
-    // Whether the opponent cast a skill in the last fight: a cast starts its cooldown again (BattleMgr.7.cs:567).
+    // Whether the opponent cast a skill in the last fight: a cast starts its cooldown again (BattleMgr.SkillsAndBackground.cs:567).
     static bool EnemyCast;
 
     // One PvP fight from the PvP screen to its result, then back to the stage; true when won.

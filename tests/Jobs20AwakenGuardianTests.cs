@@ -174,7 +174,7 @@ public class Jobs20AwakenGuardianTests : GameTest
         Assert.True(RunUntil(() => field.gameObject.activeSelf, 10), "no guardian beside the hero after the relaunch");
 
         // Its full exp opens guardian dungeon 1, entered through DungeonMgr; its win (as the last wave reports it,
-        // BattleMgr.5.cs:195) levels the guardian up, and its model and stats beside the hero with it.
+        // BattleMgr.Damage.cs:195) levels the guardian up, and its model and stats beside the hero with it.
         Tap("GuardianMgr.OpenGuardian 1");
         mgr = Object.FindObjectOfType<GuardianMgr>();
         Cell<EscrAwakenItem>(mgr, "escrDungeon", 0).OnBtnGoDungeon();

@@ -312,7 +312,7 @@ namespace GameServer
         ////////////////////////////////////////////////////////////////////////////////////////////
         // game/system: the game's own local tables (DataHandler.InitLocalData's factories)
 
-        // GetArea reads row (area-1)*50 + stage-1, and the last row for a stage past the table (DataHandler.2.cs:758-768):
+        // GetArea reads row (area-1)*50 + stage-1, and the last row for a stage past the table (DataHandler.CostumeStage.cs:758-768):
         // 10 areas of 50 rows, each like the local row it repeats, with gentle stats (atk >= 1: a monster with atk 0 walks onto the hero, IVCharacter.cs:96-101)
         // and fixed waves, 3 to 5 in turn (the local rows draw theirs at random).
         private static dArea[] PlayableAreas(dArea[] local)
@@ -336,7 +336,7 @@ namespace GameServer
         {
             nSystemData s = new nSystemData();
             s.constData = dConst.LocalData();
-            // Playable by a new hero (atk 10, hp 102): the exp curve has one block per 1000 levels (DataHandler.8.cs:418-424;
+            // Playable by a new hero (atk 10, hp 102): the exp curve has one block per 1000 levels (DataHandler.Fields.cs:418-424;
             // the local 500 leaves it empty and GetPlayerExpRate divides by zero), and 3-5 waves of 50 monsters take about 2 minutes.
             s.constData.playerMaxLv = 9999;
             s.constData.stageTimeout = Seed.stageTimeout;

@@ -9,7 +9,7 @@ namespace GameServer
     public static partial class Api
     {
         /// <summary>
-        /// The dungeons of game/system, each as its kind is played (InitMonDungeon, BattleMgr.3.cs:205-298,
+        /// The dungeons of game/system, each as its kind is played (InitMonDungeon, BattleMgr.Monsters.cs:205-298,
         /// loads one normal monster and the boss for gold and relic, five normals for the enhance stone kind,
         /// two normals, an elite and the boss for pets, one for the awaken stone boss, three for awaken):
         /// its open stage, waves, time, monsters at level n, and rewards of its own goods.
@@ -19,11 +19,11 @@ namespace GameServer
             int[] none = new int[0];
             s.sysDgGold = DungeonRow(1, 1, 3, 60, 102, new[] { 1 }, new[] { 5 }, new[] { 9 }, 10, 3, 15, 0,
                 n => new[] { AccountState.Reward(100, eRewardType.POINT_ID_GOLD, 2000 * n) });
-            // One monster a wave, each tougher (monHp + hpInc * wave, no attack: BattleMgr.7.cs:35): the enhance stones.
+            // One monster a wave, each tougher (monHp + hpInc * wave, no attack: BattleMgr.SkillsAndBackground.cs:35): the enhance stones.
             s.sysDgReinStone = DungeonRow(2, 2, 5, 120, 103, new[] { 1, 3, 5, 6, 9 }, none, none, 10, 0, 10, 3,
                 n => new[] { AccountState.Reward(100, 13, 50 * n) });
             s.sysDgAwaken = DungeonRow(5, 2, 2, 60, 104, new[] { 6, 7, 8 }, none, none, 6, 4, 30, 0, n => new nReward[0]);
-            // Every fifth level ends with the boss, the others with the elite (BattleMgr.4.cs:388); two areas of 10.
+            // Every fifth level ends with the boss, the others with the elite (BattleMgr.Summon.cs:388); two areas of 10.
             s.sysDgPet = DungeonRow(3, 1, 3, 60, 105, new[] { 3, 4 }, new[] { 5 }, new[] { 9 }, 2 * s.constData.dungeonPetStageMax, 3, 15, 0,
                 n => new[] { AccountState.Reward(100, 16, 10 * n), AccountState.Reward(eRewardType.PRO_TYPE_PET_PIECE, 1, n) });
             // One boss (the first normal monster in the awaken boss slot): the awaken stones.

@@ -12,7 +12,7 @@ namespace Sirenix.OdinInspector
     }
 }
 
-// Imported only (BattleMgr.7.cs:6, DataHandler.8.cs); nothing from them is used.
+// Imported only (BattleMgr.SkillsAndBackground.cs:6, DataHandler.Fields.cs); nothing from them is used.
 namespace Sirenix.Serialization
 {
     internal static class ImportOnlyPlaceholder

@@ -16,7 +16,7 @@ namespace Coffee.UIEffects
     }
 }
 
-// Imported only (BattleMgr.5.cs:7); nothing from it is used.
+// Imported only (BattleMgr.Damage.cs:7); nothing from it is used.
 namespace UIEffect
 {
     internal static class ImportOnlyPlaceholder
