@@ -112,7 +112,7 @@ public partial class BattleMgr : SerializedMonoBehaviour
   {
     // This turns an absolute heal into millionths of the character's max HP, the unit GetHeal
     // takes. For example, 500 of 10,000 HP gives 50,000.
-    float frate = (float)((float)hpCalc / (float)BuffMgr.Instance.GetCharHp()) * 1000000f;
+    float frate = (float)hpCalc / (float)BuffMgr.Instance.GetCharHp() * 1000000f;
 
     curMgr.HealToFriendly(frate);
   }

@@ -1723,7 +1723,6 @@ public class BuffMgr
     /// </summary>
     public System.Numerics.BigInteger GetCharAtkDg()
     {
-        System.Numerics.BigInteger awakenAtkBuffDg = this.awakenAtkBuffDg;
         return totalAtk * awakenAtkBuffDg / TorbeLor.dConst.RateMaxBi;
     }
 

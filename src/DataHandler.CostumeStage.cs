@@ -972,7 +972,7 @@ public static partial class DataHandler
         // BigInteger division drops fractions, so experience is scaled by 1,000,000 first to keep
         // six decimal places. For example, 1 of 3 gives 333333 / 1000000 = 0.333333.
         var rate = (PlayData.playerExp * 1000000) / needexp;
-        return (float)((float)rate / 1000000.0f);
+        return (float)rate / 1000000.0f;
     }
     /// <summary>
     /// Returns true when at least one level was gained. Nothing is added once the cap is reached.
