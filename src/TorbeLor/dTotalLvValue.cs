@@ -3,8 +3,7 @@ using System;
 namespace TorbeLor
 {
     /// <summary>
-    /// Rows are in ascending totalLv order; value is the bonus of that tier. The first row must be
-    /// total level 0 (the skill total is looked up without a below-the-first-tier check).
+    /// Rows are in ascending totalLv order; value is the bonus of that tier.
     /// </summary>
     [Serializable]
     public class dTotalLvValue
