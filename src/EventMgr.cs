@@ -1657,12 +1657,15 @@ public class EventMgr : MonoBehaviour
 		CoverCamera.Release();
 	}
 
-	/// <summary>
-	/// Unlike the other success handlers, this one has no null check on vo.
-	/// </summary>
 	private void ASVRouletteTrySucc(object result)
 	{
 		EventServerReturn vo = result as EventServerReturn;
+
+		if (vo == null)
+		{
+			ASVRouletteTryFail(new SvError(eErrorCode.NULL_OR_EMPTY));
+			return;
+		}
 
 		// The play data is loaded before the animation starts, so the RefreshRouletteCount below
 		// shows the state after the spin.
@@ -1817,6 +1820,7 @@ public class EventMgr : MonoBehaviour
 			int cnt = DataHandler.GetSysEventRaise().rewards.Length;
 			int  idCntPerRow = 2;
 			raiseIdList = new List<int>();
+			raiseIdRows.Clear();
 			for (int i = 0; i < cnt; i++)
 			{
 				// A new row id is added each time the list reaches a multiple of 2. For example, 5
@@ -2045,6 +2049,12 @@ public class EventMgr : MonoBehaviour
 	{
 		EventServerReturn vo = result as EventServerReturn;
 
+		if (vo == null)
+		{
+			ASVRaiseTryFail(new SvError(eErrorCode.NULL_OR_EMPTY));
+			return;
+		}
+
 		// The play data is loaded before MarimoGrow runs (0.3 s later), so the growth stage sprite
 		// reflects the new itemUsed.
 		raisingEvent.Play();
@@ -2156,9 +2166,8 @@ public class EventMgr : MonoBehaviour
 		txtOpenMain.text = LocalizationText.GetText("event_open");
 		txtOpenDesc.text = LocalizationText.GetText("event_opendesc");
 
-		// The start Day, Hour, Minute and Second become a TimeSpan and are subtracted from endAt.
-		// Day is the day of the month, not a length.
-		TimeSpan sdate = new TimeSpan(dev.startAt.Day, dev.startAt.Hour, dev.startAt.Minute, dev.startAt.Second);
+		// The start Hour, Minute and Second become a TimeSpan and are subtracted from endAt.
+		TimeSpan sdate = new TimeSpan(dev.startAt.Hour, dev.startAt.Minute, dev.startAt.Second);
 		DateTime dt = dev.endAt.Subtract(sdate);
 		txtOpenDue.text = FormatString.TextLeftTimeDH(dt);
 		btnRewardEventGet.interactable = DataHandler.GetPlayRewardEvent().sid > 0 ? false : true; 

@@ -249,6 +249,15 @@ public class Jobs12EventTests : GameTest
         Assert.Equal("raise2", Get<Image>(Ev, "imgRaiseFront").sprite.name);    // 30 draws / 10 a stage: the last stage
         int left = 180 - 30;
         Assert.Equal(left, DataHandler.GetSysEventRaise().rewards.Sum(r => r.cnt) - DataHandler.GetPlayEventRaise().rewards.Sum(r => r.cnt));
+
+        // After a language change the list is rebuilt with the same rows, none added.
+        int rows = Live<EScrEventRaise>().Length;
+        Ev.CloseEventWindow();
+        foreach (string line in new[] { "SettingMgr.OpenSetting", "SettingMgr.OpenLang", "SettingMgr.BtnLangKo", "SettingMgr.BtnLangApply" }) Commands.Run(line);
+        Boot.Run(1);
+        Commands.Run("SettingMgr.CloseSetting");
+        OpenTab(7);
+        Assert.Equal(rows, Live<EScrEventRaise>().Length);
         Assert.Empty(EngineLoop.LoggedExceptions);
     }
 
@@ -284,6 +293,14 @@ public class Jobs12EventTests : GameTest
         Boot.Run(1);
         Assert.Equal(1, Count("event/reward"));
         Assert.Equal(0, Cover);
+
+        // An event begun on the 20th that ends in 10 to 11 days shows that much time left.
+        Boot.Server.State.System.sysEventReward.startAt = new DateTime(2026, 1, 20);
+        Boot.Server.State.System.sysEventReward.endAt = DateTime.UtcNow.Date.AddDays(11);
+        Relaunch();
+        LogIn();
+        Ev.btnOpenRewardEvent();
+        Assert.Contains("EventMgr/rewardCanvas/txtDue: 10d ", Screen());
     }
 
     // ---- J33 ----
