@@ -403,12 +403,8 @@ public class AttendMgr : MonoBehaviour
                     attendBedge.SetActive(false);
                 }
 
-                // Enables the canvas and then calls CloseAttendRepeat, which hides every day item
-                // whose GetBadge is true and disables the canvas again. CloseAttendRepeat does
-                // nothing while iLoading is above zero.
+                // The fetched board is shown.
                 curMgr.canvasAttendRepeatUI.enabled = true;
-
-                CloseAttendRepeat();
                 break;
             case AttendType.AttendSeven:
 

@@ -195,6 +195,7 @@ public class Jobs11MailQuestTests : GameTest
         foreach (TorbeLor.cAttend a in Account.Attends) a.attendAt = DateTime.MinValue;
         AttendMgr.AttendReckeck();
         Tap("AttendMgr.OpenAttendRepeat");
+        Assert.Contains("canvasAttendRepeatUI/txtT", Screen());      // the refetched board is shown
         var gold = DataHandler.Goods.gold;
         GoodsAttendItem day2 = Get<GoodsAttendItem[]>(attend, "attendList")[1];
         Assert.True(day2.GetBadge());
