@@ -7,14 +7,22 @@ using UnityEngine.UI;
 /// </summary>
 public class CutoutMaskUI : Image
 {
+    Material baseMaterial;
+    Material cutoutMaterial;
+
     public override Material materialForRendering
     {
         get
         {
-            // A new Material is created on every access of this property.
-            Material material = new Material(base.materialForRendering);
-            material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
-            return material;
+            // One Material is kept per base material; the one it replaces is destroyed.
+            if (cutoutMaterial == null || baseMaterial != base.materialForRendering)
+            {
+                if (cutoutMaterial != null) Destroy(cutoutMaterial);
+                baseMaterial = base.materialForRendering;
+                cutoutMaterial = new Material(baseMaterial);
+                cutoutMaterial.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
+            }
+            return cutoutMaterial;
         }
     }
 
