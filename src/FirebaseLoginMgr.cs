@@ -242,7 +242,7 @@ public class FirebaseLoginMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// Games sign-in does not request an ID token, so Task.Result.IdToken is not requested here.
+    /// Games sign-in requests an ID token too, as the Firebase sign-in in OnAuthenticationFinished needs one.
     /// </summary>
     public void OnGamesSignIn()
     {
@@ -253,7 +253,7 @@ public class FirebaseLoginMgr : MonoBehaviour
         }
         GoogleSignIn.Configuration = configuration;
         GoogleSignIn.Configuration.UseGameSignIn = true;
-        GoogleSignIn.Configuration.RequestIdToken = false;
+        GoogleSignIn.Configuration.RequestIdToken = true;
 
         AddToInformation("Calling Games SignIn");
         
